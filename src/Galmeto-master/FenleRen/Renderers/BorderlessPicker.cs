@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace FenleRen.Renderers
+{
+    public class BorderlessPicker : Picker
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace FenleRen.Renderers
+{
+    public class BorderlessTimePicker : TimePicker
+    {
+
+    }
+}

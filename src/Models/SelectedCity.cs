@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace FenleRen.Models
+{
+    public class SelectedCity
+    {
+        public string Myvalue { get; set; }
+    }
+}
