@@ -6,10 +6,7 @@ using Xamarin.Essentials;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using FenleRen.ModelViews;
 using FenleRen.Models;
-using FenleRen.Pages;
-using FenleRen.Pages.AddPost;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Plugin.Settings;
@@ -316,5 +313,499 @@ namespace FenleRen.Services
 
 			return false;
 		}
+
+		#region Groups
+		public static async Task<RootObjectPublicGroups> GetAllPublicGroupsChunks(Guid userId, Guid lastId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_group/" + "GetAllPublicGroupsChunks/" + "userId=" + userId.ToString() + "&lastId=" + lastId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectPublicGroups returnvalue = new RootObjectPublicGroups();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectPublicGroups>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<RootObjectPrivateGroups> GetAllPrivateGroupsChunks(Guid userId, Guid lastId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_group/" + "GetAllPrivateGroupsChunks/" + "userId=" + userId.ToString() + "&lastId=" + lastId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectPrivateGroups returnvalue = new RootObjectPrivateGroups();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateGroups>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<RootObjectOwnerGroups> GetAllOwnerGroupsChunks(Guid userId, Guid lastId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_group/" + "GetAllOwnerGroupsChunks/" + "userId=" + userId.ToString() + "&lastId=" + lastId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectOwnerGroups returnvalue = new RootObjectOwnerGroups();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectOwnerGroups>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<RootObjectPublicGroupMembers> GetPublicGroupMembers(Guid userId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_group/" + "GetPublicGroupMembers/" + "userId=" + userId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectPublicGroupMembers returnvalue = new RootObjectPublicGroupMembers();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectPublicGroupMembers>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<RootObjectPrivateGroupMembers> GetPrivateGroupMembers(Guid userId, Guid eventId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_group/" + "GetPrivateGroupMembers/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectPrivateGroupMembers returnvalue = new RootObjectPrivateGroupMembers();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateGroupMembers>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<RootObjectPrivateGroupFriends> GetPrivateGroupFriends(Guid userId, Guid eventId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_group/" + "GetPrivateGroupFriends/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectPrivateGroupFriends returnvalue = new RootObjectPrivateGroupFriends();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateGroupFriends>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+
+		public static async Task<bool> DeletePublicGroupMember(Guid memberId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return false;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/public_group/" + "DeletePublicGroupMember/" + "memberId=" + memberId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return false;
+			}
+
+			if (response.IsSuccessStatusCode)
+			{
+				return true;
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		public static async Task<string> DeletePrivateGroupMember(Guid ownerId, Guid groupId, string memberIds)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return "error";
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/private_group/" + "DeletePrivateGroupMember/" + "ownerId=" + ownerId.ToString() + "&groupId=" + groupId.ToString() + "&memberIds=" + memberIds);
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return "Login again";
+			}
+
+			if (string.IsNullOrEmpty(content))
+			{
+				return "error";
+			}
+			else
+			{
+				return content;
+			}
+		}
+
+		public static async Task<string> FlagPublicGroupMember(Guid userId, Guid groupId, Guid memberId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return "error";
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/public_group/" + "FlagPublicGroupMember/" + "userId=" + userId.ToString() + "&groupId=" + groupId.ToString() + "&memberId=" + memberId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return "Login again";
+			}
+
+			if (string.IsNullOrEmpty(content))
+			{
+				return "error";
+			}
+			else
+			{
+				return content;
+			}
+		}
+
+		public static async Task<string> FlagPrivateGroupMember(Guid userId, Guid memberId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return "error";
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/private_group/" + "FlagPrivateGroupMember/" + "userId=" + userId.ToString() + "&memberId=" + memberId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return "Login again";
+			}
+
+			if (string.IsNullOrEmpty(content))
+			{
+				return "error";
+			}
+			else
+			{
+				return content;
+			}
+		}
+
+		public static async Task<string> VoteClosePublicGroup(Guid userId, Guid groupId)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			if (!APIService.IsConnected())
+			{
+				return "error";
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/public_group/" + "VoteClosePublicGroup/" + "userId=" + userId.ToString() + "&groupId=" + groupId.ToString());
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return "Login again";
+			}
+
+			if (string.IsNullOrEmpty(content))
+			{
+				return "error";
+			}
+			else
+			{
+				return content;
+			}
+		}
+		#endregion
+
+		#region Messages
+		public static async Task<RootObjectGroupMessages> GetAllMessage(Guid userId, Guid chatRoomId, string lastMessageDate)
+		{
+			var access_token = Preferences.Get("access_token", string.Empty);
+
+			lastMessageDate = lastMessageDate.Replace(" ", "_").Replace("/", "-");
+
+			if (!APIService.IsConnected())
+			{
+				return null;
+			}
+
+			HttpClient httpClient = new HttpClient();
+			httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+			var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/message/" + "GetAllMessage/" + "userId=" + userId.ToString() + "&chatRoomId=" + chatRoomId.ToString() + "&lastMessageDate=" + lastMessageDate);
+			var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+			var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+			if (response.ReasonPhrase == "Unauthorized")
+			{
+				if (CrossSettings.Current.Contains("ResponseCode"))
+				{
+					CrossSettings.Current.Remove("ResponseCode");
+				}
+				CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+				return null;
+			}
+
+			if (!response.IsSuccessStatusCode)
+			{
+				return null;
+			}
+
+			RootObjectGroupMessages returnvalue = new RootObjectGroupMessages();
+			try
+			{
+				returnvalue = JsonConvert.DeserializeObject<RootObjectGroupMessages>(content);
+			}
+			catch
+			{
+				return null;
+			}
+
+			return returnvalue;
+		}
+		#endregion
 	}
 }

@@ -8,6 +8,7 @@ namespace FenleRen.Models
     public class PublicGroupMembers
     {
         public Guid memberId { get; set; }
+        public Guid UserId { get; set; }
         public string memberName { get; set; }
         public int memberAge { get; set; }
         public string memberGender { get; set; }

@@ -675,5 +675,1324 @@ namespace FenleRen.Services
         }
         #endregion
         #endregion
+
+        #region Public Interests
+        public static async Task<bool> CheckPublicInterest(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "CheckPublicInterest/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<RootObjectPublicInt> GetPausedPublicInterests(Guid userId, string date, Guid id)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "GetPausedPublicInterests/" + "userId=" + userId.ToString() + "&Date=" + date + "&eventId=" + id.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPublicInt returnvalue = new RootObjectPublicInt();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPublicInt>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPublicInt> GetPastPublicInterests(Guid userId, string date, Guid id)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "GetPastPublicInterests/" + "userId=" + userId.ToString() + "&Date=" + date + "&eventId=" + id.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPublicInt returnvalue = new RootObjectPublicInt();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPublicInt>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPublicIntDetail> GetPublicInterestDetail(Guid userId, Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "GetPublicInterestDetail/" + "userId=" + userId.ToString() + "&interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPublicIntDetail returnvalue = new RootObjectPublicIntDetail();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPublicIntDetail>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<bool> DeleteInterestPublic(Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Delete, AppSettings.ApiUrl + "api/interest_publicevent/" + "DeleteInterestPublic/" + "interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> DeleteInterestPublicGroup(Guid groupId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Delete, AppSettings.ApiUrl + "api/interest_publicevent/" + "DeleteInterestPublicGroup/" + "groupId=" + groupId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> PauseStartInterestPublic(Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "PauseStartInterestPublic/" + "interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> PauseStartInterestPublicFriends(Guid friendGroupId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "PauseStartInterestPublicFriends/" + "friendGroupId=" + friendGroupId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> PauseStartInterestPublicPreMatched(Guid preMatchedGroupId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "PauseStartInterestPublicPreMatched/" + "preMatchedGroupId=" + preMatchedGroupId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdatePublicIntPref(Guid userId, Guid eventId, int age_min, int age_max, int group_min, int group_max, string gender)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            UpdatePublicIntPref model = new UpdatePublicIntPref()
+            {
+                user_id = userId,
+                public_event_id = eventId,
+                age_min = age_min,
+                age_max = age_max,
+                group_min = group_min,
+                group_max = group_max,
+                gender = gender
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return false;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "UpdatePublicIntPref");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdatePublicIntPrefPreMatched(Guid userId, Guid eventId, int age_min, int age_max, int group_min, int group_max, string gender)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            UpdatePublicIntPref model = new UpdatePublicIntPref()
+            {
+                user_id = userId,
+                public_event_id = eventId,
+                age_min = age_min,
+                age_max = age_max,
+                group_min = group_min,
+                group_max = group_max,
+                gender = gender
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return false;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "UpdatePublicIntPrefPreMatched");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdatePublicIntFriends(Guid userId, Guid eventId, string friendsId, Guid friendGroupId, string userType, int nbFriends)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            UpdatePublicIntFriends model = new UpdatePublicIntFriends()
+            {
+                user_id = userId,
+                public_event_id = eventId,
+                Friends_id = friendsId,
+                FriendGroupId = friendGroupId,
+                UserType = userType,
+                NbFriends = nbFriends
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return false;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "UpdatePublicIntFriends");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdatePastPreMatchInviteChat(Guid oldEntityId, Guid eventId, Guid newEntityId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "UpdatePastPreMatchInviteChat/" + "oldEntityId=" + oldEntityId.ToString() + "&eventId=" + eventId.ToString() + "&newEntityId=" + newEntityId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<RootObjectIntUsers> LoadMorePublicIntUsers(Guid userId, Guid eventId, Guid lastUserId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "LoadMorePublicIntUsers/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&lastUserId=" + lastUserId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectIntUsers returnvalue = new RootObjectIntUsers();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectIntUsers>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectIntUserGroups> LoadPublicIntUserGroups(Guid userId, Guid eventId, Guid lastGroupId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "LoadPublicIntUserGroups/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&lastGroupId=" + lastGroupId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectIntUserGroups returnvalue = new RootObjectIntUserGroups();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectIntUserGroups>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+        #endregion
+
+        #region Private Interests
+        public static async Task<bool> CheckPrivateInterest(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "CheckPrivateInterest/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<RootObjectPrivateInt> GetAllPrivateInterests(Guid userId, string date, Guid id)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "GetAllPrivateInterests/" + "userId=" + userId.ToString() + "&Date=" + date + "&eventId=" + id.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateInt returnvalue = new RootObjectPrivateInt();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateInt>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateInt> GetPastPrivateInterests(Guid userId, string date, Guid id)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "GetPastPrivateInterests/" + "userId=" + userId.ToString() + "&Date=" + date + "&eventId=" + id.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateInt returnvalue = new RootObjectPrivateInt();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateInt>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateIntDetail> GetPrivateInterestDetail(Guid userId, Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "GetPrivateInterestDetail/" + "userId=" + userId.ToString() + "&interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateIntDetail returnvalue = new RootObjectPrivateIntDetail();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateIntDetail>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<bool> DeleteInterestPrivate(Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Delete, AppSettings.ApiUrl + "api/interest_privateevent/" + "DeleteInterestPrivate/" + "interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<RootObjectIntUsers> LoadMorePrivateIntUsers(Guid userId, Guid eventId, Guid lastUserId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "LoadMorePrivateIntUsers/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&lastUserId=" + lastUserId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectIntUsers returnvalue = new RootObjectIntUsers();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectIntUsers>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+        #endregion
+
+        #region Matching
+        public static async Task<PublicMatchingAPIres> PublicMatching(Guid userId, Guid eventId, bool testUser)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "PublicMatching/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&testUser=" + testUser.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            PublicMatchingAPIres returnvalue = new PublicMatchingAPIres();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<PublicMatchingAPIres>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateMatchingRes> PrivateMatching(Guid userId, Guid eventId, bool testUser)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_privateevent/" + "PrivateMatching/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString() + "&testUser=" + testUser.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateMatchingRes returnvalue = new RootObjectPrivateMatchingRes();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateMatchingRes>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<bool> CheckIsMatchedPublicInterest(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "CheckIsMatchedPublicInterest/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> CheckIsMatchedPrivateInterest(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_privateevent/" + "CheckIsMatchedPrivateInterest/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> CheckPublicMatchingHold(Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/interest_publicevent/" + "CheckPublicMatchingHold/" + "eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> SetPublicMatchingHold(Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "SetPublicMatchingHold/" + "eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> RemovePublicMatchingHold(Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "RemovePublicMatchingHold/" + "eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdateMatchingAttemptDatePublic(Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "UpdateMatchingAttemptDatePublic/" + "interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> ResetMatchingAttemptDatePublic(Guid interestId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/interest_publicevent/" + "ResetMatchingAttemptDatePublic/" + "interestId=" + interestId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> UpdateMatchingAttemptDateOwner(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/private_event/" + "UpdateMatchingAttemptDateOwner/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public static async Task<bool> CheckLastMatchDateOwner(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "CheckLastMatchDateOwner/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return false;
+            }
+
+            if (response.IsSuccessStatusCode && content == "true")
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+        #endregion
     }
 }

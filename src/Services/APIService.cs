@@ -937,5 +937,910 @@ namespace FenleRen.Services
 
 
         #endregion
+
+        #region Connectivity
+        public static bool IsConnected()
+        {
+            return Connectivity.NetworkAccess == NetworkAccess.Internet;
+        }
+        #endregion
+
+        #region Friend Requests, Blocking And Removal
+        public static async Task<int> PostAddFriend(Guid friendId, Guid userId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return 0;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "PostAddFriend/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return 0;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.NotModified)
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "A friend request has already been sent");
+                return 2;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.Conflict)
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "This person is already in your friends list");
+                return 0;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.TooManyRequests)
+            {
+                return 3;
+            }
+            else if (response.IsSuccessStatusCode)
+            {
+                return 1;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        public static async Task<int> PostBlockUser(Guid friendId, Guid userId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return 0;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "PostBlockUser/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return 0;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.NotModified)
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "You have already blocked this user");
+                return 0;
+            }
+            else if (response.IsSuccessStatusCode)
+            {
+                return 1;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        public static async Task<int> PostUnblockUser(Guid friendId, Guid userId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return 0;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "PostUnblockUser/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return 0;
+            }
+            else if (response.IsSuccessStatusCode)
+            {
+                return 1;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        public static async Task<int> PostFriendReqResp(Guid friendId, Guid userId, int accept)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return 0;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "PostFriendReqResp/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString() + "&accept=" + accept.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return 0;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.Conflict)
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "This person is already in your friends list");
+                return 0;
+            }
+            else if (response.IsSuccessStatusCode)
+            {
+                return 1;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        public static async Task<int> PostUpdateRemoveFriend(Guid friendId, Guid userId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return 0;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "PostUpdateRemoveFriend/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return 0;
+            }
+            else if (response.StatusCode == System.Net.HttpStatusCode.NotModified)
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "This person is not in your friends list");
+                return 0;
+            }
+            else if (response.IsSuccessStatusCode)
+            {
+                return 1;
+            }
+            else
+            {
+                return 0;
+            }
+        }
+
+        public static async Task<string> BlockHandler(Guid userId, Guid friendId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return "error";
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "BlockHandler/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return "Login again";
+            }
+
+            if (string.IsNullOrEmpty(content))
+            {
+                return "error";
+            }
+            else
+            {
+                return content;
+            }
+        }
+
+        public static async Task<string> friendremoval(Guid userId, Guid friendId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return "error";
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "friendremoval/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return "Login again";
+            }
+
+            if (string.IsNullOrEmpty(content))
+            {
+                return "error";
+            }
+            else
+            {
+                return content;
+            }
+        }
+
+        public static async Task<string> friendrequest(Guid userId, Guid friendId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return "error";
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "friendrequest/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return "Login again";
+            }
+
+            if (string.IsNullOrEmpty(content))
+            {
+                return "error";
+            }
+            else
+            {
+                return content;
+            }
+        }
+
+        public static async Task<string> friendrequestcancel(Guid userId, Guid friendId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return "error";
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "friendrequestcancel/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return "Login again";
+            }
+
+            if (string.IsNullOrEmpty(content))
+            {
+                return "error";
+            }
+            else
+            {
+                return content;
+            }
+        }
+
+        public static async Task<string> friendrequestresponse(Guid userId, Guid friendId, int accept)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return "error";
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/user/" + "friendrequestresponse/" + "userId=" + userId.ToString() + "&friendId=" + friendId.ToString() + "&accept=" + accept.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return "Login again";
+            }
+
+            if (string.IsNullOrEmpty(content))
+            {
+                return "error";
+            }
+            else
+            {
+                return content;
+            }
+        }
+        #endregion
+
+        #region Public Events Keywords And Details
+        public static async Task<RootObjectPublicEvents> GetKeywordsPublicEvents(Guid userId, string user_City, string user_State, string date, Guid id, string keywords)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_event/" + "GetKeywordsPublicEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + keywords);
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPublicEvents returnvalue = new RootObjectPublicEvents();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPublicEvents>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<Public_Event> CheckSimilarPublicEvent(string name, string streetAddress, string city, string state, string time, string date)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            Public_Event model = new Public_Event()
+            {
+                public_event_Name = name,
+                public_event_StreetAddress = streetAddress,
+                public_event_City = city,
+                public_event_State = state,
+                public_event_Time = time,
+                public_event_Day = date
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return null;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/public_event/" + "CheckSimilarPublicEvent");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            Public_Event returnvalue = new Public_Event();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<Public_Event>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<created_event_id> CreatePublicEvent(Guid eventId, string name, string type, string streetAddress, string city, string state, string time, string date, string description, int startprice, string PublicPrivate, string picURL)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            Public_Event model = new Public_Event()
+            {
+                id = eventId,
+                public_event_Name = name,
+                public_event_Type = type,
+                public_event_StreetAddress = streetAddress,
+                public_event_City = city,
+                public_event_State = state,
+                public_event_Time = time,
+                public_event_Day = date,
+                public_event_Description = description,
+                public_event_startprice = startprice,
+                PublicPrivate = PublicPrivate,
+                public_event_picURL = picURL
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return null;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/public_event/" + "CreatePublicEvent");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            created_event_id returnvalue = new created_event_id();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<created_event_id>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPublicEventDetail> GetPublicEventDetail(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_event/" + "GetPublicEventDetail/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPublicEventDetail returnvalue = new RootObjectPublicEventDetail();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPublicEventDetail>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+        #endregion
+
+        #region Private Events
+        public static async Task<RootObjectPrivateEvents> GetAllPrivateEvents(Guid userId, string user_City, string user_State, string user_Age, string user_Gender, string date, Guid id)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetAllPrivateEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Age=" + user_Age + "&Gender=" + user_Gender + "&Date=" + date + "&id=" + id.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateEvents returnvalue = new RootObjectPrivateEvents();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateEvents>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateEvents> GetAllPrivateEventsFilter(Guid userId, string user_City, string user_State, string user_Age, string user_Gender, string date, Guid id, string event_time, string event_type)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetAllPrivateEventsFilter/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Age=" + user_Age + "&Gender=" + user_Gender + "&Date=" + date + "&id=" + id.ToString() + "&time=" + event_time + "&type=" + event_type);
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateEvents returnvalue = new RootObjectPrivateEvents();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateEvents>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateEvents> GetKeywordsPrivateEvents(Guid userId, string user_City, string user_State, string user_Age, string user_Gender, string date, Guid id, string keywords)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            date = date.Replace(" ", "_").Replace("/", "-");
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetKeywordsPrivateEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Age=" + user_Age + "&Gender=" + user_Gender + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + keywords);
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateEvents returnvalue = new RootObjectPrivateEvents();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateEvents>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<RootObjectPrivateEventDetail> GetPrivateEventDetail(Guid userId, Guid eventId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetPrivateEventDetail/" + "userId=" + userId.ToString() + "&eventId=" + eventId.ToString());
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            RootObjectPrivateEventDetail returnvalue = new RootObjectPrivateEventDetail();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<RootObjectPrivateEventDetail>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+
+        public static async Task<Private_Event> CreatePrivateEvent(Guid eventId, Guid ownerId, string name, string type, string streetAddress, string city, string state, string time, string date, string description, int startprice, string picURL, string PublicPrivate, string gender, int sizemax, int sizemin, int agemax, int agemin, int groupallowed, string ownerfriends, Guid ownerFriendGroupId)
+        {
+            var access_token = Preferences.Get("access_token", string.Empty);
+
+            Private_Event model = new Private_Event()
+            {
+                id = eventId,
+                ownerid = ownerId,
+                private_event_Name = name,
+                private_event_Type = type,
+                private_event_StreetAddress = streetAddress,
+                private_event_City = city,
+                private_event_State = state,
+                private_event_Time = time,
+                private_event_Day = date,
+                private_event_Description = description,
+                private_event_startprice = startprice,
+                private_event_picURL = picURL,
+                PublicPrivate = PublicPrivate,
+                private_event_gender = gender,
+                private_event_sizemax = sizemax,
+                private_event_sizemin = sizemin,
+                private_event_agemax = agemax,
+                private_event_agemin = agemin,
+                private_event_groupallowed = groupallowed,
+                private_event_ownerfriends = ownerfriends,
+                OwnerFriendGroupId = ownerFriendGroupId
+            };
+
+            string json = string.Empty;
+            try
+            {
+                json = JsonConvert.SerializeObject(model);
+            }
+            catch
+            {
+                return null;
+            }
+
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            HttpClient httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
+
+            var request = new HttpRequestMessage(HttpMethod.Post, AppSettings.ApiUrl + "api/private_event/" + "CreatePrivateEvent");
+            request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (response.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode"))
+                {
+                    CrossSettings.Current.Remove("ResponseCode");
+                }
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+                return null;
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                return null;
+            }
+
+            Private_Event returnvalue = new Private_Event();
+            try
+            {
+                returnvalue = JsonConvert.DeserializeObject<Private_Event>(content);
+            }
+            catch
+            {
+                return null;
+            }
+
+            return returnvalue;
+        }
+        #endregion
     }
 }

@@ -17,6 +17,249 @@ namespace FenleRen.Services
 {
     public static partial class APIService
     {
+        #region user/account (login, sign up, profile status, profile deletion)
+
+        public static async Task<bool> Login(string uniqueId, string password)
+        {
+            var loginModel = new UserLogin
+            {
+                user_UniqueId = uniqueId,
+                password = password,
+            };
+
+            //check if internet
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            var httpClient = new HttpClient();
+            var json = string.Empty;
+
+            try
+            {
+                json = JsonConvert.SerializeObject(loginModel);
+            }
+            catch
+            {
+                return false;
+            }
+
+            var content = new StringContent(json, Encoding.UTF8, "application/json");
+
+            var reply = await httpClient.PostAsync(AppSettings.ApiUrl + "api/user/Login", content);
+            if (reply.StatusCode == HttpStatusCode.Forbidden)
+            {
+                //suspended account: LoginPage reads ProfileStatus
+                if (CrossSettings.Current.Contains("ProfileStatus")) CrossSettings.Current.Remove("ProfileStatus");
+                CrossSettings.Current.AddOrUpdateValue("ProfileStatus", "Account Suspended");
+
+                return false;
+            }
+
+            if (!reply.IsSuccessStatusCode)
+            {
+                return false;
+            }
+
+            LoginResult result;
+            try
+            {
+                result = JsonConvert.DeserializeObject<LoginResult>(await reply.Content.ReadAsStringAsync().ConfigureAwait(false));
+            }
+            catch
+            {
+                return false;
+            }
+
+            if (result == null || string.IsNullOrEmpty(result.access_token) || result.id == Guid.Empty)
+            {
+                return false;
+            }
+
+            Preferences.Set("access_token", result.access_token);
+            Preferences.Set("TokenExpirationTime", result.TokenExpirationTime ?? string.Empty);
+            Preferences.Set("user_id", result.id.ToString());
+            Preferences.Set("user_FirstName", result.user_FirstName ?? string.Empty);
+            Preferences.Set("user_PicURL", result.user_picURL ?? string.Empty);
+            Preferences.Set("user_City", result.user_City ?? string.Empty);
+            Preferences.Set("user_State", result.user_State ?? string.Empty);
+            Preferences.Set("user_Age", result.user_age.ToString());
+            Preferences.Set("user_Gender", result.user_gender ?? string.Empty);
+            Preferences.Set("Credits", result.credits.ToString());
+
+            return true;
+        }
+        public static async Task<bool> Register(Guid id, string user_FirstName, string user_UniqueId, string email, string password, string role, int user_age, string user_gender, string user_City, string user_zipcode, string user_State, string user_Description, string UserPrefMovies, string UserPrefTV, string UserPrefBooks, string UserPrefMusic, string UserPrefSports, string UserPrefWork, string UserPrefHobbies, string UserPrefActivities, string UserPrefComm, string UserPrefFamily, string UserPrefConversation, string user_picURL, string SecQ1, string AnswSecQ1, string SecQ2, string AnswSecQ2, int AgreedTerms, string ProfileCreationDate)
+        {
+            var registerModel = new Register
+            {
+                id = id,
+                user_FirstName = user_FirstName,
+                user_UniqueId = user_UniqueId,
+                email = email,
+                password = password,
+                role = role,
+                user_age = user_age,
+                user_gender = user_gender,
+                user_City = user_City,
+                user_zipcode = user_zipcode,
+                user_State = user_State,
+                user_Description = user_Description,
+                UserPrefMovies = UserPrefMovies,
+                UserPrefTV = UserPrefTV,
+                UserPrefBooks = UserPrefBooks,
+                UserPrefMusic = UserPrefMusic,
+                UserPrefSports = UserPrefSports,
+                UserPrefWork = UserPrefWork,
+                UserPrefHobbies = UserPrefHobbies,
+                UserPrefActivities = UserPrefActivities,
+                UserPrefComm = UserPrefComm,
+                UserPrefFamily = UserPrefFamily,
+                UserPrefConversation = UserPrefConversation,
+                user_picURL = user_picURL,
+                SecQ1 = SecQ1,
+                AnswSecQ1 = AnswSecQ1,
+                SecQ2 = SecQ2,
+                AnswSecQ2 = AnswSecQ2,
+                AgreedTerms = AgreedTerms,
+                ProfileCreationDate = ProfileCreationDate,
+            };
+
+            //check if internet
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            var httpClient = new HttpClient();
+            var json = string.Empty;
+
+            try
+            {
+                json = JsonConvert.SerializeObject(registerModel);
+            }
+            catch
+            {
+                return false;
+            }
+
+            var content = new StringContent(json, Encoding.UTF8, "application/json");
+
+            var reply = await httpClient.PostAsync(AppSettings.ApiUrl + "api/user/Register", content);
+            if (!reply.IsSuccessStatusCode)
+            {
+                return false;
+            }
+
+            return true;
+        }
+        public static async Task<bool> CheckUniqID(string uniqueId)
+        {
+            //token for auth
+            var token = Preferences.Get("access_token", string.Empty);
+
+            //check if internet
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            var httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+
+            //true when the unique id is already taken
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/CheckUniqID/" + "uniqueId=" + Uri.EscapeDataString(uniqueId ?? string.Empty));
+            var reply = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var json = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (reply.IsSuccessStatusCode && bool.TryParse(json.Trim(), out bool taken))
+            {
+                return taken;
+            }
+
+            return false;
+        }
+        public static async Task<bool> CheckTestUser(string userId)
+        {
+            return await GetUserFlag("CheckTestUser", "userId=" + userId) == "true";
+        }
+        public static async Task<string> CheckProfileStatusActive(Guid userId)
+        {
+            //"true" = active, "false" = suspended, "login again" = the token was refused
+            return await GetUserFlag("CheckProfileStatusActive", "userId=" + userId.ToString());
+        }
+        public static async Task<bool> CheckOwnsPrivateEvents(Guid userId)
+        {
+            return await GetUserFlag("CheckOwnsPrivateEvents", "userId=" + userId.ToString()) == "true";
+        }
+        public static async Task<bool> DeleteProfile(Guid userId)
+        {
+            //token for auth
+            var token = Preferences.Get("access_token", string.Empty);
+
+            //check if internet
+            if (!APIService.IsConnected())
+            {
+                return false;
+            }
+
+            var httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+
+            var reply = await httpClient.DeleteAsync(AppSettings.ApiUrl + "api/user/DeleteProfile/" + "userId=" + userId.ToString());
+            if (reply.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode")) CrossSettings.Current.Remove("ResponseCode");
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+
+                return false;
+            }
+
+            if (reply.StatusCode == HttpStatusCode.OK)
+            {
+                return true;
+            }
+
+            return false;
+        }
+        //GET api/user/<action>/<parameters> answering true/false: "true", "false", "login again" (401) or null
+        static async Task<string> GetUserFlag(string action, string parameters)
+        {
+            //token for auth
+            var token = Preferences.Get("access_token", string.Empty);
+
+            //check if internet
+            if (!APIService.IsConnected())
+            {
+                return null;
+            }
+
+            var httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/" + action + "/" + parameters);
+            var reply = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
+            var json = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
+
+            if (reply.ReasonPhrase == "Unauthorized")
+            {
+                if (CrossSettings.Current.Contains("ResponseCode")) CrossSettings.Current.Remove("ResponseCode");
+                CrossSettings.Current.AddOrUpdateValue("ResponseCode", "Login again");
+
+                return "login again";
+            }
+
+            if (reply.IsSuccessStatusCode && bool.TryParse(json.Trim(), out bool flag))
+            {
+                return flag ? "true" : "false";
+            }
+
+            return null;
+        }
+
+        #endregion
+
 
         public static async Task<Dictionary<string, string>> GetUserProfile(Guid id)
         {
@@ -595,6 +838,13 @@ namespace FenleRen.Services
 
                     return null;
                 }
+                else if (reply.StatusCode == System.Net.HttpStatusCode.Conflict)
+                {
+                    if (CrossSettings.Current.Contains("ResponseCode")) CrossSettings.Current.Remove("ResponseCode");
+                    CrossSettings.Current.AddOrUpdateValue("ResponseCode", "This person is already in your friends list");
+
+                    return null;
+                }
                 else
                 {
                     return null;
@@ -644,6 +894,13 @@ namespace FenleRen.Services
                 {
                     if (CrossSettings.Current.Contains("ResponseCode")) CrossSettings.Current.Remove("ResponseCode");
                     CrossSettings.Current.AddOrUpdateValue("ResponseCode", "You are already friends with this user");
+
+                    return false;
+                }
+                else if (reply.StatusCode == System.Net.HttpStatusCode.Conflict)
+                {
+                    if (CrossSettings.Current.Contains("ResponseCode")) CrossSettings.Current.Remove("ResponseCode");
+                    CrossSettings.Current.AddOrUpdateValue("ResponseCode", "This person is already in your friends list");
 
                     return false;
                 }

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace FenleRen.Services
+{
+    public interface INotificationRegistrationService
+    {
+        Task RegisterDeviceAsync(params string[] tags);
+        Task DeregisterDeviceAsync();
+        Task RefreshRegistrationAsync();
+    }
+}

@@ -1,0 +1,8 @@
+namespace FenleRen.Models
+{
+    public class OnlineImage
+    {
+        public string FileName { get; set; }
+        public string ImageURL { get; set; }
+    }
+}

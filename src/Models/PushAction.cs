@@ -1,0 +1,8 @@
+namespace FenleRen.Models
+{
+    public enum PushAction
+    {
+        ActionA,
+        ActionB
+    }
+}
