@@ -921,7 +921,7 @@ namespace FenleRen.ViewModels
                         });
                     }
                     PastPrivateInterests = PastPrivateInterests.GroupBy(x => x.Eventid).ToList().Select(x => x.First()).ToList();
-                    MessagingCenter.Send<string>("True", "ReloadCvMorePrivate");
+                    MessagingCenter.Send<string>("True", "ReloadCvPastPrivate");
                     return PastPrivateInterests;
                 }
                 else

@@ -52,6 +52,7 @@ namespace FenleRen.ViewModels
         public string userPrefFamily;
         public string userPrefConversation;
 
+        public string usertoken;
         public string userPic;
         public ImageSource userPicSource;
 

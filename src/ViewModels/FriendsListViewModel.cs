@@ -25,6 +25,7 @@ namespace FenleRen.ViewModels
         private int BatchSize = 10;
         private int currentFriendIndex = 10;
         public List<string> FriendsList;
+        public List<CollectionFriendsList> FriendsListReceived = new List<CollectionFriendsList>();
 
         public ObservableRangeCollection<CollectionFriendsList> AllFriends
         {
@@ -126,6 +127,8 @@ namespace FenleRen.ViewModels
                 _selectedFriendList.Clear();
 
                 var result = await APIService.LoadFriendsList(Guid.Parse(Preferences.Get("user_id", string.Empty)));
+                var received = await APIService.LoadPendingFriendsList(Guid.Parse(Preferences.Get("user_id", string.Empty)));
+                FriendsListReceived = received?.friendslistinfo?.Select(f => new CollectionFriendsList { Friendshipid = f.RequestId, Friendid = f.Friendid, Friendname = f.Friendname, FriendPicURL = f.FriendPic, FriendPicSource = ImageSource.FromStream(() => new System.IO.MemoryStream(new WebClient().DownloadData(f.FriendPic))) }).ToList() ?? new List<CollectionFriendsList>();
 
                 if (result != null)
                 {

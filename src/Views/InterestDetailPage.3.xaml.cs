@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterestDetailPage : ContentPage
     {
         private void Receivekeepid(UpdateFriendsListInt value)

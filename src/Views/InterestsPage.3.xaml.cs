@@ -5,15 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterestsPage : ContentPage
     {
-        private static readonly Color IconColor = Color.FromHex("#FF416C");
-
-        public InterestsPage()
-        {
-            InitializeComponent();
-        }
 
         private static ViewCell CreatePublicEventCell()
         {

@@ -10,10 +10,6 @@ namespace FenleRen.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterestsPage : ContentPage
     {
-        public InterestsPage()
-        {
-            InitializeComponent();
-        }
         protected override bool OnBackButtonPressed()
         {
             return true;

@@ -22,7 +22,7 @@ namespace FenleRen.Views
                 { "OrangeGradientEnd", orangeEnd }
             };
 
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             var createEventItem = new ToolbarItem { Text = "Create event" };
             createEventItem.Clicked += CreateEvent;

@@ -5,7 +5,6 @@ using FenleRen.ViewModels;
 using FenleRen.Models;
 using System.Linq;
 using Rg.Plugins.Popup.Extensions;
-using FenleRen.CustomControls;
 
 namespace FenleRen.Views
 {

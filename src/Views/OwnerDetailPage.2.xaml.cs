@@ -1,3 +1,4 @@
+using FenleRen.Models;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using System;
@@ -14,6 +15,18 @@ namespace FenleRen.Views
             InitializeComponent();
             CvFriendsPic.ItemTemplate = CreatePicTemplate("friendpicsource");
             CvGuestsPic.ItemTemplate = CreatePicTemplate("guestpicsource");
+
+            MessagingCenter.Subscribe<UpdateFriendsListInt>(this, "PopUpFriendsInt", (value) =>
+            {
+                keepid = value.keepidsent;
+                FriendsId3 = value.FriendsId3sent;
+                FriendDictComplete = value.FriendDictCompletesent;
+            });
+
+            MessagingCenter.Subscribe<SelectedCity>(this, "PopUpData", (value) =>
+            {
+                updateaddress = value.Myvalue;
+            });
         }
 
         // Round 70x70 picture used for the friends and guests lists

@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
+using FenleRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;

@@ -1,5 +1,4 @@
 using FenleRen.Services;
-using FenleRen.Helpers;
 using Newtonsoft.Json;
 using System;
 using FFImageLoading.Forms;
@@ -12,12 +11,11 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PrivateGroupMembersView : ContentPage
     {
         private DataTemplate CreateMemberTemplate()
         {
-            return new DataTemplate(CreateMemberView);
+            return new DataTemplate(LoadMemberTemplate);
         }
 
         private object FindResource(string key)
@@ -29,7 +27,7 @@ namespace FenleRen.Views
             return null;
         }
 
-        private View CreateMemberView()
+        private View LoadMemberTemplate()
         {
             var frame = new MaterialFrame
             {

@@ -1,5 +1,4 @@
 using FenleRen.Renderers;
-using FenleRen.Resources;
 using FenleRen.ViewModels;
 using Newtonsoft.Json;
 using Plugin.Settings;
@@ -9,7 +8,6 @@ using System.Net.Http;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FenleRen.Resources.FormStyle;
 
 namespace FenleRen.Views
 {

@@ -1,15 +1,12 @@
 using FFImageLoading;
 using FFImageLoading.Transformations;
 using ImageCircle.Forms.Plugin.Abstractions;
-using FenleRen.Events;
 using FenleRen.Models;
-using FenleRen.PopupPages;
 using FenleRen.Services;
 using Newtonsoft.Json;
 using Plugin.InAppBilling;
 using Rg.Plugins.Popup.Extensions;
 using Sharpnado.Presentation.Forms.RenderedViews;
-using Sharpnado.Presentation.Forms.TabHosts;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -31,7 +28,7 @@ namespace FenleRen.Views
 {
     public partial class ProfilePage : ContentPage
     {
-        public async Task<Transactions> processPurchase(string productIdReceived)
+        public async Task<Transactions> BuyCreditsProcess(string productIdReceived)
         {
             if (!CrossInAppBilling.IsSupported) return null;
             //try to connect, if failure then dont continue

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FenleRen.Models;
 using FenleRen.Views;
 using FenleRen.Services;
-using FenleRen.Helpers;
 using FenleRen.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Essentials;

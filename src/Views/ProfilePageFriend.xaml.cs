@@ -90,7 +90,7 @@ namespace FenleRen.Views
                 InputTransparent = false
             };
             var blockReportTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            blockReportTap.Tapped += BlockReportClicked;
+            blockReportTap.Tapped += formclicked;
             StackBlockReport.GestureRecognizers.Add(blockReportTap);
             StackBlockReport.Children.Add(BlockReportButtonImage);
             StackBlockReport.Children.Add(BlockReportLabel);
@@ -131,7 +131,7 @@ namespace FenleRen.Views
                 InputTransparent = false
             };
             var addRemoveFriendTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            addRemoveFriendTap.Tapped += AddRemoveFriend_Clicked;
+            addRemoveFriendTap.Tapped += FriendAddRemove_Tapped;
             StackRemoveAddFriend.GestureRecognizers.Add(addRemoveFriendTap);
             StackRemoveAddFriend.Children.Add(RemoveAddFriendButtonImage);
             StackRemoveAddFriend.Children.Add(AddingFriendIndic);

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FenleRen.Models;
-using FenleRen.Helper;
 using FenleRen.Services;
 using Microsoft.AspNetCore.SignalR.Client;
 using FFImageLoading.Cache;
@@ -13,7 +12,6 @@ using Sharpnado.MaterialFrame;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePageUserGroupPrivate : ContentPage
     {
         User tempUser { get; set; }

@@ -5,6 +5,7 @@ using Plugin.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FenleRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,4 @@
 using ImageCircle.Forms.Plugin.Abstractions;
-using FenleRen.Utils;
-using FenleRen.Views.Popups;
 using Rg.Plugins.Popup.Services;
 using Sharpnado.MaterialFrame;
 using Xamarin.Essentials;
@@ -9,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePageUserGroup : ContentPage
     {
         private DataTemplate CreateFriendPrefTemplate()

@@ -5,13 +5,10 @@ using Xamarin.Forms;
 
 using FenleRen.Models;
 using FenleRen.ViewModels;
-using FenleRen.AppNotifications;
 using FenleRen.Renderers;
 
 using Xamarin.Essentials;
 using Newtonsoft.Json;
-using Xamarin.Forms.Shapes;
-using static FenleRen.Views.BrowseItemsPage;
 using System.Diagnostics;
 using System.Net.Http.Headers;
 

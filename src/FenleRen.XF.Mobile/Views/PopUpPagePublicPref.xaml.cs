@@ -4,13 +4,11 @@ using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenleRen.Modals;
 using FenleRen.Services;
 using FenleRen.Models;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpPagePublicPref : ContentPage
     {
         public async void PublicMatching(Guid userId, Guid eventId)

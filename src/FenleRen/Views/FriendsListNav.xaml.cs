@@ -1,6 +1,5 @@
 using FFImageLoading.Transformations;
 using FenleRen.Models;
-using FenleRen.Notifications;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using System;

@@ -220,7 +220,7 @@ namespace FenleRen.Views
                         userormsg = $"Flag this group to prevent being matched with them?";
                     }
                     bool flagpendinginvitercheck = await DisplayAlert("Flag", userormsg, "No", "Yes, flag them");
-                    string declinedinvitedata = await APIService.PublicIntDeclinePreMatch(_vm.EventId, EntityId, GroupUserType, _vm.LocalEntityId, _vm.User_Type, flagpendinginvitercheck);
+                    bool declinedinvitedata = await APIService.PublicIntDeclinePreMatch(_vm.EventId, EntityId, GroupUserType, _vm.LocalEntityId, _vm.User_Type, flagpendinginvitercheck);
 
                     List<string> pendinginviteslist = _vm.PendingInvit_Received.Split(',').ToList();
                     pendinginviteslist.Remove(EntityId.ToString());
@@ -620,7 +620,7 @@ namespace FenleRen.Views
                             userormsg = $"Flag this group to prevent being matched with them?";
                         }
                         bool flagpendinginvitercheck = await DisplayAlert("Flag", userormsg, "No", "Yes, flag them");
-                        string declinedinvitedata = await APIService.PublicIntDeclinePreMatch(_vm.EventId, EntityId, GroupUserType, _vm.LocalEntityId, _vm.User_Type, flagpendinginvitercheck);
+                        bool declinedinvitedata = await APIService.PublicIntDeclinePreMatch(_vm.EventId, EntityId, GroupUserType, _vm.LocalEntityId, _vm.User_Type, flagpendinginvitercheck);
 
                         List<string> pendinginviteslist = _vm.PendingInvit_Received.Split(',').ToList();
                         pendinginviteslist.Remove(EntityId.ToString());

@@ -22,7 +22,6 @@ using Microsoft.WindowsAzure.Storage.Blob;
 using FenleRen;
 using Plugin.Settings;
 using Rg.Plugins.Popup.Services;
-using static FenleRen.Models.Enums;
 using System.Net.Http.Headers;
 using System.Xml.Serialization;
 

@@ -13,7 +13,6 @@ namespace FenleRen.Views
             LoginPageIsShown = false;
             this.OnAppearing();
         }
-        public bool LoginPageIsShown = false;
         async void PopIfLoggedOffAsync()
         {
             //Check Profile Status - Logout

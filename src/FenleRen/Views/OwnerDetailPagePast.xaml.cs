@@ -1,4 +1,6 @@
 using FenleRen.Models;
+using FFImageLoading.Forms;
+using FFImageLoading.Transformations;
 using FenleRen.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using Sharpnado.Presentation.Forms.CustomViews;
@@ -37,6 +39,70 @@ namespace FenleRen.Views
         public OwnerDetailPagePast()
         {
             InitializeComponent();
+
+            // load collection views dynamically here
+            CvFriendsPic.ItemTemplate = new DataTemplate(() =>
+            {
+                var friendPic = new CachedImage
+                {
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    HorizontalOptions = LayoutOptions.Start,
+                    Margin = new Thickness(0, 0, 0, 0),
+                    CacheDuration = new TimeSpan(30, 0, 0, 0), // cache for month
+                    DownsampleToViewSize = true,
+                    BitmapOptimizations = false,
+                    Aspect = Aspect.AspectFill,
+                    HeightRequest = 70,
+                    WidthRequest = 70,
+                    ScaleX = 1,
+                    ScaleY = 1,
+                };
+                friendPic.Transformations.Add(new CircleTransformation());
+                friendPic.SetBinding(CachedImage.SourceProperty, new Binding("friendpicsource"));
+
+                var stackView = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Start,
+                    Spacing = 0,
+                    Padding = 2,
+                    Children = { friendPic },
+                };
+                return stackView;
+            });
+
+            // load collection views dynamically here
+            CvGuestsPic.ItemTemplate = new DataTemplate(() =>
+            {
+                var guestpic = new CachedImage
+                {
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    HorizontalOptions = LayoutOptions.Start,
+                    Margin = new Thickness(0, 0, 0, 0),
+                    CacheDuration = new TimeSpan(30, 0, 0, 0), // cache for month
+                    DownsampleToViewSize = true,
+                    BitmapOptimizations = false,
+                    Aspect = Aspect.AspectFill,
+                    HeightRequest = 70,
+                    WidthRequest = 70,
+                    ScaleX = 1,
+                    ScaleY = 1,
+                };
+                guestpic.Transformations.Add(new CircleTransformation());
+                guestpic.SetBinding(CachedImage.SourceProperty, new Binding("guestpicsource"));
+
+                var stackView = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Start,
+                    Spacing = 0,
+                    Padding = 2,
+                    Children = { guestpic },
+                };
+                return stackView;
+            });
 
             if (Device.Idiom == TargetIdiom.Tablet || Device.Idiom == TargetIdiom.Desktop || Device.Idiom == TargetIdiom.TV)
             {

@@ -1,3 +1,4 @@
+using FenleRen.Models;
 using FenleRen.ViewModels;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
@@ -9,6 +10,18 @@ namespace FenleRen.Views
         public OwnerDetailPagePostMatch()
         {
             InitializeComponent();
+
+            MessagingCenter.Subscribe<UpdateFriendsListInt>(this, "PopUpFriendsInt", (value) =>
+            {
+                keepid = value.keepidsent;
+                FriendsId3 = value.FriendsId3sent;
+                FriendDictComplete = value.FriendDictCompletesent;
+            });
+
+            MessagingCenter.Subscribe<SelectedCity>(this, "PopUpData", (value) =>
+            {
+                updateaddress = value.Myvalue;
+            });
         }
     }
 }

@@ -1,4 +1,4 @@
-using FenleRen.Resources;
+using FenleRen.Models;
 using Newtonsoft.Json;
 using Plugin.Settings;
 using Rg.Plugins.Popup.Extensions;

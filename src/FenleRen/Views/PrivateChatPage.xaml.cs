@@ -26,6 +26,7 @@ namespace FenleRen.Views
             InitializeComponent();
 
             ChatVm = App.ChatVm;
+            ChatVm.ConnectCommand.Execute(null);
 
             ChatVm.UserId = user_Id;
             ChatVm.UserName = user_Name;

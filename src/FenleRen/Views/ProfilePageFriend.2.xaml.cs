@@ -15,7 +15,6 @@ using ImageCircle.Forms.Plugin.Abstractions;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePageFriend : ContentPage
     {
 

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePageUserGroup : ContentPage
     {
         private async void Block_Report_Handler(object sender, EventArgs e)
@@ -36,7 +35,7 @@ namespace FenleRen.Views
                         var requestResult = await APIService.BlockUser(userguid, friendid);
                         if (requestResult != null)
                         {
-                            int idreq = requestResult.FriendshipId;
+                            Guid idreq = requestResult.FriendshipId;
                             Block_Report_Item.Text = "Unblock/Report";
                             StackRemoveAddFriend.IsEnabled = false;
                             StackRemoveAddFriend.IsVisible = false;

@@ -1,5 +1,4 @@
 using FenleRen.Models;
-using FenleRen.ModelUtilities;
 using FenleRen.Services;
 using Plugin.Settings;
 using System;
@@ -10,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePageUserGroupPrivate : ContentPage
     {
         private async void RemoveAddFriendButton_Clicked(object sender, EventArgs e)

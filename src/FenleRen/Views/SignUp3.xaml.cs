@@ -22,12 +22,6 @@ namespace FenleRen.Views
 {
     public partial class SignUp3 : ContentPage
     {
-        //Constructor
-        public SignUp3()
-        {
-            InitializeComponent();
-        }
-
         private async void PicGallery_clickedNext()
         {
             await Navigation.PushPopupAsync(new LoadingSignUp("Image loading..."));

@@ -13,8 +13,6 @@ using ProfanityFilter.Interfaces;
 using FenleRen.Models;
 using Plugin.Settings;
 using Xamarin.Essentials;
-using FenleRen.Helpers;
-using FenleRen.Controls;
 using FFImageLoading.Transformations;
 using System.Net;
 

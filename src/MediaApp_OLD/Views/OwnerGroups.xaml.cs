@@ -9,10 +9,6 @@ namespace FenleRen.Views {
     public partial class OwnerGroups : ContentPage {
         private static readonly Color IconColor = Color.FromRgb(255, 65, 108);
 
-        public OwnerGroups() {
-            InitializeComponent();
-        }
-
         private DataTemplate OwnerEventTemplate => new DataTemplate(CreateOwnerEventCell);
 
         private ViewCell CreateOwnerEventCell() {

@@ -1,9 +1,5 @@
 using ImageCircle.Forms.Plugin.Abstractions;
-using FenleRen.Data;
 using FenleRen.Models;
-using FenleRen.Services.Popup;
-using FenleRen.Services.Shell;
-using FenleRen.Services.Translator;
 using FenleRen.ViewModels;
 using Plugin.Settings;
 using Xamarin.Essentials;

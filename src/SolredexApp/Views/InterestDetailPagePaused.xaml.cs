@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using FenleRen.Interfaces;
 using FenleRen.Models;
 using FenleRen.Services;
 using Newtonsoft.Json;
@@ -12,7 +11,6 @@ using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static FenleRen.Models.EventClass;
 
 namespace FenleRen.Views
 {

@@ -5,17 +5,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FenleRen.ViewModels;
 using FenleRen.Models;
-using FenleRen.Clients;
 using Plugin.Settings;
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
 using System.Collections.Generic;
 using Sharpnado.Presentation.Forms;
-using FenleRen.Views.Popups;
 using FenleRen.Services;
-using FenleRen.ViewModels.Popups;
 using Rg.Plugins.Popup.Extensions;
-using FenleRen.Extensions;
 
 namespace FenleRen.Views
 {

@@ -218,7 +218,7 @@ namespace FenleRen.ViewModels
             }
         }
 
-        public async Task<List<CollectionPublicEvents>> ExecuteLoadPublicEventsCommand(bool filterTF, string event_time, string event_type)
+        public async Task<List<CollectionPublicEvents>> ExecuteLoadPublicEventsCommand(bool filterTF, string event_time = "none", string event_type = "none")
         {
             IsBusy = true;
 
@@ -550,7 +550,7 @@ namespace FenleRen.ViewModels
             return null;
         }
 
-        public async Task<List<CollectionPrivateEvents>> ExecuteLoadPrivateEventsCommand(bool filterTF, string event_time, string event_type)
+        public async Task<List<CollectionPrivateEvents>> ExecuteLoadPrivateEventsCommand(bool filterTF, string event_time = "none", string event_type = "none")
         {
             IsBusy = true;
             try

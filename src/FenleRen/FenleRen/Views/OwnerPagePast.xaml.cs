@@ -3,6 +3,7 @@ using FenleRen.Renderers;
 using FenleRen.ViewModels;
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using FFImageLoading;
 
 namespace FenleRen.Views
@@ -10,11 +11,6 @@ namespace FenleRen.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OwnerPagePast : ContentPage
     {
-        public OwnerPagePast()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             var resources = new ResourceDictionary();

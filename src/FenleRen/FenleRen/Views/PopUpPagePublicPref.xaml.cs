@@ -1,4 +1,3 @@
-using FenleRen.Logic;
 using FenleRen.Models;
 using FenleRen.Services;
 using Plugin.Settings;
@@ -13,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopUpPagePublicPref : ContentPage
     {
         private async void PostPublicInterest(object sender, EventArgs e)

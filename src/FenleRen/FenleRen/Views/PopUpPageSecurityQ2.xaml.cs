@@ -2,6 +2,7 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Collections.Generic;
+using FenleRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

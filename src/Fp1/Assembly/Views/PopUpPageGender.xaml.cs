@@ -7,6 +7,7 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Converters.TypeConverters;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
+using FenleRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenleRen.Utils;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
+using FenleRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Settings;
 using Newtonsoft.Json;
-using FenleRen.Manager;
 
 namespace FenleRen.Views
 {

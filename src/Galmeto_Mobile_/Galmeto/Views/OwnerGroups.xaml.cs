@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using FenleRen.Models;
-using FenleRen.DTOs;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using Rg.Plugins.Popup.Extensions;
@@ -13,7 +12,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using FenleRen.Renderers;
-using FenleRen.ApiServices;
 using Microsoft.AspNetCore.SignalR.Client;
 
 /*

@@ -1,4 +1,3 @@
-using FenleRen.CustomRenderer;
 using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;

@@ -6,7 +6,7 @@ namespace FenleRen.Views
 {
     public partial class ProfilePageUserGroupPrivate : ContentPage
     {
-		private object LoadGroupTemplate()
+		private object CreatePreferenceTemplate()
 		{
 			var root = new StackLayout();
 			var frame = new MaterialFrame();

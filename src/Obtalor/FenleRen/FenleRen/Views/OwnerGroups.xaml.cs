@@ -8,21 +8,6 @@ namespace FenleRen.Views
 {
     public partial class OwnerGroups : ContentPage
     {
-        public OwnerGroups()
-        {
-            InitializeComponent();
-
-            var viewModel = new OwnerGroupsViewModel();
-            BindingContext = viewModel;
-        }
-
-        protected override void OnAppearing()
-        {
-            if (CollectionOwnerGroups != null)
-                CollectionOwnerGroups.SelectedItem = null;
-
-        }
-
         private void InitializeComponent()
         {
             var accentColor = Color.FromHex("#FF416C");

@@ -3,7 +3,6 @@ using FFImageLoading.Transformations;
 using ImageCircle.Forms.Plugin.Abstractions;
 using FenleRen.Models;
 using FenleRen.ViewModels;
-using FenleRen.Views.Content;
 using MagicGradients;
 using Sharpnado.MaterialFrame;
 using Xamarin.CommunityToolkit.UI.Views;
@@ -12,7 +11,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using System.Linq.Expressions;
 using Rg.Plugins.Popup.Services;
-using FenleRen.Views.Popups;
 using Xamarin.Forms.Xaml;
 
 namespace FenleRen.Views

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
 using FenleRen.Models;
-using FenleRen.Views.Content;
 using System.IO;
 using MagicGradients;
 using Xamarin.Forms.PancakeView;
@@ -18,7 +17,6 @@ using Sharpnado.MaterialFrame;
 using ImageCircle.Forms.Plugin.Abstractions;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using FenleRen.Views.Popups;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Xaml;
 

@@ -10,7 +10,6 @@ using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Extensions;
 using FenleRen.Models;
 using System.Runtime.CompilerServices;
-using FenleRen.Services.CustomServices;
 
 namespace FenleRen.Views
 {

@@ -8,7 +8,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Settings = FenleRen.Helpers.Settings;
 
 namespace FenleRen.Views
 {

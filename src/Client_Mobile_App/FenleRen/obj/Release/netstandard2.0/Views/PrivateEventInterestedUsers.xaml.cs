@@ -9,7 +9,6 @@ namespace FenleRen.Views {
     using FFImageLoading.Forms;
     
     
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\PrivateEventInterestedUsers.xaml")]
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class PrivateEventInterestedUsers : ContentPage {
         public InterestedPeopleClass guest;
