@@ -9,7 +9,7 @@ namespace FenleRen.Tests
     [Collection("server")]
     public class AccountTests
     {
-        static async Task<(Guid id, string uniqueId)> RegisterUser(string password)
+        internal static async Task<(Guid id, string uniqueId)> RegisterUser(string password)
         {
             var id = Guid.NewGuid();
             var uniqueId = "user" + id.ToString("N").Substring(0, 8);
