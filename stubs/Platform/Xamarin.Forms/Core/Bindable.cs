@@ -455,8 +455,7 @@ namespace Xamarin.Forms
                 return;
             }
             object value;
-            if (!ok && Source == null && context == null) value = FallbackValue ?? TargetProperty.DefaultValue;
-            else if (!ok) value = FallbackValue ?? TargetProperty.DefaultValue;
+            if (!ok) value = FallbackValue ?? (TargetProperty.DefaultCreator != null ? TargetProperty.DefaultCreator(Target) : TargetProperty.DefaultValue);
             else
             {
                 value = current;

@@ -18,7 +18,8 @@ namespace Xamarin.Forms
     public class Label : View
     {
         public static readonly BindableProperty TextProperty = BP.Create<Label, string>(nameof(Text));
-        public static readonly BindableProperty FormattedTextProperty = BP.Create<Label, FormattedString>(nameof(FormattedText));
+        public static readonly BindableProperty FormattedTextProperty = BP.Create<Label, FormattedString>(nameof(FormattedText),
+            changed: (label, old, value) => { if (old != null) label.RemoveLogicalChild(old); if (value != null) label.AddLogicalChild(value); });
         public static readonly BindableProperty TextColorProperty = BP.Create<Label, Color>(nameof(TextColor), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BP.Create<Label, double>(nameof(FontSize), 14d);
         public static readonly BindableProperty FontAttributesProperty = BP.Create<Label, FontAttributes>(nameof(FontAttributes));
@@ -33,17 +34,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty LineHeightProperty = BP.Create<Label, double>(nameof(LineHeight), -1d);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public FormattedString FormattedText
-        {
-            get => (FormattedString)GetValue(FormattedTextProperty);
-            set
-            {
-                var old = FormattedText;
-                if (old != null) RemoveLogicalChild(old);
-                SetValue(FormattedTextProperty, value);
-                if (value != null) AddLogicalChild(value);
-            }
-        }
+        public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }

@@ -349,7 +349,7 @@ namespace Xamarin.Forms
         void OnSelectedItemsReplaced(IList<object> o, IList<object> n)
         {
             if (o is INotifyCollectionChanged oc) oc.CollectionChanged -= OnSelectedItemsCollectionChanged;
-            if (n is INotifyCollectionChanged nc) nc.CollectionChanged += OnSelectedItemsCollectionChanged;
+            if (n is INotifyCollectionChanged nc) { nc.CollectionChanged -= OnSelectedItemsCollectionChanged; nc.CollectionChanged += OnSelectedItemsCollectionChanged; }
             var previous = lastItems;
             lastItems = n?.ToList() ?? new List<object>();
             Raise(previous, lastItems);
