@@ -169,7 +169,10 @@ namespace PhoneHost
                     case Switch s: s.IsToggled = !s.IsToggled; return;
                     case CheckBox c: c.IsChecked = !c.IsChecked; return;
                     case RadioButton r: r.IsChecked = true; return;
-                    case InputView _: case Picker _: case DatePicker _: case TimePicker _: ((VisualElement)e).Focus(); return;
+                    case InputView _: case Picker _: case DatePicker _: case TimePicker _:
+                        ((VisualElement)e).Focus();
+                        foreach (var t in Recognizers((View)e)) t.SendTapped((View)e);
+                        return;
                 }
                 if (e is View v)
                 {

@@ -275,7 +275,7 @@ namespace FenleRen.Services
                                 {
                                     if (result.Results.First().Uri.Segments != null)
                                     {
-                                        string name = result.Results.First().Uri.Segments.Last();
+                                        string name = result.Results.First().Uri.ToString().Replace(AppSettings.StorageUrlUsers, "");
                                         if (name != null)
                                         {
                                             CloudBlockBlob userblob = userblobContainer.GetBlockBlobReference(name);

@@ -32,8 +32,9 @@ namespace FFImageLoading.Forms
         public static readonly BindableProperty ErrorPlaceholderProperty =
             BindableProperty.Create(nameof(ErrorPlaceholder), typeof(ImageSource), typeof(CachedImage), null);
 
-        byte[] _bytes;
-        ImageSource _bytesSource;
+        // One read per source: the load and GetImageAsJpgAsync share it (a source's stream may be one shared stream).
+        Task<byte[]> _load;
+        ImageSource _loadSource;
 
         public ImageSource Source
         {
@@ -63,19 +64,17 @@ namespace FFImageLoading.Forms
 
         async void OnSourceChanged(ImageSource source)
         {
-            _bytes = null; _bytesSource = null;
             if (source == null) return;
             await Task.Yield();
             if (!ReferenceEquals(source, Source)) return;
             byte[] bytes;
-            try { bytes = await ReadBytesAsync(source); }
+            try { bytes = await Load(source); }
             catch (Exception e)
             {
                 Xamarin.Forms.Headless.Screen.Print("[image] could not load " + source + ": " + e.Message);
                 return;
             }
             if (!ReferenceEquals(source, Source)) return;
-            _bytes = bytes; _bytesSource = source;
             var (width, height) = ImageHeader.ReadSize(bytes);
             Success?.Invoke(this, new CachedImageEvents.SuccessEventArgs(new ImageInformation(width, height)));
         }
@@ -84,8 +83,13 @@ namespace FFImageLoading.Forms
         {
             var source = Source;
             if (source == null) return Array.Empty<byte>();
-            if (ReferenceEquals(source, _bytesSource) && _bytes != null) return _bytes;
-            return await ReadBytesAsync(source) ?? Array.Empty<byte>();
+            return await Load(source) ?? Array.Empty<byte>();
+        }
+
+        Task<byte[]> Load(ImageSource source)
+        {
+            if (_load == null || !ReferenceEquals(source, _loadSource)) { _loadSource = source; _load = ReadBytesAsync(source); }
+            return _load;
         }
 
         public static Task InvalidateCache(ImageSource source, CacheType cacheType, bool removeSimilar = false) => Task.CompletedTask;

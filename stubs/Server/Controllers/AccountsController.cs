@@ -301,7 +301,8 @@ namespace FenleRen.Server.Controllers
             {
                 var u = store.FindUser(id);
                 if (u == null) return NotFound();
-                if (!PasswordHash.Verify(b.oldpassword, u.PasswordSalt, u.PasswordHash)) return BadRequest();
+                // a wrong current password is refused as 401: the app reads it ("Login again") as "Invalid current password"
+                if (!PasswordHash.Verify(b.oldpassword, u.PasswordSalt, u.PasswordHash)) return Unauthorized();
                 (u.PasswordSalt, u.PasswordHash) = PasswordHash.Create(b.newpassword);
             }
             return Ok();
