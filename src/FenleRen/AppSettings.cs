@@ -39,9 +39,9 @@ namespace FenleRen
         public static string PurchaseIdOne_iOS = "kadwi.credits.one.ios";
         public static string PurchaseIdTwo_iOS = "kadwi.credits.two.ios";
         public static string PurchaseIdThree_iOS = "kadwi.credits.three.ios";
-        public static int NbMatchCreditsPackageOne = 5;
-        public static int NbMatchCreditsPackageTwo = 15;
-        public static int NbMatchCreditsPackageThree = 30;
+        public static int NbMatchCreditsPackageOne = 1;
+        public static int NbMatchCreditsPackageTwo = 3;
+        public static int NbMatchCreditsPackageThree = 5;
         public static double CreditsPackageOne = 1.99;
         public static double CreditsPackageTwo = 4.99;
         public static double CreditsPackageThree = 8.99;

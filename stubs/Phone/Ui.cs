@@ -95,8 +95,10 @@ namespace PhoneHost
             {
                 fields = FieldNames(page);
                 foreach (var e in All(page))
-                    if (IsItemsView(e) && Own(e) == null) lists[e] = "@" + (lists.Count + 1);
+                    if ((IsItemsView(e) || IsBareControl(e)) && Own(e) == null) lists[e] = "@" + (lists.Count + 1);
             }
+            // Lists and the controls a user taps that have neither a name nor a text to find them by.
+            static bool IsBareControl(Element e) => e is ImageButton || e is CheckBox || e is Switch || (e is Button b && string.IsNullOrEmpty(b.Text));
             string Own(Element e) => !string.IsNullOrEmpty(e.StyleId) ? e.StyleId : fields.TryGetValue(e, out var n) ? n : null;
             public string Of(Element e) => Own(e) ?? (lists.TryGetValue(e, out var n) ? n : null);
             public IEnumerable<KeyValuePair<Element, string>> Fields => fields;
@@ -121,7 +123,7 @@ namespace PhoneHost
         {
             var all = new[] { (Element)root }.Concat(Under(root)).ToList();
             return all.FirstOrDefault(e => e.StyleId == name) ?? all.FirstOrDefault(e => string.Equals(e.StyleId, name, StringComparison.OrdinalIgnoreCase))
-                ?? ByText(all, name);
+                ?? ByText(all, name) ?? all.FirstOrDefault(e => e.GetType().Name == name);
         }
 
         static Element ByText(List<Element> all, string text)
@@ -196,6 +198,14 @@ namespace PhoneHost
                 shell.FlyoutIsPresented = false;
                 if (ReferenceEquals(shell.CurrentItem, item)) Note($"{item.Title} is already shown");
                 else shell.CurrentItem = item;
+                return true;
+            }
+            foreach (var tabbed in Screen.ShownPages().OfType<TabbedPage>())
+            {
+                var child = tabbed.Children.FirstOrDefault(c => string.Equals(c.Title, title, StringComparison.OrdinalIgnoreCase));
+                if (child == null) continue;
+                if (ReferenceEquals(tabbed.CurrentPage, child)) Note($"{child.Title} is already shown");
+                else tabbed.CurrentPage = child;
                 return true;
             }
             var current = shell.CurrentItem;
@@ -287,6 +297,8 @@ namespace PhoneHost
                 if (tabs != null && tabs.Count > 1)
                     Print("  tabs: " + string.Join(" | ", tabs.Select(s => (ReferenceEquals(s, shell.CurrentItem.CurrentItem) ? "*" : "") + s.Title)));
             }
+            foreach (var tabbed in shownPages.OfType<TabbedPage>())
+                Print($"  {tabbed.GetType().Name} tabs: " + string.Join(" | ", tabbed.Children.Select(c => (ReferenceEquals(c, tabbed.CurrentPage) ? "*" : "") + c.Title)));
             var names = new Names(page);
             if (page.ToolbarItems.Count > 0)
                 Print("  toolbar: " + string.Join(" | ", page.ToolbarItems.Select(t => (names.Of(t) is string n ? n + "=" : "") + Q(t.Text) + (t.IsEnabled ? "" : " disabled"))));

@@ -1,5 +1,6 @@
 // Stand-in for the FenleRen backend (hosting): builds the ASP.NET Core app on a loopback port, with the in-memory
-// Store, the Bearer token check and every controller of this assembly (one file per area under Controllers/).
+// Store, the Bearer token check, every controller of this assembly (one file per area under Controllers/) and the
+// chat hub (/chathub).
 using System;
 using System.Linq;
 using System.Net;
@@ -34,6 +35,7 @@ namespace FenleRen.Server
             builder.Services.AddAuthentication(TokenAuthHandler.SchemeName)
                 .AddScheme<AuthenticationSchemeOptions, TokenAuthHandler>(TokenAuthHandler.SchemeName, null);
             builder.Services.AddAuthorization();
+            builder.Services.AddSignalR().AddJsonProtocol(o => o.PayloadSerializerOptions.PropertyNamingPolicy = null);
             builder.Services.AddControllers(o => o.Filters.Add(new AuthorizeFilter()))
                 .AddApplicationPart(typeof(ServerHost).Assembly)
                 .AddJsonOptions(o => o.JsonSerializerOptions.PropertyNamingPolicy = null);
@@ -42,6 +44,7 @@ namespace FenleRen.Server
             app.UseAuthentication();
             app.UseAuthorization();
             app.MapControllers();
+            app.MapHub<ChatHub>("/chathub");
             await app.StartAsync();
             var url = app.Urls.First().Replace("[::1]", "127.0.0.1");
             return new ServerHandle(app, store, url.TrimEnd('/') + "/");

@@ -1,5 +1,6 @@
 // Stand-in for the FenleRen backend (authentication): `Authorization: Bearer <token>` must name a token that Login
-// issued and that has not expired; every route without [AllowAnonymous] answers 401 Unauthorized otherwise.
+// issued and that has not expired (the chat hub also takes it from the access_token query string, as SignalR clients
+// send it on WebSockets); every route without [AllowAnonymous] answers 401 Unauthorized otherwise.
 using System;
 using System.Security.Claims;
 using System.Text.Encodings.Web;
@@ -24,9 +25,14 @@ namespace FenleRen.Server
         protected override Task<AuthenticateResult> HandleAuthenticateAsync()
         {
             string header = Request.Headers.Authorization;
-            if (string.IsNullOrEmpty(header) || !header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+            string token = null;
+            if (!string.IsNullOrEmpty(header) && header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+                token = header.Substring("Bearer ".Length).Trim();
+            else if (Request.Path.StartsWithSegments("/chathub"))
+                token = Request.Query["access_token"];
+            if (string.IsNullOrEmpty(token))
                 return Task.FromResult(AuthenticateResult.NoResult());
-            var userId = store.UserOfToken(header.Substring("Bearer ".Length).Trim());
+            var userId = store.UserOfToken(token);
             if (userId == null)
                 return Task.FromResult(AuthenticateResult.Fail("unknown or expired token"));
             var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId.Value.ToString()) }, SchemeName);

@@ -26,8 +26,8 @@ namespace FenleRen.Tests
             var uniqueId = "user" + id.ToString("N").Substring(0, 8);
             Assert.True(await APIService.Register(id, "Ada", uniqueId, "ada@example.org", password, "user", 30, "Female", "Austin", "placeholder", "TX",
                 "I like long walks, board games and going to concerts with new people around town.",
-                "Comedy", "Drama", "Fiction", "Jazz", "Tennis", "Engineer", "Chess", "Hiking", "Calm", "Single", "Deep",
-                "", "Your first pet?", "Rex", "Your first city?", "Paris", 1, DateTime.Now.ToString()));
+                "[\"Comedy\"]", "[\"Drama\"]", "[\"Fiction\"]", "[\"Jazz\"]", "[\"Tennis\"]", "[\"Engineer\"]", "[\"Chess\"]",
+                "[\"Hiking\"]", "[\"Calm\"]", "[\"Single\"]", "[\"Deep\"]", "", "Your first pet?", "Rex", "Your first city?", "Paris", 1, DateTime.Now.ToString()));
             return (id, uniqueId);
         }
 

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FenleRen.Tests
 {
-    [Collection("server")]
+    [Collection("pages")]
     public class PagesTests
     {
         // What the app's callers hand a page: a list holds one item, as when the app opens a page for its items.
@@ -30,6 +30,9 @@ namespace FenleRen.Tests
         [Fact]
         public void Every_page_and_popup_opens_as_the_app_shows_it()
         {
+            // A freshly installed app, on which a new user logs in.
+            Xamarin.Essentials.Preferences.Clear();
+            Plugin.Settings.CrossSettings.Current.Clear();
             var loop = UiLoop.Install();
             var (_, uniqueId) = loop.Run(() => AccountTests.RegisterUser("pw"));
             Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw")));

@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using FenleRen.Server;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("FenleRen.Tests.PagesLast", "FenleRen.Tests")]
 
 namespace FenleRen.Tests
 {
@@ -21,4 +28,14 @@ namespace FenleRen.Tests
 
     [CollectionDefinition("server")]
     public class ServerCollection : ICollectionFixture<ServerFixture> { }
+
+    [CollectionDefinition("pages")]
+    public class PagesCollection : ICollectionFixture<ServerFixture> { }
+
+    // The pages test runs the whole app, whose pages go on working after it: it runs last, so that no other test meets them.
+    public class PagesLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections) =>
+            testCollections.OrderBy(c => c.DisplayName.Contains("pages") ? 1 : 0);
+    }
 }

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FenleRen.Services;
+using FenleRen.ViewModels;
+using Xunit;
+
+namespace FenleRen.Tests
+{
+    // Groups come from matching (interests area); these tests put the matched users into a group in the backend's
+    // store as matching does (Store.AddPublicGroup/AddPrivateGroup), then walk the groups area through the app.
+    [Collection("server")]
+    public class GroupsTests
+    {
+        readonly ServerFixture fixture;
+        public GroupsTests(ServerFixture fixture) { this.fixture = fixture; }
+
+        internal static async Task<(Guid id, string uid)[]> Users(int n)
+        {
+            var users = new (Guid, string)[n];
+            for (var i = 0; i < n; i++) users[i] = await AccountTests.RegisterUser("pw");
+            return users;
+        }
+
+        internal static async Task<Guid> PublicEvent(string name, int daysFromNow)
+        {
+            var created = await APIService.CreatePublicEvent(Guid.NewGuid(), name, "Music", "5 Congress Ave", "Austin", "TX", "08:00:00 PM",
+                HostingTests.Day(daysFromNow), "Live jazz downtown.", 15, "Public", AppSettings.DefaultPublicEventPicURL);
+            return created.event_id;
+        }
+
+        internal Guid PublicGroup(Guid eventId, params (Guid id, string uid)[] members)
+        {
+            var store = fixture.Server.Store;
+            lock (store.Gate)
+            {
+                var g = store.AddPublicGroup(eventId, members.Length);
+                foreach (var m in members) g.AddMember(m.id, Guid.Empty);
+                return g.id;
+            }
+        }
+
+        [Fact]
+        public async Task Members_see_their_public_group_and_who_is_in_it()
+        {
+            var u = await Users(3);
+            Assert.True(await APIService.Login(u[0].uid, "pw"));
+            var eventId = await PublicEvent("Jazz at the park", 4);
+            var groupId = PublicGroup(eventId, u);
+
+            Assert.True(await APIService.Login(u[1].uid, "pw"));
+            var card = Assert.Single(await new GroupsViewModel().ExecuteLoadPublicGroupsCommand());
+            Assert.Equal(("Jazz at the park", "Austin, TX", "08:00 PM", groupId, 3), (card.Eventname, card.CityState, card.Eventtime, card.GroupID, card.Groupsize));
+
+            var detail = new GroupDetailViewModel { GroupId = groupId, EventId = eventId };
+            var members = await detail.LoadPublicGroupDetails();
+            Assert.Equal(u.Select(x => x.id).OrderBy(x => x), members.Select(m => m.memberId).OrderBy(x => x));
+            Assert.All(members, m => Assert.Equal("Incomplete", m.GroupStatus));
+
+            // Someone outside the group sees nothing of it.
+            var outsider = (await Users(1))[0];
+            Assert.True(await APIService.Login(outsider.uid, "pw"));
+            Assert.Null(await APIService.GetPublicGroupMembers(outsider.id, groupId));
+        }
+
+        [Fact]
+        public async Task Flags_votes_and_leaving_a_public_group()
+        {
+            var u = await Users(4);
+            Assert.True(await APIService.Login(u[0].uid, "pw"));
+            var groupId = PublicGroup(await PublicEvent("Salsa class", 2), u);
+
+            // Flags: removed once most of the other members flagged them.
+            Assert.Equal("flagged but not deleted", await APIService.FlagPublicGroupMember(u[0].id, groupId, u[3].id));
+            Assert.Equal("user already flagged", await APIService.FlagPublicGroupMember(u[0].id, groupId, u[3].id));
+            Assert.True(await APIService.Login(u[1].uid, "pw"));
+            Assert.Equal("flagged and deleted", await APIService.FlagPublicGroupMember(u[1].id, groupId, u[3].id));
+            Assert.Equal(3, (await APIService.GetPublicGroupMembers(u[1].id, groupId)).groupmembers.Count);
+
+            // Votes: the group closes when every member voted.
+            Assert.Equal("Vote Recorded", await APIService.VoteClosePublicGroup(u[1].id, groupId));
+            Assert.Equal("Already Voted", await APIService.VoteClosePublicGroup(u[1].id, groupId));
+            Assert.True(await APIService.Login(u[2].uid, "pw"));
+            Assert.Equal("Vote Recorded", await APIService.VoteClosePublicGroup(u[2].id, groupId));
+            Assert.True(await APIService.Login(u[0].uid, "pw"));
+            Assert.Equal("Group Closed", await APIService.VoteClosePublicGroup(u[0].id, groupId));
+            Assert.Equal("Complete", (await APIService.GetPublicGroupMembers(u[0].id, groupId)).groupmembers[0].GroupStatus);
+
+            // Leaving: the group is gone from the user's list.
+            Assert.True(await APIService.RemoveGroupOnly(u[0].id, groupId, "False"));
+            Assert.Empty((await APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
+            Assert.False(await APIService.RemoveGroupOnly(u[0].id, groupId, "False"));
+        }
+
+        [Fact]
+        public async Task The_host_sees_flags_and_removes_guests_of_a_private_group()
+        {
+            var u = await Users(3);
+            var (host, guests) = (u[0], u.Skip(1).ToArray());
+            Assert.True(await APIService.Login(host.uid, "pw"));
+            var eventId = await HostingTests.HostPrivateEvent(host.id, "Wine tasting", 8);
+            Guid groupId;
+            var store = fixture.Server.Store;
+            lock (store.Gate)
+            {
+                var g = store.AddPrivateGroup(eventId, host.id, 4);
+                foreach (var m in guests) g.AddMember(m.id, Guid.Empty);
+                groupId = g.id;
+            }
+
+            Assert.True(await APIService.Login(guests[0].uid, "pw"));
+            Assert.Single((await APIService.GetAllPrivateGroupsChunks(guests[0].id, Guid.Empty)).selectedevent);
+            Assert.Equal("flagged", await APIService.FlagPrivateGroupMember(guests[0].id, guests[1].id, groupId));
+            Assert.Equal("user already flagged", await APIService.FlagPrivateGroupMember(guests[0].id, guests[1].id, groupId));
+            Assert.Equal("error", await APIService.DeletePrivateGroupMember(guests[0].id, groupId, guests[1].id.ToString()));
+
+            Assert.True(await APIService.Login(host.uid, "pw"));
+            Assert.Equal(groupId, Assert.Single((await APIService.GetAllOwnerGroupsChunks(host.id, Guid.Empty)).selectedevent).GroupID);
+            var detail = new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = host.id };
+            var members = await detail.LoadPrivateGroupDetails();
+            Assert.Equal(1, members.Single(m => m.memberId == guests[1].id).Flagged);
+            Assert.Equal(0, members.Single(m => m.memberId == guests[0].id).Flagged);
+
+            Assert.Equal("user deleted", await APIService.DeletePrivateGroupMember(host.id, groupId, guests[1].id.ToString()));
+            Assert.Equal(guests[0].id, Assert.Single((await APIService.GetPrivateGroupMembers(host.id, eventId, groupId)).groupmembers).memberId);
+            Assert.True(await APIService.DeletePrivateGroup(host.id, groupId));
+            Assert.Empty((await APIService.GetAllOwnerGroupsChunks(host.id, Guid.Empty)).selectedevent);
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FenleRen.Models;
+using FenleRen.Services;
+using FenleRen.ViewModels;
+using Xamarin.Essentials;
+using Xamarin.Forms.Headless;
+using Xunit;
+
+namespace FenleRen.Tests
+{
+    [Collection("server")]
+    public class HostingTests
+    {
+        internal static string Day(int daysFromNow) => DateTime.Today.AddDays(daysFromNow).ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
+
+        internal static async Task<Guid> HostPrivateEvent(Guid hostId, string name, int daysFromNow, int sizemax = 4)
+        {
+            var created = await APIService.CreatePrivateEvent(Guid.NewGuid(), hostId, name, "Games", "1 Main St", "Austin", "TX", "07:30:00 PM",
+                Day(daysFromNow), "An evening of board games with new people.", 10, AppSettings.DefaultPrivateEventPicURL, "Private",
+                "[\"Female\",\"Male\"]", sizemax, 2, 60, 18, 1, "", Guid.Empty);
+            Assert.NotNull(created);
+            return created.id;
+        }
+
+        [Fact]
+        public void Host_sees_upcoming_and_past_events_the_interested_guests_and_edits_an_event()
+        {
+            var loop = UiLoop.Install();
+            var (guestId, guestUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            var upcoming = loop.Run(() => HostPrivateEvent(hostId, "Chess night", 5));
+            loop.Run(() => HostPrivateEvent(hostId, "Last week's quiz", -7));
+            Assert.True(loop.Run(() => APIService.Login(guestUid, "pw")));
+            Assert.True(loop.Run(() => APIService.InterestPrivate2(guestId, upcoming, 0, "", Guid.Empty, "user", Day(0))));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            var app = new App();
+            app.SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+
+            var owner = new OwnerViewModel();
+            var events = loop.Run(() => owner.ExecuteLoadOwnerEventsCommand());
+            Assert.Equal(new[] { "Chess night" }, events.Select(e => e.private_event_Name));
+            var past = loop.Run(() => owner.ExecuteLoadPastOwnerEventsCommand());
+            Assert.Equal(new[] { "Last week's quiz" }, past.Select(e => e.private_event_Name));
+
+            // The host opens the event: the guest who signalled interest is listed, not yet in a group.
+            app.Properties["OwnerEventDetail"] = owner.ListOwnerEvents.Single(e => e.id == upcoming);
+            var detail = new OwnerDetailViewModel();
+            Assert.True(loop.Run(() => detail.LoadFriendsGuests()));
+            var guest = Assert.Single(detail.interested_people);
+            Assert.Equal(guestId, guest.person_id);
+            Assert.Equal(30, guest.person_age);
+            Assert.Single(detail.interested_people_nongroupmembers);
+
+            // Editing the details changes what the hosted list shows.
+            Assert.True(loop.Run(() => APIService.UpdateOwnerDetails(hostId, upcoming, "Go night", 12, "Games", "2 Main St", "Austin", "TX",
+                "08:00:00 PM", Day(6), AppSettings.DefaultPrivateEventPicURL, "Go instead of chess.")));
+            var edited = loop.Run(() => new OwnerViewModel().ExecuteLoadOwnerEventsCommand()).Single();
+            Assert.Equal(("Go night", 12, "08:00 PM"), (edited.private_event_Name, edited.private_event_startprice, edited.private_event_Time));
+        }
+
+        [Fact]
+        public async Task Only_the_host_edits_hands_over_or_deletes_an_event()
+        {
+            var (otherId, otherUid) = await AccountTests.RegisterUser("pw");
+            var (hostId, hostUid) = await AccountTests.RegisterUser("pw");
+            Assert.True(await APIService.Login(hostUid, "pw"));
+            var eventId = await HostPrivateEvent(hostId, "Pottery", 3);
+
+            Assert.False(await APIService.UpdateOwnerPref(hostId, eventId, 20, 40, 2, 6, "[\"Female\"]", 0));   // min above max
+            Assert.False(await APIService.UpdateOwnerName(hostId, otherId, eventId, ""));                       // not a co-host
+            Assert.False(await APIService.UpdateOwnerFriends(hostId, eventId, otherId.ToString(), Guid.Empty)); // not a friend
+
+            Assert.True(await APIService.Login(otherUid, "pw"));
+            Assert.False(await APIService.DeleteOwnerEvent(otherId, eventId));
+            Assert.False(await APIService.FriendLeaveEvent(otherId, eventId));
+            Assert.Null(await APIService.GetOwnerEventGuests(otherId, eventId));
+
+            Assert.True(await APIService.Login(hostUid, "pw"));
+            Assert.True(await APIService.DeleteOwnerEvent(hostId, eventId));
+            Assert.Empty((await APIService.GetAllOwnerEvents(hostId, DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"), Guid.Empty)).ownerevents);
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FenleRen.Services;
+using Plugin.Settings;
+using Xunit;
+
+namespace FenleRen.Tests
+{
+    [Collection("server")]
+    public class InterestsTests
+    {
+        const string Pw = "pw";
+        const string Women = "[\"Female\"]";
+        readonly ServerFixture fixture;
+
+        public InterestsTests(ServerFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        static string Day(int days) => DateTime.Now.AddDays(days).ToString("MM/dd/yyyy") + " 12:00:00 AM";
+
+        int Credits(Guid id)
+        {
+            lock (fixture.Server.Store.Gate) return fixture.Server.Store.Users[id].Credits;
+        }
+
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Guid, string> ids = new System.Collections.Concurrent.ConcurrentDictionary<Guid, string>();
+        static async Task As(Guid id) => Assert.True(await APIService.Login(ids[id], Pw));
+
+        // A registered user (Ada, Female) of this age with these credits, logged in.
+        async Task<Guid> Login(int age = 30, int credits = 5)
+        {
+            var (id, uniqueId) = await AccountTests.RegisterUser(Pw);
+            ids[id] = uniqueId;
+            lock (fixture.Server.Store.Gate)
+            {
+                fixture.Server.Store.Users[id].user_age = age;
+                fixture.Server.Store.Users[id].Credits = credits;
+            }
+            await As(id);
+            return id;
+        }
+
+        static async Task<Guid> PublicEvent(int days = 3) =>
+            (await APIService.CreatePublicEvent(Guid.NewGuid(), "Jazz night", "Music", "1 Main St", "Austin", "TX", "08:00:00 PM", Day(days),
+                "Live jazz", 0, "Public", AppSettings.DefaultPublicEventPicURL)).event_id;
+
+        static Task<string> Interest(Guid user, Guid ev, int ageMin, int ageMax, int sizeMin = 2, int sizeMax = 4, string gender = Women) =>
+            APIService.InterestPublic(user, ev, 0, null, Guid.Empty, "user", gender, ageMin, ageMax, sizeMin, sizeMax, Day(0), Guid.Empty, "", "", "", true);
+
+        [Fact]
+        public async Task Users_who_fit_each_others_preferences_are_matched_into_one_group_and_pay_a_credit()
+        {
+            var bea = await Login(age: 32);
+            var ev = await PublicEvent();
+            Assert.True(Guid.TryParse(await Interest(bea, ev, 25, 35), out _));
+            Assert.Equal("no match", (await APIService.PublicMatching(bea, ev, false)).APIres);
+
+            var ada = await Login(age: 30);
+            Assert.True(Guid.TryParse(await Interest(ada, ev, 30, 40), out _));
+            Assert.False(await APIService.CheckPublicMatchingHold(ev));
+            Assert.True(await APIService.SetPublicMatchingHold(ev));
+            var res = await APIService.PublicMatching(ada, ev, false);
+            Assert.True(await APIService.RemovePublicMatchingHold(ev));
+
+            Assert.Equal("matched", res.APIres);
+            Assert.Equal(new[] { ada, bea }.OrderBy(x => x), res.Group.groupmembers.Select(m => m.UserId).OrderBy(x => x));
+            Assert.Equal("Incomplete", res.Group.groupmembers.First().GroupStatus);   // 2 of at most 4
+            Assert.True(await APIService.CheckIsMatchedPublicInterest(ada, ev));
+            Assert.Equal(4, Credits(ada));
+            Assert.Equal(4, Credits(bea));
+        }
+
+        [Fact]
+        public async Task My_interests_are_listed_active_paused_and_past_with_details_until_deleted()
+        {
+            var ada = await Login();
+            var ev = await PublicEvent();
+            var id = Guid.Parse(await Interest(ada, ev, 25, 45, 3, 5));
+            var now = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
+
+            var active = await APIService.GetAllPublicInterests(ada, now, Guid.Empty);
+            Assert.Equal(ev, Assert.Single(active.interests).Eventid);
+            Assert.Equal("Unmatched", active.interests[0].MatchingStatus);
+            var detail = await APIService.GetPublicInterestDetail(ada, id);
+            Assert.Equal((25, 45, 3, 5), (detail.SelectedPublicInterest.age_min, detail.SelectedPublicInterest.age_max,
+                detail.SelectedPublicInterest.group_min, detail.SelectedPublicInterest.group_max));
+            Assert.Equal("Jazz night", detail.SelectedPublicEvent.public_event_Name);
+
+            Assert.True(await APIService.PauseStartInterestPublic(id));
+            Assert.Empty((await APIService.GetAllPublicInterests(ada, now, Guid.Empty)).interests);
+            Assert.Single((await APIService.GetPausedPublicInterests(ada, now, Guid.Empty)).interests);
+            Assert.Single((await APIService.GetPastPublicInterests(ada, DateTime.Now.AddDays(5).ToString("MM/dd/yyyy hh:mm:ss tt"), Guid.Empty)).interests);
+
+            Assert.True(await APIService.DeleteInterestPublic(id));
+            Assert.False(await APIService.CheckPublicInterest(ada, ev));
+        }
+
+        [Fact]
+        public async Task Matching_follows_preferences_credits_and_the_one_interest_rule()
+        {
+            var old = await Login(age: 50);
+            var ev = await PublicEvent();
+            await Interest(old, ev, 25, 60);
+            var ada = await Login(age: 30);
+            await Interest(ada, ev, 25, 35);
+            // a second interest in the same event is refused with the text the page shows
+            Assert.Equal("false", await Interest(ada, ev, 25, 35));
+            Assert.Equal("You already signaled your interest for this event", CrossSettings.Current.GetValueOrDefault("ResponseCode", ""));
+            // 50 is outside 25-35 even loosened by 5 years: no match
+            Assert.Equal("no match", (await APIService.PublicMatching(ada, ev, false)).APIres);
+
+            // 38 is outside 25-35 but within the loosened range: a group that loosely fits
+            var near = await Login(age: 38);
+            await Interest(near, ev, 25, 35);
+            var res = await APIService.PublicMatching(near, ev, false);
+            Assert.Equal("extended matched", res.APIres);
+            Assert.Equal(new[] { ada, near }.OrderBy(x => x), res.Group.groupmembers.Select(m => m.UserId).OrderBy(x => x));
+
+            // a user without credits is not matched
+            var ev2 = await PublicEvent();
+            var broke = await Login(age: 30, credits: 0);
+            await Interest(broke, ev2, 25, 35);
+            var rich = await Login(age: 30);
+            await Interest(rich, ev2, 25, 35);
+            Assert.Equal("no match", (await APIService.PublicMatching(rich, ev2, false)).APIres);
+        }
+
+        [Fact]
+        public async Task The_host_matches_guests_who_fit_the_private_events_preferences()
+        {
+            var guest = await Login(age: 30);
+            var young = await Login(age: 19);
+            var host = await Login(age: 40);
+            var ev = await APIService.CreatePrivateEvent(Guid.NewGuid(), host, "Board games", "Games", "2 Oak St", "Austin", "TX", "07:00:00 PM", Day(4),
+                "Bring snacks", 0, AppSettings.DefaultPrivateEventPicURL, "Private", Women, 3, 1, 35, 21, 0, "", Guid.Empty);
+            Assert.Equal("No interest", (await APIService.PrivateMatching(host, ev.id, false)).message);
+
+            await As(guest);
+            Assert.True(await APIService.InterestPrivate2(guest, ev.id, 0, null, Guid.Empty, "user", Day(0)));
+            await As(young);
+            Assert.True(await APIService.InterestPrivate2(young, ev.id, 0, null, Guid.Empty, "user", Day(0)));
+
+            await As(host);
+            var res = await APIService.PrivateMatching(host, ev.id, false);
+            Assert.Equal("matched", res.message);
+            Assert.Equal("Incomplete", res.MatchingStatus);
+            Assert.True(await APIService.CheckIsMatchedPrivateInterest(guest, ev.id));
+            Assert.False(await APIService.CheckIsMatchedPrivateInterest(young, ev.id));   // 19 is under the host's 21
+            Assert.Equal("no match found", (await APIService.PrivateMatching(host, ev.id, false)).message);
+        }
+    }
+}
