@@ -17,30 +17,6 @@ namespace FenleRen.Server.Controllers
         readonly Store store;
         public HostingController(Store store) { this.store = store; }
 
-        public class OwnerBody
-        {
-            public Guid id { get; set; }
-            public Guid ownerid { get; set; }
-            public Guid OwnerFriendGroupId { get; set; }
-            public string private_event_Name { get; set; }
-            public string private_event_Type { get; set; }
-            public string private_event_StreetAddress { get; set; }
-            public string private_event_City { get; set; }
-            public string private_event_State { get; set; }
-            public string private_event_Time { get; set; }
-            public string private_event_Day { get; set; }
-            public string private_event_Description { get; set; }
-            public string private_event_picURL { get; set; }
-            public string private_event_gender { get; set; }
-            public string private_event_ownerfriends { get; set; }
-            public int private_event_startprice { get; set; }
-            public int private_event_agemin { get; set; }
-            public int private_event_agemax { get; set; }
-            public int private_event_sizemin { get; set; }
-            public int private_event_sizemax { get; set; }
-            public int private_event_groupallowed { get; set; }
-        }
-
         public class NewOwnerBody
         {
             public Guid id { get; set; }
@@ -112,7 +88,7 @@ namespace FenleRen.Server.Controllers
         }
 
         [HttpPost("UpdateOwnerDetails/userId={userId}&eventId={eventId}")]
-        public IActionResult UpdateOwnerDetails(Guid userId, Guid eventId, [FromBody] OwnerBody b)
+        public IActionResult UpdateOwnerDetails(Guid userId, Guid eventId, [FromBody] PrivateEventJson b)
         {
             return Edit(userId, eventId, b, e =>
             {
@@ -129,7 +105,7 @@ namespace FenleRen.Server.Controllers
         }
 
         [HttpPost("UpdateOwnerPref/userId={userId}&eventId={eventId}")]
-        public IActionResult UpdateOwnerPref(Guid userId, Guid eventId, [FromBody] OwnerBody b)
+        public IActionResult UpdateOwnerPref(Guid userId, Guid eventId, [FromBody] PrivateEventJson b)
         {
             return Edit(userId, eventId, b, e =>
             {
@@ -144,7 +120,7 @@ namespace FenleRen.Server.Controllers
 
         // The co-host friends: each must be the host's friend (or already invited).
         [HttpPost("UpdateOwnerFriends/userId={userId}&eventId={eventId}")]
-        public IActionResult UpdateOwnerFriends(Guid userId, Guid eventId, [FromBody] OwnerBody b)
+        public IActionResult UpdateOwnerFriends(Guid userId, Guid eventId, [FromBody] PrivateEventJson b)
         {
             return Edit(userId, eventId, b, e =>
             {
@@ -157,7 +133,7 @@ namespace FenleRen.Server.Controllers
             });
         }
 
-        IActionResult Edit(Guid userId, Guid eventId, OwnerBody b, Func<PrivateEventRecord, bool> apply)
+        IActionResult Edit(Guid userId, Guid eventId, PrivateEventJson b, Func<PrivateEventRecord, bool> apply)
         {
             if (userId != User.UserId()) return Forbid();
             if (b == null) return BadRequest();
