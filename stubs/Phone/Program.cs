@@ -26,6 +26,7 @@ commands (one per line; NAME or TEXT with spaces in ""quotes"" or as the rest of
   type NAME TEXT            type TEXT into an entry, editor or search bar (then Completed / search)
   pick NAME VALUE           choose VALUE in a picker (text or index), date picker, time picker, rating bar or carousel
   toggle NAME               flip a switch or check box (a radio button gets checked)
+  pick/toggle LIST N NAME   the same for the element NAME inside item N of a list
   refresh NAME              pull a list or refresh view to refresh
   go ROUTE                  Shell.Current.GoToAsync(ROUTE)
   back                      the back button (popup, modal, then navigation)
@@ -134,11 +135,16 @@ commands (one per line; NAME or TEXT with spaces in ""quotes"" or as the rest of
                     }
                 case "pick":
                     {
-                        var name = Ui.NextToken(ref rest);
-                        Pick(name, Ui.Unquote(rest));
+                        var el = FindTarget(ref rest, out var name);
+                        if (el != null) Pick(el, name, Ui.Unquote(rest));
                         break;
                     }
-                case "toggle": Toggle(Ui.Unquote(rest)); break;
+                case "toggle":
+                    {
+                        var el = FindTarget(ref rest, out var name);
+                        if (el != null) Toggle(el, name);
+                        break;
+                    }
                 case "refresh": Refresh(Ui.Unquote(rest)); break;
                 case "go":
                     {
@@ -258,9 +264,27 @@ commands (one per line; NAME or TEXT with spaces in ""quotes"" or as the rest of
             return el;
         }
 
-        static void Pick(string name, string value)
+        // NAME, or LIST N NAME: the element NAME inside item N of a list.
+        static Element FindTarget(ref string rest, out string name)
         {
-            var el = FindShown(name, out _);
+            name = Ui.NextToken(ref rest);
+            var probe = rest;
+            if (int.TryParse(Ui.NextToken(ref probe), out var n) && Ui.Find(Screen.TopPage(), name) is View list && Ui.IsItemsView(list))
+            {
+                var listName = name;
+                name = Ui.NextToken(ref probe);
+                rest = probe;
+                var items = Ui.ItemsOf(list);
+                if (n < 0 || n >= items.Count) { Note($"{listName} has {items.Count} item(s); no item {n}"); return null; }
+                var found = Ui.FindIn(Ui.Realize(list)[n], name);
+                if (found == null) Note($"nothing called \"{name}\" in item {n} of {listName}");
+                return found;
+            }
+            return FindShown(name, out _);
+        }
+
+        static void Pick(Element el, string name, string value)
+        {
             switch (el)
             {
                 case null: return;
@@ -288,9 +312,8 @@ commands (one per line; NAME or TEXT with spaces in ""quotes"" or as the rest of
             }
         }
 
-        static void Toggle(string name)
+        static void Toggle(Element el, string name)
         {
-            var el = FindShown(name, out _);
             switch (el)
             {
                 case null: return;
