@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using FenleRen.Services;
 using FenleRen.ViewModels;
+using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Xunit;
 
@@ -14,7 +15,7 @@ namespace FenleRen.Tests
     public class ChatTests
     {
         // Two friends (A logged in last); returns the friendship id, which is their private chat room.
-        static Guid Friends(UiLoop loop, out Guid a, out string aUid, out Guid b, out string bUid)
+        internal static Guid Friends(UiLoop loop, out Guid a, out string aUid, out Guid b, out string bUid)
         {
             var (ia, ua, ib, ub) = loop.Run(() => FriendsTests.TwoUsers());
             (a, aUid, b, bUid) = (ia, ua, ib, ub);
@@ -69,6 +70,12 @@ namespace FenleRen.Tests
             var live = chatB.MessageList.Single();
             Assert.Equal(("See you at eight", a, room), (live.messageContent, live.senderId, live.chatRoomId));
             Assert.Equal("See you at eight", chatA.MessageList.Single().messageContent);
+
+            // A chat page bound to B's chat shows the message in its bubble.
+            var page = new Views.PublicGroupChatPage { BindingContext = chatB };
+            var bubble = page.FindByName<CollectionView>("LVMessage").RealizeItems().Single();
+            Assert.Contains("See you at eight", bubble.Descendants().OfType<Label>().Select(l => l.Text));
+            page.ChatVm.DisconnectCommand.Execute(null);
 
             // B opens the chat again a moment later: the stored message comes back from GetAllMessage.
             Thread.Sleep(1100);

@@ -43,6 +43,14 @@ namespace Xamarin.Forms.PancakeView
             get => (DropShadow)GetValue(ShadowProperty);
             set => SetValue(ShadowProperty, value);
         }
+
+        // The gradient stops take the view's binding context, so their Color and Offset can be bound.
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            foreach (var stop in BackgroundGradientStops)
+                SetInheritedBindingContext(stop, BindingContext);
+        }
     }
 
     public class Border
@@ -59,10 +67,25 @@ namespace Xamarin.Forms.PancakeView
         public float Opacity { get; set; } = 0.4f;
     }
 
-    public class GradientStop
+    public class GradientStop : BindableObject
     {
-        public Color Color { get; set; }
-        public float Offset { get; set; }
+        public static readonly BindableProperty ColorProperty =
+            BindableProperty.Create(nameof(Color), typeof(Color), typeof(GradientStop), default(Color));
+
+        public static readonly BindableProperty OffsetProperty =
+            BindableProperty.Create(nameof(Offset), typeof(float), typeof(GradientStop), 0f);
+
+        public Color Color
+        {
+            get => (Color)GetValue(ColorProperty);
+            set => SetValue(ColorProperty, value);
+        }
+
+        public float Offset
+        {
+            get => (float)GetValue(OffsetProperty);
+            set => SetValue(OffsetProperty, value);
+        }
     }
 
     public class GradientStopCollection : ObservableCollection<GradientStop> { }
