@@ -1,9 +1,13 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
+using FenleRen.Views;
 using Plugin.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -65,6 +69,25 @@ namespace FenleRen.Tests
             Assert.True(await APIService.Login(aUid, "pw"));
             Assert.True(await APIService.UnblockUser(a, b));
             Assert.Empty((await APIService.LoadBlockedUsers(a)).HasBlocked);
+        }
+
+        // My Friends clears its selection when it opens; Create event -> Invite friends then lists the friends and a tap chooses one.
+        [Fact]
+        public void Invite_friends_after_My_Friends_lists_the_friends_and_a_tap_chooses_one()
+        {
+            var loop = UiLoop.Install();
+            ChatTests.Friends(loop, out _, out _, out var b, out _);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            loop.Run(() => Shell.Current.GoToAsync("//FriendsListTab"));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+
+            var popup = new PopUpPageFriendsList2();
+            var list = popup.FindByName<CollectionView>("CVFriendsList");
+            Assert.Equal(b, ((CollectionFriendsList)list.Items.Single()).Friendid);
+            list.SendItemTapped(0);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal(b.ToString(), popup.listfriendsidstr);
         }
 
         [Fact]

@@ -317,6 +317,7 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((SelectableItemsView)b).OnSelectedItemChanged(o, n));
         public static readonly BindableProperty SelectedItemsProperty = BindableProperty.Create(nameof(SelectedItems), typeof(IList<object>), typeof(SelectableItemsView), null, BindingMode.OneWay,
             propertyChanged: (b, o, n) => ((SelectableItemsView)b).OnSelectedItemsReplaced((IList<object>)o, (IList<object>)n),
+            coerceValue: (b, v) => v ?? ((SelectableItemsView)b).NewSelectionList(),
             defaultValueCreator: b => ((SelectableItemsView)b).NewSelectionList());
         public static readonly BindableProperty SelectionChangedCommandProperty = BP.Create<SelectableItemsView, ICommand>(nameof(SelectionChangedCommand));
         public static readonly BindableProperty SelectionChangedCommandParameterProperty = BP.Create<SelectableItemsView, object>(nameof(SelectionChangedCommandParameter));
