@@ -5,6 +5,7 @@ using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Xunit;
 
@@ -54,6 +55,10 @@ namespace FenleRen.Tests
             Assert.Equal(guestId, guest.person_id);
             Assert.Equal(30, guest.person_age);
             Assert.Single(detail.interested_people_nongroupmembers);
+            // The interested users page opens on them with no error.
+            loop.Run(() => Shell.Current.Navigation.PushAsync(new Views.PrivateEventInterestedUsers(detail.interested_people.ToList(), null, "Chess night")));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Empty(loop.Errors);
 
             // Editing the details changes what the hosted list shows.
             Assert.True(loop.Run(() => APIService.UpdateOwnerDetails(hostId, upcoming, "Go night", 12, "Games", "2 Main St", "Austin", "TX",

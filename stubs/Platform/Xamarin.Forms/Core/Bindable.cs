@@ -372,7 +372,7 @@ namespace Xamarin.Forms
         public string UpdateSourceEventName { get; set; }
 
         object context;
-        readonly List<INotifyPropertyChanged> observed = new List<INotifyPropertyChanged>();
+        readonly List<(INotifyPropertyChanged Source, PathPart Part)> observed = new List<(INotifyPropertyChanged Source, PathPart Part)>();
         object leafOwner;
         PathPart leafPart;
         bool updating;
@@ -416,7 +416,7 @@ namespace Xamarin.Forms
 
         void Unobserve()
         {
-            foreach (var o in observed) o.PropertyChanged -= OnSourceChanged;
+            foreach (var o in observed) o.Source.PropertyChanged -= OnSourceChanged;
             observed.Clear();
             leafOwner = null; leafPart = null;
         }
@@ -432,8 +432,13 @@ namespace Xamarin.Forms
         {
             if (Target == null || updating) return;
             if (GetRealMode(TargetProperty) == BindingMode.OneTime || GetRealMode(TargetProperty) == BindingMode.OneWayToSource) return;
+            if (!string.IsNullOrEmpty(e.PropertyName) && !observed.Any(o => ReferenceEquals(o.Source, sender) && OnPath(o.Part, e.PropertyName))) return;
             Evaluate(false);
         }
+
+        // The property that changed is the one the path reads from this source (an indexer: "Item", "Item[]" or "Item[i]").
+        static bool OnPath(PathPart part, string name) =>
+            part.Name != null ? part.Name == name : name == "Item" || name == "Item[]" || name == "Item[" + part.Index + "]";
 
         void Evaluate(bool first)
         {
@@ -445,7 +450,7 @@ namespace Xamarin.Forms
             for (int i = 0; i < parts.Count; i++)
             {
                 if (current == null) { ok = false; break; }
-                if (current is INotifyPropertyChanged npc && mode != BindingMode.OneTime) { npc.PropertyChanged += OnSourceChanged; observed.Add(npc); }
+                if (current is INotifyPropertyChanged npc && mode != BindingMode.OneTime) { npc.PropertyChanged += OnSourceChanged; observed.Add((npc, parts[i])); }
                 if (i == parts.Count - 1) { leafOwner = current; leafPart = parts[i]; }
                 if (!TryGet(current, parts[i], out current)) { ok = false; break; }
             }
