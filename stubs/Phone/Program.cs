@@ -291,13 +291,14 @@ commands (one per line; NAME or TEXT with spaces in ""quotes"" or as the rest of
                 case Picker p:
                     if (!p.SendPicked(value)) Note($"{name} has no item \"{value}\"; items: {string.Join(" | ", p.Items)}");
                     break;
+                // The picker's dialog: the picker is focused while it is open and unfocused when it closes.
                 case DatePicker d:
-                    if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) d.Date = date;
+                    if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) { d.Focus(); d.Date = date; d.Unfocus(); }
                     else Note($"not a date: \"{value}\" (use yyyy-MM-dd)");
                     break;
                 case TimePicker t:
-                    if (TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out var time) && time < TimeSpan.FromDays(1)) t.Time = time;
-                    else if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt)) t.Time = dt.TimeOfDay;
+                    if (TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out var time) && time < TimeSpan.FromDays(1)) { t.Focus(); t.Time = time; t.Unfocus(); }
+                    else if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt)) { t.Focus(); t.Time = dt.TimeOfDay; t.Unfocus(); }
                     else Note($"not a time: \"{value}\" (use HH:mm)");
                     break;
                 case RatingBarControl.RatingBar r:
