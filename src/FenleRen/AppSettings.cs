@@ -11,6 +11,7 @@ namespace FenleRen
         public static string GoogleMapsAPIKey = "local";
         public static string GoogleMapsAPIKey_Android = "local-android";
         public static string GoogleMapsAPIKey_iOS = "local-ios";
+        public static string ContentModeratorKey = "local";
 
         public static string StorageUrl = "UseDevelopmentStorage=true";
         public static string StorageBlobUrl = "http://127.0.0.1:10000/devstoreaccount1/";

@@ -1,26 +1,23 @@
-// Stands in for the app's call to the Azure Content Moderator image service (Evaluate), which can't be had here:
-// it scores every image 0 (neither adult nor racy).
+// The app's image moderation: the picture goes to the Azure Content Moderator client (in this build its stand-in in
+// stubs/Platform/ContentModerator, which scores every image 0), and its evaluation comes back in ImageModeration.
 using System.IO;
 using System.Threading.Tasks;
+using Microsoft.Azure.CognitiveServices.ContentModerator;
+using Microsoft.Azure.CognitiveServices.ContentModerator.Models;
 
 namespace FenleRen.Services
 {
     public static class ContentModerator
     {
-        public class Evaluate
-        {
-            public double? AdultClassificationScore { get; set; }
-            public double? RacyClassificationScore { get; set; }
-        }
-
         public class EvaluationData
         {
             public Evaluate ImageModeration { get; set; }
         }
 
-        public static Task<EvaluationData> ModerateImages(Stream image)
+        public static async Task<EvaluationData> ModerateImages(Stream image)
         {
-            return Task.FromResult(new EvaluationData { ImageModeration = new Evaluate { AdultClassificationScore = 0, RacyClassificationScore = 0 } });
+            var client = new ContentModeratorClient(new ApiKeyServiceClientCredentials(AppSettings.ContentModeratorKey));
+            return new EvaluationData { ImageModeration = await client.ImageModeration.EvaluateFileInputAsync(image) };
         }
     }
 }
