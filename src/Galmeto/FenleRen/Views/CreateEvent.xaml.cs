@@ -60,7 +60,7 @@ namespace FenleRen.Views
 
                                     if (CrossSettings.Current.Contains("EventType") & CrossSettings.Current.Contains("EventAddress") & CrossSettings.Current.Contains("EventCity") & CrossSettings.Current.Contains("EventState"))
                                     {
-                                        if (EntCitySearch.Text.Length > 1 & !String.IsNullOrEmpty(CrossSettings.Current.GetValueOrDefault("EventType", String.Empty)) & EventDateFired == "true" & EventTimeFired == "true" & String.IsNullOrEmpty(GroupSizeWarning.Text) & MinAgePicker.Text != null & MaxAgePicker.Text != null & String.IsNullOrEmpty(MinAgeWarning.Text) & String.IsNullOrEmpty(MaxAgeWarning.Text) & !String.IsNullOrEmpty(Description.Text) & EventPrice.Text != null & !String.IsNullOrEmpty(EventTitle.Text) & (EventTitle.Text != "Event Name") & selectedvalue >= selectedvalue1 & Int32.Parse(MinAgePicker.Text) > 17)
+                                        if (EntCitySearch.Text.Length > 1 & !String.IsNullOrEmpty(CrossSettings.Current.GetValueOrDefault("EventType", String.Empty)) & EventDateFired == "true" & EventTimeFired == "true" & String.IsNullOrEmpty(GroupSizeWarning.Text) & MinAgePicker.Text != null & MaxAgePicker.Text != null & String.IsNullOrEmpty(MinAgeWarning.Text) & String.IsNullOrEmpty(MaxAgeWarning.Text) & !String.IsNullOrEmpty(Description.Text) & EventPrice.Text != null & !String.IsNullOrEmpty(EventTitle.Text) & (EventTitle.Text != "Event Name") & selectedvalue >= selectedvalue1 && Int32.Parse(MinAgePicker.Text) > 17)
                                         {
                                             int private_event_agemin = 0;
                                             int private_event_agemax = 0;
@@ -336,7 +336,7 @@ namespace FenleRen.Views
                                     #region if groupsize is null
                                     //if groupsize is null
                                     Content.IsEnabled = false;
-                                    var defaultfriendgroupsize = 18;
+                                    var defaultfriendgroupsize = 0;
                                     var prompted_min_value = (Int32)MinSizePicker.ItemsSource[defaultfriendgroupsize];
                                     if (CrossSettings.Current.Contains("EventType") & CrossSettings.Current.Contains("EventAddress") & CrossSettings.Current.Contains("EventCity") & CrossSettings.Current.Contains("EventState"))
                                     {
@@ -396,7 +396,7 @@ namespace FenleRen.Views
                                                     }
 
                                                     var private_event_sizemax = Int32.Parse(MaxSizePicker.ItemsSource[MaxSizePicker.SelectedIndex].ToString());
-                                                    var private_event_sizemin = Int32.Parse(MinSizePicker.ItemsSource[MinSizePicker.SelectedIndex].ToString());
+                                                    var private_event_sizemin = prompted_min_value;
                                                     var private_event_groupallowed = groupchecked;//true false, yes no
 
                                                     List<Guid> directfriends = new List<Guid>();
@@ -519,7 +519,7 @@ namespace FenleRen.Views
                                                 }
 
                                                 var private_event_sizemax = Int32.Parse(MaxSizePicker.ItemsSource[MaxSizePicker.SelectedIndex].ToString());
-                                                var private_event_sizemin = Int32.Parse(MinSizePicker.ItemsSource[MinSizePicker.SelectedIndex].ToString());
+                                                var private_event_sizemin = prompted_min_value;
                                                 var private_event_groupallowed = groupchecked;//true false, yes no
 
                                                 List<Guid> directfriends = new List<Guid>();
