@@ -17,10 +17,12 @@ namespace FenleRen.Views
     {
         public OwnerViewModel _ownervm;
         public bool nbeventschanged = false;
+        partial class lg { internal object[] parentValues; }
 
         public OwnerPage()
         {
             InitializeComponent();
+            CollectionOwnerEvents.ItemTemplate = new DataTemplate(new lg { parentValues = new object[] { CollectionOwnerEvents, this } }.LoadDataTemplate);
             _ownervm = new OwnerViewModel();
             DatePicker.Date = DateTime.Today;
             RowCollectionOwner.Height = new GridLength(1, GridUnitType.Star);
