@@ -13,6 +13,7 @@ namespace FenleRen.Views
         public OwnerDetailPage()
         {
             InitializeComponent();
+            EventTime.Time = DateTime.ParseExact(_ownerdetailvm.time, "hh:mm:ss tt", new System.Globalization.CultureInfo("en-US"), System.Globalization.DateTimeStyles.None).TimeOfDay;
             CvFriendsPic.ItemTemplate = CreatePicTemplate("friendpicsource");
             CvGuestsPic.ItemTemplate = CreatePicTemplate("guestpicsource");
 
