@@ -4,7 +4,9 @@ using System.Threading.Tasks;
 using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
+using Plugin.Settings;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Xunit;
 
@@ -55,11 +57,59 @@ namespace FenleRen.Tests
             Assert.Equal(30, guest.person_age);
             Assert.Single(detail.interested_people_nongroupmembers);
 
+            // Hosting lists it on its card; its page shows its time, which a change of day keeps.
+            var hosting = new Views.OwnerPage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(hosting));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var card = hosting.FindByName<ListView>("CollectionOwnerEvents").RealizeItems().Single();
+            Assert.Equal(("Chess night", "07:30 PM"), (card.FindByName<Label>("EventLabelName")?.Text, card.FindByName<Label>("EventLabelTime")?.Text));
+            var page = new Views.OwnerDetailPage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            page.FindByName<DatePicker>("EventDay").Date = DateTime.Today.AddDays(7);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("07:30 PM", loop.Run(() => new OwnerViewModel().ExecuteLoadOwnerEventsCommand()).Single().private_event_Time);
+
             // Editing the details changes what the hosted list shows.
             Assert.True(loop.Run(() => APIService.UpdateOwnerDetails(hostId, upcoming, "Go night", 12, "Games", "2 Main St", "Austin", "TX",
                 "08:00:00 PM", Day(6), AppSettings.DefaultPrivateEventPicURL, "Go instead of chess.")));
             var edited = loop.Run(() => new OwnerViewModel().ExecuteLoadOwnerEventsCommand()).Single();
             Assert.Equal(("Go night", 12, "08:00 PM"), (edited.private_event_Name, edited.private_event_startprice, edited.private_event_Time));
+        }
+
+        [Fact]
+        public void A_private_event_without_min_age_is_refused_and_one_without_min_group_size_takes_the_smallest()
+        {
+            var loop = UiLoop.Install();
+            var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new Views.CreateEvent { EventDateFired = "true", EventTimeFired = "true" };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            // The form filled in, with what the type, address and gender popups leave behind.
+            foreach (var (key, value) in new[] { ("EventType", "Games"), ("EventAddress", "1 Main St"), ("EventCity", "Austin"), ("EventState", "TX"), ("SelectedGender", "[\"Female\"]") })
+                CrossSettings.Current.AddOrUpdateValue(key, value);
+            page.FindByName<Label>("EntCitySearch").Text = "1 Main St, Austin, TX";
+            page.FindByName<DatePicker>("DatePicker").Date = DateTime.Today.AddDays(3);
+            page.FindByName<Entry>("EventTitle").Text = "Board games";
+            page.FindByName<Editor>("Description").Text = "An evening of board games and snacks with new people from town.";
+            page.FindByName<Entry>("EventPrice").Text = "10";
+            page.FindByName<Entry>("MaxAgePicker").Text = "60";
+            page.FindByName<Picker>("MaxSizePicker").SelectedIndex = 2;
+            page.FindByName<Picker>("MinSizePicker").SelectedIndex = 0;
+            var warning = page.FindByName<Label>("FinalWarning");
+            var create = (Button)((StackLayout)warning.Parent).Children[0];
+
+            create.SendClicked();                                            // no min age
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Some information is missing", warning.Text);
+            page.FindByName<Entry>("MinAgePicker").Text = "25";
+            page.FindByName<Picker>("MinSizePicker").SelectedIndex = -1;
+            create.SendClicked();                                            // no min group size
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var created = loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();
+            Assert.Equal(("Board games", 2), (created.private_event_Name, created.private_event_sizemin));
         }
 
         [Fact]
