@@ -108,8 +108,12 @@ namespace FenleRen.Tests
             create.SendClicked();                                            // no min age
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             Assert.Equal("Some information is missing", warning.Text);
-            page.FindByName<Entry>("MinAgePicker").Text = "25";
+            warning.Text = null;
             page.FindByName<Picker>("MinSizePicker").SelectedIndex = -1;
+            create.SendClicked();                                            // no min age nor min group size
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Some information is missing", warning.Text);
+            page.FindByName<Entry>("MinAgePicker").Text = "25";
             create.SendClicked();                                            // no min group size
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             var created = loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();
