@@ -55,7 +55,7 @@ namespace FenleRen
             await LoadUserLists();
         }
 
-        // The blocked users and the pending friend requests of the logged-in user, which the pages check.
+        // The blocked users, the pending friend requests and the friends list of the logged-in user, which the pages check.
         async Task LoadUserLists()
         {
             if (!Guid.TryParse(Preferences.Get("user_id", string.Empty), out Guid userId))
@@ -74,6 +74,8 @@ namespace FenleRen
                 PendingReqReceived = pending.reqreceived?.Select(r => r.invitee_id).ToList() ?? new List<Guid>();
                 PendingReqSent = pending.reqsent?.Select(r => r.invited_id).ToList() ?? new List<Guid>();
             }
+
+            await _friendslistviewModel.ExecuteLoadFriendsListCommand();
         }
 
         public void PostDeleteProfile()

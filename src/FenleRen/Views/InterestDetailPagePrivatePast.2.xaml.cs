@@ -15,7 +15,7 @@ namespace FenleRen.Views
 
         public InterestDetailPagePrivatePast() : this(new InterestPastTemplate(), new AccountTemplate(), false)
         {
-            _interestsdetailviewModelPrivate = new InterestsDetailViewModelPrivate();
+            BindingContext = _interestsdetailviewModelPrivate = new InterestsDetailViewModelPrivate();
             Appearing += LoadPastInterest;
         }
 

@@ -40,6 +40,7 @@ namespace FenleRen.Views
                 Preferences.Remove("Credits");
             if (Preferences.ContainsKey("TokenExpirationTime"))
                 Preferences.Remove("TokenExpirationTime");
+            MessagingCenter.Send("true", "ProfileDeleted");
         }
 
         private void EntUniqueID_Changed(object sender, TextChangedEventArgs e)

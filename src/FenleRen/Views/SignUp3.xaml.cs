@@ -487,7 +487,7 @@ namespace FenleRen.Views
             string UserPrefActivities = CrossSettings.Current.GetValueOrDefault("Activities", string.Empty);
             string UserPrefComm = CrossSettings.Current.GetValueOrDefault("Comm", string.Empty);
             string UserPrefFamily = CrossSettings.Current.GetValueOrDefault("Family", string.Empty);
-            string UserPrefConversation = CrossSettings.Current.GetValueOrDefault("Conversation", string.Empty).Replace("\"", string.Empty).Trim();
+            string UserPrefConversation = CrossSettings.Current.GetValueOrDefault("Conversation", string.Empty);
 
             //Picture for db only
             string user_picURL = Preferences.Get("user_picURL", string.Empty);
@@ -618,7 +618,7 @@ namespace FenleRen.Views
 
                         try
                         {
-                            await Navigation.PushModalAsync(new LoginPage());
+                            await Navigation.PushModalAsync(new NavigationPage(new LoginPage()));
                         }
                         catch
                         {

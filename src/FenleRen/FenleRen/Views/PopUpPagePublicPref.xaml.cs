@@ -56,7 +56,7 @@ namespace FenleRen.Views
 
             //Check form has been completed
             if (GroupSizeWarning.Text == "" & MinAgeWarning.Text == "" & MaxAgeWarning.Text == ""
-                & MinAgePicker.Text != null & MaxAgePicker != null
+                & MinAgePicker.Text != null & MaxAgePicker.Text != null
                 & MaxSizePicker.SelectedIndex != -1 & MinSizePicker.SelectedIndex != -1
                 & gender != string.Empty)
             {
