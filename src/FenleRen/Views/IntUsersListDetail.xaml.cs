@@ -273,6 +273,13 @@ namespace FenleRen.Views
             });
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            if (!Navigation.NavigationStack.Contains(this))
+                MessagingCenter.Unsubscribe<string>(this, "FirstMessageSent");
+        }
+
         void UpdateTempPreMatchedChatRoom()
         {
             var _vm = (InterestsDetailViewModel)BindingContext;
