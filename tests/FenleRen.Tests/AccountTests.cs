@@ -5,6 +5,7 @@ using FenleRen.Services;
 using FenleRen.ViewModels;
 using Plugin.Settings;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Xunit;
 
@@ -106,6 +107,20 @@ namespace FenleRen.Tests
             Assert.True(await APIService.UserResetPassword(uniqueId, "rex", " PARIS ", "new-pw"));
             Assert.True(await APIService.Login(uniqueId, "new-pw"));
             Assert.False(await APIService.Login(uniqueId, "old-pw"));
+        }
+
+        // The flyout's Logout opens the login page, which logs the user out: the flyout then offers to log in.
+        [Fact]
+        public void Log_out_turns_the_flyout_item_into_login()
+        {
+            var loop = UiLoop.Install();
+            var (_, uniqueId) = loop.Run(() => RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw")));
+            new App().SendStart();
+            Assert.Contains(Shell.Current.Items, i => i.Title == "Logout");
+            loop.Run(() => Shell.Current.GoToAsync("//LoginPage"));
+            Assert.Contains(Shell.Current.Items, i => i.Title == "Login");
+            Assert.DoesNotContain(Shell.Current.Items, i => i.Title == "Logout");
         }
 
         // ProfilePage: contact details (city from the city search), tastes, password and security questions.

@@ -1,9 +1,13 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
+using FenleRen.Views;
 using Plugin.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -65,6 +69,22 @@ namespace FenleRen.Tests
             Assert.True(await APIService.Login(aUid, "pw"));
             Assert.True(await APIService.UnblockUser(a, b));
             Assert.Empty((await APIService.LoadBlockedUsers(a)).HasBlocked);
+        }
+
+        // The app loads the friends list at start (and login): Create event's invite list holds the friends before My Friends is opened.
+        [Fact]
+        public void The_invite_list_holds_the_friends_as_soon_as_the_app_starts()
+        {
+            var loop = UiLoop.Install();
+            var (a, aUid, b, bUid) = loop.Run(() => TwoUsers());
+            Assert.NotNull(loop.Run(() => APIService.AddFriendList(a, b)));
+            Assert.True(loop.Run(() => APIService.Login(bUid, "pw")));
+            Assert.NotNull(loop.Run(() => APIService.ConfirmFriendRequest(b, a)));
+            Assert.True(loop.Run(() => APIService.Login(aUid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var invite = new PopUpPageFriendsList2();
+            Assert.Equal(b, invite.FindByName<CollectionView>("CVFriendsList").ItemsSource.Cast<CollectionFriendsList>().Single().Friendid);
         }
 
         [Fact]

@@ -1,8 +1,13 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FenleRen.Models;
 using FenleRen.Services;
+using FenleRen.ViewModels;
+using FenleRen.Views;
 using Plugin.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -43,8 +48,8 @@ namespace FenleRen.Tests
             return id;
         }
 
-        static async Task<Guid> PublicEvent(int days = 3) =>
-            (await APIService.CreatePublicEvent(Guid.NewGuid(), "Jazz night", "Music", "1 Main St", "Austin", "TX", "08:00:00 PM", Day(days),
+        static async Task<Guid> PublicEvent(int days = 3, string type = "Music") =>
+            (await APIService.CreatePublicEvent(Guid.NewGuid(), "Jazz night", type, "1 Main St", "Austin", "TX", "08:00:00 PM", Day(days),
                 "Live jazz", 0, "Public", AppSettings.DefaultPublicEventPicURL)).event_id;
 
         static Task<string> Interest(Guid user, Guid ev, int ageMin, int ageMax, int sizeMin = 2, int sizeMax = 4, string gender = Women) =>
@@ -96,6 +101,38 @@ namespace FenleRen.Tests
 
             Assert.True(await APIService.DeleteInterestPublic(id));
             Assert.False(await APIService.CheckPublicInterest(ada, ev));
+        }
+
+        // PopUpPagePublicPref refuses with its own text when Max age is left empty.
+        [Fact]
+        public void Saying_interested_without_a_max_age_is_refused_by_the_page()
+        {
+            var loop = UiLoop.Install();
+            loop.Run(() => Login());
+            var page = new PopUpPagePublicPref();
+            page.FindByName<Entry>("MinAgePicker").Text = "25";
+            page.FindByName<Picker>("MinSizePicker").SelectedIndex = 0;
+            page.FindByName<Picker>("MaxSizePicker").SelectedIndex = 2;
+            page.FindByName<Button>("btnCreatePublicInterest").SendClicked();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("Please complete all fields", page.FindByName<Label>("InterestStatus").Text);
+        }
+
+        // My Interests: the type filter names the types as the events carry them and shows the interests of that type.
+        [Fact]
+        public void My_interests_filtered_by_type_show_the_interests_of_that_type()
+        {
+            var loop = UiLoop.Install();
+            var ada = loop.Run(() => Login());
+            foreach (var type in new[] { "Sporting events", "Music" })
+                loop.Run(async () => await Interest(ada, await PublicEvent(type: type), 25, 45));
+            new App().SendStart();
+            loop.Run(() => Shell.Current.GoToAsync("//InterestsTab"));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = ((TabbedPage)Shell.Current.CurrentPage).Children.OfType<InterestsPage>().Single();
+            page.Descendants().OfType<Picker>().Single(p => p.Title == "Event type").SelectedItem = "Sporting events";
+            var shown = page.Descendants().OfType<ListView>().First().ItemsSource.Cast<CollectionPublicInt>();
+            Assert.Equal("Sporting events", Assert.Single(shown).EventType);
         }
 
         [Fact]
@@ -150,6 +187,67 @@ namespace FenleRen.Tests
             Assert.True(await APIService.CheckIsMatchedPrivateInterest(guest, ev.id));
             Assert.False(await APIService.CheckIsMatchedPrivateInterest(young, ev.id));   // 19 is under the host's 21
             Assert.Equal("no match found", (await APIService.PrivateMatching(host, ev.id, false)).message);
+        }
+
+        // A past private interest shows the event's price, as its view model loads it.
+        [Fact]
+        public void A_past_private_interest_shows_the_event_price()
+        {
+            var loop = UiLoop.Install();
+            var host = loop.Run(() => Login(age: 40));
+            var ev = loop.Run(() => APIService.CreatePrivateEvent(Guid.NewGuid(), host, "Wine tasting", "Bars", "2 Oak St", "Austin", "TX", "07:00:00 PM", Day(-5),
+                "Texan wines", 25, AppSettings.DefaultPrivateEventPicURL, "Private", Women, 3, 1, 35, 21, 0, "", Guid.Empty));
+            var guest = loop.Run(() => Login());
+            Assert.True(loop.Run(() => APIService.InterestPrivate2(guest, ev.id, 0, null, Guid.Empty, "user", Day(-6))));
+            new App().SendStart();
+            var interests = new InterestsViewModel();
+            interests.OnPrivateInterestSelected(loop.Run(() => interests.ExecuteLoadPastPrivateInterestsCommand()).Single());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("$25", Shell.Current.CurrentPage.FindByName<Label>("EventPrice").Text);
+        }
+
+        // IntUsersListDetail: after the group page of another interest was opened and left, the first message of a pre-match chat
+        // runs the handler of the page open only, which records the temporary chat.
+        [Fact]
+        public void A_first_pre_match_message_records_the_chat_of_the_group_page_open()
+        {
+            var loop = UiLoop.Install();
+            var bea = loop.Run(() => Login(age: 50));
+            var events = new[] { loop.Run(() => PublicEvent()), loop.Run(() => PublicEvent()) };
+            foreach (var ev in events) loop.Run(() => Interest(bea, ev, 45, 60));
+            var ada = loop.Run(() => Login());
+            foreach (var ev in events) loop.Run(() => Interest(ada, ev, 25, 35));
+            new App().SendStart();
+            var interests = new InterestsViewModel();
+            loop.Run(() => interests.ExecuteLoadPublicInterestsCommand());
+            IntUsersListDetail OpenGroup(Guid ev)
+            {
+                interests.OnPublicInterestSelected(interests.PublicInterests.Single(i => i.Eventid == ev));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                ((InterestDetailPage)Shell.Current.CurrentPage).IntListTapped(null, EventArgs.Empty);
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var groups = Shell.Current.CurrentPage.FindByName<CollectionView>("CvMembers");
+                groups.SelectedItem = groups.ItemsSource.Cast<object>().Single();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                return (IntUsersListDetail)Shell.Current.CurrentPage;
+            }
+            OpenGroup(events[0]);
+            for (int i = 0; i < 3; i++)
+            {
+                loop.Run(() => Shell.Current.Navigation.PopAsync());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            var open = OpenGroup(events[1]);
+            open.ChatClicked(open, EventArgs.Empty);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.True(open.PreMatchChatPage.ChatVm.IsConnected);
+            open.PreMatchChatPage.ChatVm.SendingMessageContent = "Hi!";
+            open.PreMatchChatPage.ChatVm.SendMessageCommand.Execute(null);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(loop.Errors);
+            lock (fixture.Server.Store.Gate)
+                Assert.Equal(new[] { "", bea + ":" + open.NewPreMatchId }, events.Select(ev =>
+                    fixture.Server.Store.PublicInterests.Values.Single(i => i.user_id == ada && i.public_event_id == ev).PendingInvit_TempChat));
         }
     }
 }
