@@ -118,23 +118,6 @@ namespace FenleRen.Tests
             Assert.Equal("Please complete all fields", page.FindByName<Label>("InterestStatus").Text);
         }
 
-        // My Interests: the type filter names the types as the events carry them and shows the interests of that type.
-        [Fact]
-        public void My_interests_filtered_by_type_show_the_interests_of_that_type()
-        {
-            var loop = UiLoop.Install();
-            var ada = loop.Run(() => Login());
-            foreach (var type in new[] { "Sporting events", "Music" })
-                loop.Run(async () => await Interest(ada, await PublicEvent(type: type), 25, 45));
-            new App().SendStart();
-            loop.Run(() => Shell.Current.GoToAsync("//InterestsTab"));
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var page = ((TabbedPage)Shell.Current.CurrentPage).Children.OfType<InterestsPage>().Single();
-            page.Descendants().OfType<Picker>().Single(p => p.Title == "Event type").SelectedItem = "Sporting events";
-            var shown = page.Descendants().OfType<ListView>().First().ItemsSource.Cast<CollectionPublicInt>();
-            Assert.Equal("Sporting events", Assert.Single(shown).EventType);
-        }
-
         [Fact]
         public async Task Matching_follows_preferences_credits_and_the_one_interest_rule()
         {
@@ -189,65 +172,96 @@ namespace FenleRen.Tests
             Assert.Equal("no match found", (await APIService.PrivateMatching(host, ev.id, false)).message);
         }
 
-        // A past private interest shows the event's price, as its view model loads it.
-        [Fact]
-        public void A_past_private_interest_shows_the_event_price()
+        // My Interests' pages go on working after their test: they run with the pages test, last.
+        [Collection("pages")]
+        public class Pages
         {
-            var loop = UiLoop.Install();
-            var host = loop.Run(() => Login(age: 40));
-            var ev = loop.Run(() => APIService.CreatePrivateEvent(Guid.NewGuid(), host, "Wine tasting", "Bars", "2 Oak St", "Austin", "TX", "07:00:00 PM", Day(-5),
-                "Texan wines", 25, AppSettings.DefaultPrivateEventPicURL, "Private", Women, 3, 1, 35, 21, 0, "", Guid.Empty));
-            var guest = loop.Run(() => Login());
-            Assert.True(loop.Run(() => APIService.InterestPrivate2(guest, ev.id, 0, null, Guid.Empty, "user", Day(-6))));
-            new App().SendStart();
-            var interests = new InterestsViewModel();
-            interests.OnPrivateInterestSelected(loop.Run(() => interests.ExecuteLoadPastPrivateInterestsCommand()).Single());
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            Assert.Equal("$25", Shell.Current.CurrentPage.FindByName<Label>("EventPrice").Text);
-        }
+            readonly InterestsTests outer;
+            readonly ServerFixture fixture;
 
-        // IntUsersListDetail: after the group page of another interest was opened and left, the first message of a pre-match chat
-        // runs the handler of the page open only, which records the temporary chat.
-        [Fact]
-        public void A_first_pre_match_message_records_the_chat_of_the_group_page_open()
-        {
-            var loop = UiLoop.Install();
-            var bea = loop.Run(() => Login(age: 50));
-            var events = new[] { loop.Run(() => PublicEvent()), loop.Run(() => PublicEvent()) };
-            foreach (var ev in events) loop.Run(() => Interest(bea, ev, 45, 60));
-            var ada = loop.Run(() => Login());
-            foreach (var ev in events) loop.Run(() => Interest(ada, ev, 25, 35));
-            new App().SendStart();
-            var interests = new InterestsViewModel();
-            loop.Run(() => interests.ExecuteLoadPublicInterestsCommand());
-            IntUsersListDetail OpenGroup(Guid ev)
+            public Pages(ServerFixture fixture)
             {
-                interests.OnPublicInterestSelected(interests.PublicInterests.Single(i => i.Eventid == ev));
-                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-                ((InterestDetailPage)Shell.Current.CurrentPage).IntListTapped(null, EventArgs.Empty);
-                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-                var groups = Shell.Current.CurrentPage.FindByName<CollectionView>("CvMembers");
-                groups.SelectedItem = groups.ItemsSource.Cast<object>().Single();
-                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-                return (IntUsersListDetail)Shell.Current.CurrentPage;
+                this.fixture = fixture;
+                outer = new InterestsTests(fixture);
             }
-            OpenGroup(events[0]);
-            for (int i = 0; i < 3; i++)
+
+            // My Interests: the type filter names the types as the events carry them and shows the interests of that type.
+            [Fact]
+            public void My_interests_filtered_by_type_show_the_interests_of_that_type()
             {
-                loop.Run(() => Shell.Current.Navigation.PopAsync());
+                var loop = UiLoop.Install();
+                var ada = loop.Run(() => outer.Login());
+                foreach (var type in new[] { "Sporting events", "Music" })
+                    loop.Run(async () => await Interest(ada, await PublicEvent(type: type), 25, 45));
+                new App().SendStart();
+                loop.Run(() => Shell.Current.GoToAsync("//InterestsTab"));
                 loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var page = ((TabbedPage)Shell.Current.CurrentPage).Children.OfType<InterestsPage>().Single();
+                page.Descendants().OfType<Picker>().Single(p => p.Title == "Event type").SelectedItem = "Sporting events";
+                var shown = page.Descendants().OfType<ListView>().First().ItemsSource.Cast<CollectionPublicInt>();
+                Assert.Equal("Sporting events", Assert.Single(shown).EventType);
             }
-            var open = OpenGroup(events[1]);
-            open.ChatClicked(open, EventArgs.Empty);
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            Assert.True(open.PreMatchChatPage.ChatVm.IsConnected);
-            open.PreMatchChatPage.ChatVm.SendingMessageContent = "Hi!";
-            open.PreMatchChatPage.ChatVm.SendMessageCommand.Execute(null);
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            Assert.Empty(loop.Errors);
-            lock (fixture.Server.Store.Gate)
-                Assert.Equal(new[] { "", bea + ":" + open.NewPreMatchId }, events.Select(ev =>
-                    fixture.Server.Store.PublicInterests.Values.Single(i => i.user_id == ada && i.public_event_id == ev).PendingInvit_TempChat));
+
+            // A past private interest shows the event's price, as its view model loads it.
+            [Fact]
+            public void A_past_private_interest_shows_the_event_price()
+            {
+                var loop = UiLoop.Install();
+                var host = loop.Run(() => outer.Login(age: 40));
+                var ev = loop.Run(() => APIService.CreatePrivateEvent(Guid.NewGuid(), host, "Wine tasting", "Bars", "2 Oak St", "Austin", "TX", "07:00:00 PM", Day(-5),
+                    "Texan wines", 25, AppSettings.DefaultPrivateEventPicURL, "Private", Women, 3, 1, 35, 21, 0, "", Guid.Empty));
+                var guest = loop.Run(() => outer.Login());
+                Assert.True(loop.Run(() => APIService.InterestPrivate2(guest, ev.id, 0, null, Guid.Empty, "user", Day(-6))));
+                new App().SendStart();
+                var interests = new InterestsViewModel();
+                interests.OnPrivateInterestSelected(loop.Run(() => interests.ExecuteLoadPastPrivateInterestsCommand()).Single());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Equal("$25", Shell.Current.CurrentPage.FindByName<Label>("EventPrice").Text);
+            }
+
+            // IntUsersListDetail: after the group page of another interest was opened and left, the first message of a pre-match chat
+            // runs the handler of the page open only, which records the temporary chat.
+            [Fact]
+            public void A_first_pre_match_message_records_the_chat_of_the_group_page_open()
+            {
+                var loop = UiLoop.Install();
+                var bea = loop.Run(() => outer.Login(age: 50));
+                var events = new[] { loop.Run(() => PublicEvent()), loop.Run(() => PublicEvent()) };
+                foreach (var ev in events) loop.Run(() => Interest(bea, ev, 45, 60));
+                var ada = loop.Run(() => outer.Login());
+                foreach (var ev in events) loop.Run(() => Interest(ada, ev, 25, 35));
+                new App().SendStart();
+                var interests = new InterestsViewModel();
+                loop.Run(() => interests.ExecuteLoadPublicInterestsCommand());
+                IntUsersListDetail OpenGroup(Guid ev)
+                {
+                    interests.OnPublicInterestSelected(interests.PublicInterests.Single(i => i.Eventid == ev));
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    ((InterestDetailPage)Shell.Current.CurrentPage).IntListTapped(null, EventArgs.Empty);
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    var groups = Shell.Current.CurrentPage.FindByName<CollectionView>("CvMembers");
+                    groups.SelectedItem = groups.ItemsSource.Cast<object>().Single();
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    return (IntUsersListDetail)Shell.Current.CurrentPage;
+                }
+                OpenGroup(events[0]);
+                for (int i = 0; i < 3; i++)
+                {
+                    loop.Run(() => Shell.Current.Navigation.PopAsync());
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                }
+                var open = OpenGroup(events[1]);
+                open.ChatClicked(open, EventArgs.Empty);
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.True(open.PreMatchChatPage.ChatVm.IsConnected);
+                open.PreMatchChatPage.ChatVm.SendingMessageContent = "Hi!";
+                open.PreMatchChatPage.ChatVm.SendMessageCommand.Execute(null);
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Empty(loop.Errors);
+                lock (fixture.Server.Store.Gate)
+                    Assert.Equal(new[] { "", bea + ":" + open.NewPreMatchId }, events.Select(ev =>
+                        fixture.Server.Store.PublicInterests.Values.Single(i => i.user_id == ada && i.public_event_id == ev).PendingInvit_TempChat));
+            }
         }
     }
 }
