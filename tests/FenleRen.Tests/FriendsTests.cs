@@ -71,21 +71,29 @@ namespace FenleRen.Tests
             Assert.Empty((await APIService.LoadBlockedUsers(a)).HasBlocked);
         }
 
-        // My Friends clears its selection when it opens; Create event -> Invite friends then lists the friends and a tap chooses one.
+        // Create event -> Invite friends lists the friends as soon as the app starts (it loads them at start and login); reopened
+        // with a friend chosen before, a tap takes them off; once My Friends has been opened (it clears its selection), a tap chooses one.
         [Fact]
-        public void Invite_friends_after_My_Friends_lists_the_friends_and_a_tap_chooses_one()
+        public void Invite_friends_lists_the_friends_from_the_start_and_a_tap_chooses_one()
         {
             var loop = UiLoop.Install();
             ChatTests.Friends(loop, out _, out _, out var b, out _);
             new App().SendStart();
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var friend = (CollectionFriendsList)new PopUpPageFriendsList2().FindByName<CollectionView>("CVFriendsList").Items.Single();
+            Assert.Equal(b, friend.Friendid);
+
+            Application.Current.Properties["FriendListDict"] = new System.Collections.Generic.Dictionary<Guid, CollectionFriendsList> { [b] = friend };
+            var popup = new PopUpPageFriendsList2();
+            popup.FindByName<CollectionView>("CVFriendsList").SendItemTapped(0);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("", popup.listfriendsidstr);
+            Application.Current.Properties.Remove("FriendListDict");
+
             loop.Run(() => Shell.Current.GoToAsync("//FriendsListTab"));
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-
-            var popup = new PopUpPageFriendsList2();
-            var list = popup.FindByName<CollectionView>("CVFriendsList");
-            Assert.Equal(b, ((CollectionFriendsList)list.Items.Single()).Friendid);
-            list.SendItemTapped(0);
+            popup = new PopUpPageFriendsList2();
+            popup.FindByName<CollectionView>("CVFriendsList").SendItemTapped(0);
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));
             Assert.Equal(b.ToString(), popup.listfriendsidstr);
         }
