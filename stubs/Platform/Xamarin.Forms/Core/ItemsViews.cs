@@ -317,7 +317,7 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((SelectableItemsView)b).OnSelectedItemChanged(o, n));
         public static readonly BindableProperty SelectedItemsProperty = BindableProperty.Create(nameof(SelectedItems), typeof(IList<object>), typeof(SelectableItemsView), null, BindingMode.OneWay,
             propertyChanged: (b, o, n) => ((SelectableItemsView)b).OnSelectedItemsReplaced((IList<object>)o, (IList<object>)n),
-            coerceValue: (b, v) => v ?? ((SelectableItemsView)b).NewSelectionList(),
+            coerceValue: (b, v) => v is INotifyCollectionChanged ? v : ((SelectableItemsView)b).NewSelectionList((IList<object>)v),
             defaultValueCreator: b => ((SelectableItemsView)b).NewSelectionList());
         public static readonly BindableProperty SelectionChangedCommandProperty = BP.Create<SelectableItemsView, ICommand>(nameof(SelectionChangedCommand));
         public static readonly BindableProperty SelectionChangedCommandParameterProperty = BP.Create<SelectableItemsView, object>(nameof(SelectionChangedCommandParameter));
@@ -332,9 +332,10 @@ namespace Xamarin.Forms
 
         List<object> lastItems = new List<object>();
 
-        ObservableCollection<object> NewSelectionList()
+        // A list that isn't observed (null, or a plain list the app sets) becomes a selection list holding its items.
+        ObservableCollection<object> NewSelectionList(IList<object> items = null)
         {
-            var list = new ObservableCollection<object>();
+            var list = new ObservableCollection<object>(items ?? new List<object>());
             list.CollectionChanged += OnSelectedItemsCollectionChanged;
             return list;
         }
