@@ -90,7 +90,7 @@ namespace FenleRen.Views
         public int countswitch = 1;
 
         public string[] PublicEventTypeArray =
-        { "Music", "Comedy", "Outdoors", "Movies", "Arts", "Community", "Group Classes", "Sports", "Book Clubs", "Festivals", "Other" };
+        { "Music", "Comedy", "Outdoors", "Movies", "Arts", "Community", "Group classes", "Sporting events", "Book clubs", "Festivals", "Other" };
 
         public string[] PrivateEventTypeArray =
         { "Music", "Bars", "Clubbing", "Movies", "Arts", "Outdoors", "Restaurants", "Book Clubs", "Sports", "Parks", "Other" };

@@ -26,7 +26,7 @@ namespace FenleRen.Views
 
         ObservableCollection<CityPrediction> AddressCollection = new ObservableCollection<CityPrediction>();
         public int countswitch = 1;
-        public string[] PublicEventtypeArray = { "Music", "Comedy", "Outdoors", "Movies", "Arts", "Community", "Group Classes", "Sports", "Book Clubs", "Festivals", "Other" };
+        public string[] PublicEventtypeArray = { "Music", "Comedy", "Outdoors", "Movies", "Arts", "Community", "Group classes", "Sporting events", "Book clubs", "Festivals", "Other" };
         public string[] PrivateEventtypeArray = { "Music", "Bars", "Clubbing", "Movies", "Arts", "Outdoors", "Restaurants", "Book Clubs", "Sports", "Parks", "Other" };
 
         public GroupsViewModel vmGroups = new GroupsViewModel();

@@ -39,9 +39,9 @@ namespace FenleRen.Views
             "Movies",
             "Arts",
             "Community",
-            "Group Classes",
-            "Sports",
-            "Book Clubs",
+            "Group classes",
+            "Sporting events",
+            "Book clubs",
             "Festivals",
             "Other"
         };
