@@ -101,6 +101,7 @@ namespace FenleRen.Views
 
 
             eventId = _ownerdetailvm.eventId;
+            EventTime.Time = DateTime.ParseExact(_ownerdetailvm.time, "hh:mm:ss tt", new System.Globalization.CultureInfo("en-US")).TimeOfDay;
             BindingContext = _ownerdetailvm; //this page's binding context is the Owner DetailViewModel's
 
             MessagingCenter.Subscribe<string>(this, "ExpandedGroup", async (value) =>
