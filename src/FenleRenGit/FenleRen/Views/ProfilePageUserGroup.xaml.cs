@@ -155,6 +155,7 @@ namespace FenleRen.Views
 				_friendPref.Add(new FriendPref { FriendPrefList = App._friendprofileviewModel.UserPrefConversation.ToString().Replace("[", "").Replace("]", "").Replace("\"", "").Split(',').ToList(), PrefPic = ImageSource.FromFile("Politicgradient1.png") });
 			}
 			CVPref.ItemsSource = _friendPref;
+			CVPref.ItemTemplate = CreateFriendPrefTemplate();
 			ProfilePicSource = ImageSource.FromStream(() => new MemoryStream(new WebClient().DownloadData(friendpic)));
 			ProfilePic.Source = ProfilePicSource;
 			if (App._friendprofileviewModel.OtherPic1Source != null)
@@ -443,7 +444,7 @@ namespace FenleRen.Views
 						{
 
 							int members_in_group = GroupMembers.Count;
-							int numberflags = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFlagged.Split(',').ToList().Count;
+							int numberflags = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFlagged.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList().Count;
 
 							if (numberflags + 1 > members_in_group / 2)
 							{
@@ -490,7 +491,7 @@ namespace FenleRen.Views
 						else if (GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFriendGroupId != Guid.Empty)
 						{
 							int members_in_group = GroupMembers.Count;
-							int numberflags = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFlagged.Split(',').ToList().Count;
+							int numberflags = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFlagged.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList().Count;
 
 							if (numberflags + 1 > members_in_group / 2)
 							{
