@@ -401,7 +401,7 @@ namespace FenleRen.Views
                     StackRemoveAddFriend.IsEnabled = false;
                     StackRemoveAddFriend.IsVisible = false;
 
-                    App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).First());
+                    App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
                 }
 
                 if (result == "You have unblocked this person.")
@@ -435,7 +435,7 @@ namespace FenleRen.Views
 
                     if (result == "Friend removed from your friends list.")
                     {
-                        App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).First());
+                        App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
                         RemoveAddFriendLabel.Text = "Add friend";
                         RemoveAddFriendButton.Glyph = "\uF234";
                     }
