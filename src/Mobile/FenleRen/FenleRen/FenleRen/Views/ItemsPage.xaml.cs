@@ -528,7 +528,7 @@ namespace FenleRen.Views
                                 UserName = user.groupmemberName,
                                 UserRating = user.groupmemberRating,
                                 UserPicURL = user.groupmemberPic,
-                                UserPicSource = ImageSource.FromStream(() => CloudStorageAccount.Parse("<storage-connection-string>").CreateCloudBlobClient().GetContainerReference("user-avatar").GetBlobReference(user.groupmemberId + ".jpg").OpenReadAsync().Result)
+                                UserPicSource = ImageSource.FromStream(() => new System.IO.MemoryStream(new System.Net.WebClient().DownloadData(user.groupmemberPic)))
                             }); ;
                         }
 
