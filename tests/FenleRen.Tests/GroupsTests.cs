@@ -3,6 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using FenleRen.Services;
 using FenleRen.ViewModels;
+using FenleRen.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -125,6 +128,70 @@ namespace FenleRen.Tests
             Assert.Equal(guests[0].id, Assert.Single((await APIService.GetPrivateGroupMembers(host.id, eventId, groupId)).groupmembers).memberId);
             Assert.True(await APIService.DeletePrivateGroup(host.id, groupId));
             Assert.Empty((await APIService.GetAllOwnerGroupsChunks(host.id, Guid.Empty)).selectedevent);
+        }
+
+        // A member opens another's profile from the member list (as PublicGroupMembersView.GuestTapped does): their tastes
+        // are listed by name, and the first flag in a group of four is recorded without removing them.
+        [Fact]
+        public void A_members_profile_lists_their_tastes_and_a_first_flag_is_recorded()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(4));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => PublicEvent("Board game night", 3));
+            var groupId = PublicGroup(eventId, u);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var others = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId }.LoadPublicGroupDetails()).Where(m => m.memberId != u[0].id).ToList();
+            loop.Run(() => App._friendprofileviewModel.LoadUserProfile(u[1].id));   // the tastes; the pictures are in blob storage (none here)
+            var page = new ProfilePageUserGroup(AppSettings.DefaultProfilePicURL, u[1].id, others, groupId);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            Assert.Equal("Comedy", page.FindByName<CarouselView>("CVPref").RealizeItems()[0].Descendants().OfType<ListView>().Single().Items.Single());
+
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => page.FlagUser_Clicked(page, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            var members = loop.Run(() => APIService.GetPublicGroupMembers(u[0].id, groupId)).groupmembers;
+            Assert.Equal(4, members.Count);
+            Assert.Equal(u[0].id.ToString(), members.Single(m => m.memberId == u[1].id).memberFlagged);
+        }
+
+        // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
+        // the event; blocking a guest who is not a friend, from their profile, gives no error.
+        [Fact]
+        public void The_host_sees_the_matched_event_and_blocks_a_guest_who_is_not_a_friend()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(3));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => HostingTests.HostPrivateEvent(u[0].id, "Wine tasting", 8));
+            Guid groupId;
+            var store = fixture.Server.Store;
+            lock (store.Gate)
+            {
+                var g = store.AddPrivateGroup(eventId, u[0].id, 4);
+                foreach (var m in u.Skip(1)) g.AddMember(m.id, Guid.Empty);
+                groupId = g.id;
+            }
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var hosted = new OwnerGroupsViewModel();
+            var card = Assert.Single(loop.Run(() => hosted.ExecuteLoadOwnerGroupsCommand()));
+            loop.Post(() => hosted.OnOwnerGroupSelected(card));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var tab = Assert.IsType<OwnerDetailPagePostMatch>(Screen.TopPage());
+            Assert.Equal(("Wine tasting", "1 Main St", "An evening of board games with new people."),
+                (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
+            Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
+
+            var members = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = u[0].id }.LoadPrivateGroupDetails());
+            var profile = new ProfilePageUserGroupPrivate(AppSettings.DefaultProfilePicURL, u[2].id, members, groupId, u[0].id);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(profile));
+            Screen.Answers.Enqueue("Block");
+            loop.Post(() => profile.ToolbarItems.Single().Activate());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Empty(loop.Errors);
+            Assert.Contains(u[2].id, App.HasBlocked);
         }
     }
 }

@@ -7,6 +7,7 @@ using FenleRen.Services;
 using FenleRen.ViewModels;
 using FenleRen.Views;
 using Plugin.InAppBilling;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -55,6 +56,23 @@ namespace FenleRen.Tests
             Assert.False(await APIService.PublicEventRatingProcess(again));
             again.RatedUsers[0] = new User { id = Guid.NewGuid(), Rating = 4 };
             Assert.False(await APIService.PublicEventRatingProcess(again));
+        }
+
+        // At start the home page (ItemsPage) asks to rate the members of a past event's group, with their pictures.
+        [Fact]
+        public void After_a_public_event_the_home_page_asks_to_rate_the_others_with_their_pictures()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => GroupsTests.Users(2));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            new GroupsTests(fixture).PublicGroup(loop.Run(() => GroupsTests.PublicEvent("Trivia", -1)), u);
+            lock (fixture.Server.Store.Gate)
+                fixture.Server.Store.Users[u[1].id].user_picURL = AppSettings.DefaultProfilePicURL;
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var rating = PopupNavigation.Instance.PopupStack.OfType<PopUpPageRating>().Last();
+            var pic = (StreamImageSource)((RatingUsersViewModel)rating.BindingContext).EventUsers.Single().UserPicSource;
+            Assert.True(loop.Run(() => pic.Stream(System.Threading.CancellationToken.None)).Length > 0);
         }
 
         [Fact]
