@@ -139,6 +139,15 @@ namespace FenleRen.Tests
             Assert.Null(await APIService.GetAllPrivateEvents(host, city, "tx", "30", "Female", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"), Guid.Empty));
             Assert.Equal("Login again", CrossSettings.Current.GetValueOrDefault("ResponseCode", string.Empty));
             Assert.Equal(12, (await APIService.GetAllPublicEvents(Guid.Empty, city, "tx", DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"), Guid.Empty)).itemcount);   // browsing public events needs no login
+
+            // logged out: the keyword search finds the event and its details open
+            Preferences.Remove("access_token");
+            Preferences.Remove("user_id");
+            var found = Assert.Single(await vm.ExecuteLoadPublicEventsKeywordsCommand("11"));
+            CrossSettings.Current.AddOrUpdateValue("BrowseToEvent", found.id.ToString());
+            var detail = new ItemDetailViewModel();
+            await detail.LoadPublicEventId();
+            Assert.Equal(("Run 11", city), (detail.Name, detail.City));
         }
     }
 }

@@ -141,7 +141,7 @@ namespace FenleRen.Server.Controllers
         [AllowAnonymous, HttpGet("GetPublicEventsChuncksFilter/{**args}")]
         public IActionResult ChunksFilter(string args) => Browse(EventQuery.Args(args), filter: true, keywords: null);
 
-        [HttpGet("GetKeywordsPublicEvents/{**args}")]
+        [AllowAnonymous, HttpGet("GetKeywordsPublicEvents/{**args}")]
         public IActionResult Keywords(string args)
         {
             var a = EventQuery.Args(args);
@@ -213,11 +213,11 @@ namespace FenleRen.Server.Controllers
             return Ok(new { event_id = e.id });
         }
 
-        [HttpGet("GetPublicEventDetail/{**args}")]
+        [AllowAnonymous, HttpGet("GetPublicEventDetail/{**args}")]
         public IActionResult Detail(string args)
         {
             var a = EventQuery.Args(args);
-            var me = User.UserId();
+            var me = User.Identity.IsAuthenticated ? User.UserId() : Guid.Empty;   // a logged-out viewer has no friends here
             lock (store.Gate)
             {
                 if (!store.PublicEvents.TryGetValue(a.GetGuid("eventId"), out var e)) return NotFound();
