@@ -43,6 +43,15 @@ namespace FenleRen.Tests
             return id;
         }
 
+        // a sends b a friend request and b accepts; a is logged in after.
+        static async Task Befriend(Guid a, Guid b)
+        {
+            Assert.NotNull(await APIService.AddFriendList(a, b));
+            await As(b);
+            Assert.NotNull(await APIService.ConfirmFriendRequest(b, a));
+            await As(a);
+        }
+
         static async Task<Guid> PublicEvent(int days = 3) =>
             (await APIService.CreatePublicEvent(Guid.NewGuid(), "Jazz night", "Music", "1 Main St", "Austin", "TX", "08:00:00 PM", Day(days),
                 "Live jazz", 0, "Public", AppSettings.DefaultPublicEventPicURL)).event_id;
@@ -150,6 +159,38 @@ namespace FenleRen.Tests
             Assert.True(await APIService.CheckIsMatchedPrivateInterest(guest, ev.id));
             Assert.False(await APIService.CheckIsMatchedPrivateInterest(young, ev.id));   // 19 is under the host's 21
             Assert.Equal("no match found", (await APIService.PrivateMatching(host, ev.id, false)).message);
+        }
+
+        // As ItemDetailPage checks after a private interest: no list when the user comes alone, else the friends and the user.
+        [Fact]
+        public async Task Friends_credits_are_checked_for_the_friends_who_come_along()
+        {
+            var friend = await Login(credits: 0);
+            var ada = await Login();
+            Assert.True(await APIService.CheckEnoughFriendsCreditsPrivate(ada, null));
+            await Befriend(ada, friend);
+            Assert.False(await APIService.CheckEnoughFriendsCreditsPrivate(ada, friend + "," + ada));
+            lock (fixture.Server.Store.Gate) fixture.Server.Store.Users[friend].Credits = 1;
+            Assert.True(await APIService.CheckEnoughFriendsCreditsPrivate(ada, friend + "," + ada));
+        }
+
+        // As InterestDetailPage does: the user posts the invited friend's interest, then updates each one's preferences.
+        [Fact]
+        public async Task A_user_brings_a_friend_into_an_interest_and_updates_the_friend_groups_preferences()
+        {
+            var friend = await Login();
+            var ada = await Login();
+            await Befriend(ada, friend);
+            var ev = await PublicEvent();
+            await Interest(ada, ev, 25, 35);
+            var id = Guid.Parse(await APIService.InterestPublic(friend, ev, 2, friend + "," + ada, Guid.NewGuid(), "friend group", Women, 25, 35, 2, 4,
+                Day(0), Guid.Empty, "", "", "", true));
+            foreach (var user in new[] { ada, friend })
+                Assert.True(await APIService.UpdatePublicIntPref(user, ev, 28, 40, 3, 5, Women));
+
+            await As(friend);
+            var mine = (await APIService.GetPublicInterestDetail(friend, id)).SelectedPublicInterest;
+            Assert.Equal((28, 40, 3, 5), (mine.age_min, mine.age_max, mine.group_min, mine.group_max));
         }
     }
 }

@@ -49,19 +49,20 @@ namespace FenleRen.Server.Controllers
         }
 
         [HttpGet("CheckEnoughFriendsCreditsPublic/userId={userId}&friendsId={friendsId}")]
+        [HttpGet("CheckEnoughFriendsCreditsPublic/userId={userId}&friendsId=")]
         public IActionResult CheckEnoughFriendsCreditsPublic(Guid userId, string friendsId) => FriendsCredits(userId, friendsId);
 
         [HttpGet("CheckEnoughFriendsCreditsPrivate/userId={userId}&friendsId={friendsId}")]
+        [HttpGet("CheckEnoughFriendsCreditsPrivate/userId={userId}&friendsId=")]
         public IActionResult CheckEnoughFriendsCreditsPrivate(Guid userId, string friendsId) => FriendsCredits(userId, friendsId);
 
-        // "true" when every listed friend (comma list) of the user has at least one matching credit.
+        // "true" when every listed friend (comma list, which may hold the user too, or be empty) of the user has at least one matching credit.
         IActionResult FriendsCredits(Guid userId, string friendsId)
         {
             if (userId != User.UserId()) return Forbid();
             var ids = PrivateEventRecord.ParseFriends(friendsId);
-            if (ids.Count == 0) return BadRequest();
             lock (store.Gate)
-                return Bool(ids.All(id => store.AreFriends(userId, id) && store.Users.TryGetValue(id, out var f) && f.Credits >= 1));
+                return Bool(ids.All(id => (id == userId || store.AreFriends(userId, id)) && store.Users.TryGetValue(id, out var f) && f.Credits >= 1));
         }
     }
 
