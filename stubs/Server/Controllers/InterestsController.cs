@@ -112,8 +112,12 @@ namespace FenleRen.Server.Controllers
         [HttpPost("createinterestpublic")]
         public IActionResult CreateInterestPublic([FromBody] PublicInterestRecord b)
         {
-            if (b != null && b.user_id != User.UserId()) return Forbid();
-            lock (store.Gate) return Create(b);
+            lock (store.Gate)
+            {
+                // the caller's own interest, or that of a friend they bring along
+                if (b != null && b.user_id != User.UserId() && !store.AreFriends(User.UserId(), b.user_id)) return Forbid();
+                return Create(b);
+            }
         }
 
         // A friend's interest posted by the user who brings them along (same friend group and preferences).
@@ -255,10 +259,11 @@ namespace FenleRen.Server.Controllers
         IActionResult UpdatePref(PrefBody b, bool preMatched)
         {
             if (b == null) return BadRequest();
-            if (b.user_id != User.UserId()) return Forbid();
             if (b.age_min > 0 && b.age_max > 0 && b.age_min > b.age_max || b.group_min > 0 && b.group_max > 0 && b.group_min > b.group_max) return BadRequest();
             lock (store.Gate)
             {
+                // the caller's own preferences, or those of a friend (the app updates each one of a friend group)
+                if (b.user_id != User.UserId() && !store.AreFriends(User.UserId(), b.user_id)) return Forbid();
                 var mine = store.PublicInterestOf(b.user_id, b.public_event_id);
                 if (mine == null) return NotFound();
                 var all = preMatched && mine.PreMatched_Id != Guid.Empty
