@@ -80,6 +80,17 @@ namespace FenleRen.Tests
             Assert.True(await APIService.CheckIsMatchedPublicInterest(ada, ev));
             Assert.Equal(4, Credits(ada));
             Assert.Equal(4, Credits(bea));
+
+            // once both voted to close it, the group takes no one new, whoever runs the matching
+            var groupId = res.Group.groupmembers[0].GroupId;
+            Assert.Equal("Vote Recorded", await APIService.VoteClosePublicGroup(ada, groupId));
+            await As(bea);
+            Assert.Equal("Group Closed", await APIService.VoteClosePublicGroup(bea, groupId));
+            var cleo = await Login(age: 31);
+            await Interest(cleo, ev, 25, 35);
+            Assert.Equal("no match", (await APIService.PublicMatching(cleo, ev, false)).APIres);
+            await As(bea);
+            Assert.Equal("no match", (await APIService.PublicMatching(bea, ev, false)).APIres);
         }
 
         [Fact]

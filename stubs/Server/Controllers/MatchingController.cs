@@ -4,7 +4,7 @@
 // other's preferences (each one's gender in the other's gender list, each one's age in the other's age range, not
 // flagged or blocked by the other, test users only with test users) form a group once it reaches the largest minimum size any of
 // them asked for, and take more units up to the smallest maximum; a group already made for the event takes units that
-// fit all its members. When nothing fits strictly, a looser pass widens the age ranges by LooseYears and the sizes to
+// fit all its members, unless its members voted it closed. When nothing fits strictly, a looser pass widens the age ranges by LooseYears and the sizes to
 // the widest range ("extended matched", an "Extended" group). Private events: the host matches the users interested in
 // the event who fit the host's guest preferences (age, gender, friend groups allowed) into the event's one group, up to
 // the event's maximum size, created once the minimum size is reached. Each matched user pays one matching credit
@@ -94,7 +94,7 @@ namespace FenleRen.Server.Controllers
                 var myUnit = units.FirstOrDefault(u => u.Any(i => i.user_id == userId));
                 if (myUnit == null) return ("no match", null);
                 // join a group already made for the event
-                foreach (var g in groups.Where(g => g.Members.Count < g.Size))
+                foreach (var g in groups.Where(g => g.Members.Count < g.Size && !g.ClosedByVote))
                 {
                     var members = Members(g);
                     if (members.Count > 0 && Fits(store, members, myUnit, loose))
@@ -126,7 +126,7 @@ namespace FenleRen.Server.Controllers
             var added = false;
             foreach (var u in units)
             {
-                if (g.Members.Count + u.Count > g.Size || !Fits(store, members, u, loose)) continue;
+                if (g.ClosedByVote || g.Members.Count + u.Count > g.Size || !Fits(store, members, u, loose)) continue;
                 Join(store, g, u);
                 members.AddRange(u);
                 added = true;
