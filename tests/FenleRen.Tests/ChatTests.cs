@@ -13,6 +13,9 @@ namespace FenleRen.Tests
     [Collection("server")]
     public class ChatTests
     {
+        readonly ServerFixture fixture;
+        public ChatTests(ServerFixture fixture) { this.fixture = fixture; }
+
         // Two friends (A logged in last); returns the friendship id, which is their private chat room.
         static Guid Friends(UiLoop loop, out Guid a, out string aUid, out Guid b, out string bUid)
         {
@@ -29,14 +32,14 @@ namespace FenleRen.Tests
         }
 
         // What ProfilePageFriendTab and PrivateChatPage do when the friend's chat tab opens, for the logged-in user.
-        static ChatRoomViewModel OpenChat(UiLoop loop, Guid user, string name, Guid room)
+        static ChatRoomViewModel OpenChat(UiLoop loop, Guid user, string name, Guid room, string type = "FriendChatRoom")
         {
             var vm = new ChatRoomViewModel();
             vm.ConnectCommand.Execute(null);
             vm.UserId = user;
             vm.UserName = name;
             vm.UserPic = AppSettings.DefaultProfilePicURL;
-            vm.TypeChat = "FriendChatRoom";
+            vm.TypeChat = type;
             vm.ChatRoomId = room;
             vm.UpdateChatServiceProperties();
             vm.OnConnectedAsyncCommand.Execute(null);
@@ -77,6 +80,29 @@ namespace FenleRen.Tests
             loop.Run(() => chatB.GetPreviousMessages());
             var stored = chatB.MessageList.Single();
             Assert.Equal((live.id, "See you at eight", a), (stored.id, stored.messageContent, stored.senderId));
+
+            chatA.DisconnectCommand.Execute(null);
+            chatB.DisconnectCommand.Execute(null);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+        }
+
+        // As PublicGroupsDetailTab opens the group's chat: it joins the room and loads the history at once.
+        [Fact]
+        public void A_member_opening_the_group_chat_the_first_time_sees_the_earlier_messages()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => GroupsTests.Users(2));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var group = new GroupsTests(fixture).PublicGroup(loop.Run(() => GroupsTests.PublicEvent("Trivia night", 3)), u);
+            var chatA = OpenChat(loop, u[0].id, "Ada", group, "PublicGroupChatRoom");
+            chatA.SendingMessageContent = "Table by the window";
+            chatA.SendMessageCommand.Execute(null);
+            WaitFor(loop, () => chatA.MessageList.Any());
+
+            Thread.Sleep(1100);
+            Assert.True(loop.Run(() => APIService.Login(u[1].uid, "pw")));
+            var chatB = OpenChat(loop, u[1].id, "Bea", group, "PublicGroupChatRoom");
+            Assert.Equal("Table by the window", Assert.Single(chatB.MessageList).messageContent);
 
             chatA.DisconnectCommand.Execute(null);
             chatB.DisconnectCommand.Execute(null);

@@ -70,7 +70,8 @@ namespace FenleRen.Server.Controllers
                 return BadRequest();
             lock (store.Gate)
             {
-                if (!store.MayChatIn(userId, chatRoomId)) return Forbid();
+                // a group's members read its room even before their page joined it through the hub
+                if (!store.MayChatIn(userId, chatRoomId) && store.FindGroup(chatRoomId)?.Has(userId) != true) return Forbid();
                 var messages = store.ChatRooms.TryGetValue(chatRoomId, out var room)
                     ? room.Messages.Where(m => m.MessageDateTime < before).OrderByDescending(m => m.MessageDateTime).Take(PageSize).Reverse().ToList()
                     : new System.Collections.Generic.List<ChatMessageRecord>();
