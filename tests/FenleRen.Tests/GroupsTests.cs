@@ -92,6 +92,24 @@ namespace FenleRen.Tests
             Assert.False(await APIService.RemoveGroupOnly(u[0].id, groupId, "False"));
         }
 
+        // Two members came as friends: they leave together, once most of the two others flagged them.
+        [Fact]
+        public async Task Flagging_and_removing_a_member_follow_one_rule()
+        {
+            var u = await Users(4);
+            Assert.True(await APIService.Login(u[0].uid, "pw"));
+            var groupId = PublicGroup(await PublicEvent("Bowling", 2), u);
+            var friendGroup = Guid.NewGuid();
+            lock (fixture.Server.Store.Gate)
+                foreach (var m in u.Skip(2)) fixture.Server.Store.PublicGroups[groupId].Member(m.id).FriendGroupId = friendGroup;
+
+            Assert.False(await APIService.DeletePublicGroupMember(u[2].id, groupId));      // one flag is not most: refused, no flag kept
+            Assert.Equal("flagged but not deleted", await APIService.FlagPublicGroupMember(u[0].id, groupId, u[2].id));
+            Assert.True(await APIService.Login(u[1].uid, "pw"));
+            Assert.Equal("flagged and deleted", await APIService.FlagPublicGroupMember(u[1].id, groupId, u[3].id));
+            Assert.Equal(new[] { u[0].id, u[1].id }.OrderBy(x => x), (await APIService.GetPublicGroupMembers(u[1].id, groupId)).groupmembers.Select(m => m.memberId).OrderBy(x => x));
+        }
+
         [Fact]
         public async Task The_host_sees_flags_and_removes_guests_of_a_private_group()
         {

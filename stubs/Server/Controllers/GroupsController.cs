@@ -144,7 +144,15 @@ namespace FenleRen.Server.Controllers
             }
         }
 
-        // A member flags another: removed once most of the other members flagged them.
+        // A member who came with friends leaves with them.
+        static List<GroupMember> WithFriends(GroupRecord g, GroupMember m) =>
+            m.FriendGroupId == Guid.Empty ? new List<GroupMember> { m } : g.Members.Where(x => x.FriendGroupId == m.FriendGroupId).ToList();
+
+        // The one rule of flagging and removing: most of the other members flagged them (the caller's flag counted).
+        static bool MostFlagged(GroupRecord g, List<GroupMember> friends, Guid caller) =>
+            friends.SelectMany(x => x.FlaggedBy).Append(caller).Distinct().Count() * 2 > g.Members.Count - friends.Count;
+
+        // A member flags another: removed (with their friends) once most of the other members flagged them.
         [HttpPost("FlagPublicGroupMember/userId={userId}&groupId={groupId}&memberId={memberId}")]
         public IActionResult FlagPublicGroupMember(Guid userId, Guid groupId, Guid memberId)
         {
@@ -155,9 +163,10 @@ namespace FenleRen.Server.Controllers
                 var m = g.Member(memberId);
                 if (!g.Has(userId) || m == null || memberId == userId) return BadRequest();
                 if (!m.FlaggedBy.Add(userId)) return Content("user already flagged", "text/plain");
-                if (m.FlaggedBy.Count * 2 > g.Members.Count - 1)
+                var friends = WithFriends(g, m);
+                if (MostFlagged(g, friends, userId))
                 {
-                    store.RemoveFromGroup(g, new[] { memberId }, deleteInterest: false, flagged: true);
+                    store.RemoveFromGroup(g, friends.Select(x => x.UserId).ToList(), deleteInterest: false, flagged: true);
                     return Content("flagged and deleted", "text/plain");
                 }
                 return Content("flagged but not deleted", "text/plain");
@@ -175,12 +184,10 @@ namespace FenleRen.Server.Controllers
                 var m = g.Member(memberId);
                 if (m == null && g.Removed.Contains(memberId) && g.Has(caller)) return Ok();   // already removed with their friends
                 if (!g.Has(caller) || m == null || memberId == caller) return BadRequest();
-                m.FlaggedBy.Add(caller);
                 // a member who came with friends leaves with them (the app calls this once per friend)
-                var friends = m.FriendGroupId == Guid.Empty ? new List<GroupMember> { m } : g.Members.Where(x => x.FriendGroupId == m.FriendGroupId).ToList();
+                var friends = WithFriends(g, m);
                 if (friends.Any(x => x.UserId == caller)) return BadRequest();
-                var flags = friends.SelectMany(x => x.FlaggedBy).Distinct().Count();
-                if (flags * 2 < g.Members.Count - friends.Count) return StatusCode(403);
+                if (!MostFlagged(g, friends, caller)) return StatusCode(403);
                 store.RemoveFromGroup(g, friends.Select(x => x.UserId).ToList(), deleteInterest: false, flagged: true);
                 return Ok();
             }
