@@ -15,6 +15,7 @@ namespace FenleRen.Server
             ["kadwi.credits.three"] = (5, 8.99f), ["kadwi.credits.three.ios"] = (5, 8.99f),
         };
         public const int RefCodeCredits = 1;   // what the code's owner and the new user each get when a code is used
+        public const int RefCodeMaxCredits = 5;   // the most a code's owner gets from it ("1 credit per account created (max 5 credits)")
 
         public readonly List<TransactionRecord> Transactions = new List<TransactionRecord>();
         public readonly Dictionary<string, Guid> RefCodes = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);

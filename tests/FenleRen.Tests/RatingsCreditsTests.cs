@@ -123,6 +123,12 @@ namespace FenleRen.Tests
             Assert.False(await APIService.UseRefCode(newId, "nosuchcode"));
             lock (fixture.Server.Store.Gate)
                 Assert.Equal((1, 1), (fixture.Server.Store.Users[ownerId].Credits, fixture.Server.Store.Users[newId].Credits));
+
+            // the code earns its owner at most 5 credits: a sixth new user still gets theirs, the owner no sixth
+            for (var i = 0; i < 5; i++)
+                Assert.True(await APIService.UseRefCode((await AccountTests.RegisterUser("pw")).id, code));
+            lock (fixture.Server.Store.Gate)
+                Assert.Equal(5, fixture.Server.Store.Users[ownerId].Credits);
         }
     }
 }

@@ -97,7 +97,7 @@ namespace FenleRen.Server.Controllers
             }
         }
 
-        // A new user names a friend's code once: both get a matching credit.
+        // A new user names a friend's code once: both get a matching credit, the code's owner up to RefCodeMaxCredits.
         [AllowAnonymous, HttpPost("UseRefCode/userId={userId}&refCode={refCode}")]
         public IActionResult UseRefCode(Guid userId, string refCode)
         {
@@ -107,9 +107,10 @@ namespace FenleRen.Server.Controllers
                 if (!store.RefCodes.TryGetValue((refCode ?? "").Trim(), out var ownerId) || !store.Users.TryGetValue(ownerId, out var owner)) return NotFound();
                 if (ownerId == userId) return BadRequest();
                 if (store.RefCodeUsedBy.ContainsKey(userId)) return Conflict();
+                var earned = store.RefCodeUsedBy.Values.Count(c => store.RefCodes.TryGetValue(c, out var o) && o == ownerId) * Store.RefCodeCredits;
                 store.RefCodeUsedBy[userId] = refCode.Trim();
                 u.Credits += Store.RefCodeCredits;
-                owner.Credits += Store.RefCodeCredits;
+                if (earned < Store.RefCodeMaxCredits) owner.Credits += Store.RefCodeCredits;
                 return Ok();
             }
         }
