@@ -49,19 +49,20 @@ namespace FenleRen.Server.Controllers
         }
 
         [HttpGet("CheckEnoughFriendsCreditsPublic/userId={userId}&friendsId={friendsId}")]
+        [HttpGet("CheckEnoughFriendsCreditsPublic/userId={userId}&friendsId=")]
         public IActionResult CheckEnoughFriendsCreditsPublic(Guid userId, string friendsId) => FriendsCredits(userId, friendsId);
 
         [HttpGet("CheckEnoughFriendsCreditsPrivate/userId={userId}&friendsId={friendsId}")]
+        [HttpGet("CheckEnoughFriendsCreditsPrivate/userId={userId}&friendsId=")]
         public IActionResult CheckEnoughFriendsCreditsPrivate(Guid userId, string friendsId) => FriendsCredits(userId, friendsId);
 
-        // "true" when every listed friend (comma list) of the user has at least one matching credit.
+        // "true" when every listed friend (comma list, which may hold the user too, or be empty) of the user has at least one matching credit.
         IActionResult FriendsCredits(Guid userId, string friendsId)
         {
             if (userId != User.UserId()) return Forbid();
             var ids = PrivateEventRecord.ParseFriends(friendsId);
-            if (ids.Count == 0) return BadRequest();
             lock (store.Gate)
-                return Bool(ids.All(id => store.AreFriends(userId, id) && store.Users.TryGetValue(id, out var f) && f.Credits >= 1));
+                return Bool(ids.All(id => (id == userId || store.AreFriends(userId, id)) && store.Users.TryGetValue(id, out var f) && f.Credits >= 1));
         }
     }
 
@@ -96,7 +97,7 @@ namespace FenleRen.Server.Controllers
             }
         }
 
-        // A new user names a friend's code once: both get a matching credit.
+        // A new user names a friend's code once: both get a matching credit, the code's owner up to RefCodeMaxCredits.
         [AllowAnonymous, HttpPost("UseRefCode/userId={userId}&refCode={refCode}")]
         public IActionResult UseRefCode(Guid userId, string refCode)
         {
@@ -106,9 +107,10 @@ namespace FenleRen.Server.Controllers
                 if (!store.RefCodes.TryGetValue((refCode ?? "").Trim(), out var ownerId) || !store.Users.TryGetValue(ownerId, out var owner)) return NotFound();
                 if (ownerId == userId) return BadRequest();
                 if (store.RefCodeUsedBy.ContainsKey(userId)) return Conflict();
+                var earned = store.RefCodeUsedBy.Values.Count(c => store.RefCodes.TryGetValue(c, out var o) && o == ownerId) * Store.RefCodeCredits;
                 store.RefCodeUsedBy[userId] = refCode.Trim();
                 u.Credits += Store.RefCodeCredits;
-                owner.Credits += Store.RefCodeCredits;
+                if (earned < Store.RefCodeMaxCredits) owner.Credits += Store.RefCodeCredits;
                 return Ok();
             }
         }
