@@ -100,7 +100,7 @@ namespace FenleRen.Tests
             CrossSettings.Current.AddOrUpdateValue("BrowseToEvent", created.id.ToString());
             var detail = new ItemDetailViewModel();
             await detail.LoadPrivateEventId();
-            Assert.Equal(("Rooftop drinks", "Host40", host, 25, 35), (detail.Name, detail.OwnerName, detail.OwnerId, detail.AgeMin, detail.AgeMax));
+            Assert.Equal(("Rooftop drinks", "Host40", host, 25, 35, "07:00 PM"), (detail.Name, detail.OwnerName, detail.OwnerId, detail.AgeMin, detail.AgeMax, detail.Time));
             Assert.Equal("Female\nNon-binary", detail.GenderList);
         }
 

@@ -380,7 +380,7 @@ namespace FenleRen.ViewModels
                     City = response.selectedevent.private_event_City;
                     State = response.selectedevent.private_event_State;
                     if (response.selectedevent.private_event_Time.Length > 6 && response.selectedevent.private_event_Time.Contains(" "))
-                        Time = response.selectedevent.private_event_Time.Substring(0, 5);
+                        Time = response.selectedevent.private_event_Time.Substring(0, 5) + " " + response.selectedevent.private_event_Time.Split(' ')[1];
                     else
                         Time = response.selectedevent.private_event_Time;
                     if (response.selectedevent.private_event_Day.Contains(" "))
