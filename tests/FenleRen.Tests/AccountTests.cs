@@ -123,6 +123,24 @@ namespace FenleRen.Tests
             Assert.DoesNotContain(Shell.Current.Items, i => i.Title == "Logout");
         }
 
+        // After a sign-up the LoginPage is shown in a NavigationPage of its own; logging in there opens the shell.
+        [Fact]
+        public void Login_on_the_page_shown_after_sign_up_opens_the_shell()
+        {
+            var loop = UiLoop.Install();
+            var (_, uniqueId) = loop.Run(() => RegisterUser("pw"));
+            new App().SendStart();
+            var login = new Views.LoginPage();
+            loop.Run(() => Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(login)));
+            login.FindByName<Entry>("EntUniqueID").Text = uniqueId;
+            login.FindByName<Entry>("EntPassword").Text = "pw";
+            var button = login.FindByName<Frame>("btnLogin");
+            loop.Post(() => ((TapGestureRecognizer)button.GestureRecognizers[0]).SendTapped(button));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(loop.Errors);
+            Assert.Contains(((Shell)Application.Current.MainPage).Items, i => i.Title == "Logout");
+        }
+
         // ProfilePage: contact details (city from the city search), tastes, password and security questions.
         [Fact]
         public void Profile_updates_contact_tastes_password_and_security_questions()

@@ -5,6 +5,7 @@ using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using Plugin.Settings;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -82,7 +83,7 @@ namespace FenleRen.Tests
         }
 
         [Fact]
-        public void A_private_event_without_min_age_is_refused_and_one_without_min_group_size_takes_the_smallest()
+        public void A_private_event_without_min_group_size_is_refused_without_ages_or_gender_answer_and_takes_the_smallest()
         {
             var loop = UiLoop.Install();
             var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
@@ -99,7 +100,6 @@ namespace FenleRen.Tests
             page.FindByName<Entry>("EventTitle").Text = "Board games";
             page.FindByName<Editor>("Description").Text = "An evening of board games and snacks with new people from town.";
             page.FindByName<Entry>("EventPrice").Text = "10";
-            page.FindByName<Entry>("MaxAgePicker").Text = "60";
             page.FindByName<Picker>("MaxSizePicker").SelectedIndex = 2;
             page.FindByName<Picker>("MinSizePicker").SelectedIndex = 0;
             var warning = page.FindByName<Label>("FinalWarning");
@@ -114,6 +114,23 @@ namespace FenleRen.Tests
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             Assert.Equal("Some information is missing", warning.Text);
             page.FindByName<Entry>("MinAgePicker").Text = "25";
+            warning.Text = null;
+            create.SendClicked();                                            // no min group size nor max age
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Some information is missing", warning.Text);
+            page.FindByName<Entry>("MaxAgePicker").Text = "20";
+            create.SendClicked();                                            // max age under min age
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Max age must be larger than Min age!", page.FindByName<Label>("MaxAgeWarning").Text);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            page.FindByName<Entry>("MaxAgePicker").Text = "60";
+            CrossSettings.Current.AddOrUpdateValue("SelectedGender", "");
+            Screen.Answers.Enqueue("Go back");
+            create.SendClicked();                                            // no gender preferences: go back
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Empty(loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents);
+            CrossSettings.Current.AddOrUpdateValue("SelectedGender", "[\"Female\"]");
             create.SendClicked();                                            // no min group size
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             var created = loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();

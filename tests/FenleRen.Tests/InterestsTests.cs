@@ -254,6 +254,26 @@ namespace FenleRen.Tests
                 Assert.Equal("Sporting events", Assert.Single(shown).EventType);
             }
 
+            // The browse page: its first type list names the types as the events carry them, and the filter lists that type.
+            [Fact]
+            public void Browsing_filtered_by_type_from_the_first_type_list_shows_events_of_that_type()
+            {
+                var loop = UiLoop.Install();
+                loop.Run(() => outer.Login());
+                foreach (var type in new[] { "Sporting events", "Music" })
+                    loop.Run(() => PublicEvent(days: 0, type: type));
+                new App().SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var page = (ContentPage)Shell.Current.CurrentPage;
+                page.FindByName<Picker>("TypePicker").SelectedItem = "Sporting events";
+                var apply = page.FindByName<Frame>("ButtonApplyFilters");
+                loop.Post(() => ((TapGestureRecognizer)apply.GestureRecognizers[0]).SendTapped(apply));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var shown = page.FindByName<ListView>("CollectionPublicEvents").ItemsSource.Cast<CollectionPublicEvents>().ToList();
+                Assert.NotEmpty(shown);
+                Assert.All(shown, e => Assert.Equal("Sporting events", e.type));
+            }
+
             // A past private interest shows the event's price, as its view model loads it.
             [Fact]
             public void A_past_private_interest_shows_the_event_price()

@@ -85,7 +85,7 @@ namespace FenleRen.Views
                     btnLogin.IsEnabled = true;
                     
                     App.Current.MainPage = new AppShell();
-                    Navigation.RemovePage(this);
+                    try { Navigation.RemovePage(this); } catch { };
                     CrossSettings.Current.AddOrUpdateValue("ResponseCode", "", null);
                     IsBusy = false;
 

@@ -340,7 +340,7 @@ namespace FenleRen.Views
                                     var prompted_min_value = (Int32)MinSizePicker.ItemsSource[defaultfriendgroupsize];
                                     if (CrossSettings.Current.Contains("EventType") & CrossSettings.Current.Contains("EventAddress") & CrossSettings.Current.Contains("EventCity") & CrossSettings.Current.Contains("EventState"))
                                     {
-                                        if (EntCitySearch.Text.Length > 1 & !String.IsNullOrEmpty(CrossSettings.Current.GetValueOrDefault("EventType", String.Empty)) & EventDateFired == "true" & EventTimeFired == "true" & String.IsNullOrEmpty(GroupSizeWarning.Text) & String.IsNullOrEmpty(MinAgeWarning.Text) & String.IsNullOrEmpty(MaxAgeWarning.Text) & !String.IsNullOrEmpty(Description.Text) & !String.IsNullOrEmpty(EventTitle.Text) & (EventTitle.Text != "Event Name") & EventPrice.Text != null & selectedvalue >= prompted_min_value & MinAgePicker.Text != null && Int32.Parse(MinAgePicker.Text) > 17)
+                                        if (EntCitySearch.Text.Length > 1 & !String.IsNullOrEmpty(CrossSettings.Current.GetValueOrDefault("EventType", String.Empty)) & EventDateFired == "true" & EventTimeFired == "true" & String.IsNullOrEmpty(GroupSizeWarning.Text) & String.IsNullOrEmpty(MinAgeWarning.Text) & String.IsNullOrEmpty(MaxAgeWarning.Text) & !String.IsNullOrEmpty(Description.Text) & !String.IsNullOrEmpty(EventTitle.Text) & (EventTitle.Text != "Event Name") & EventPrice.Text != null & selectedvalue >= prompted_min_value & MinAgePicker.Text != null & MaxAgePicker.Text != null && Int32.Parse(MinAgePicker.Text) > 17)
                                         {
                                             if (CrossSettings.Current.GetValueOrDefault("SelectedGender", String.Empty) == "" | CrossSettings.Current.GetValueOrDefault("SelectedGender", String.Empty) == null)
                                             {
@@ -379,6 +379,7 @@ namespace FenleRen.Views
                                                     if (private_event_agemax < 18)
                                                     {
                                                         MinAgeWarning.Text = "Guests must be at least 18!";
+                                                        try { await Navigation.PopPopupAsync(); } catch { };
                                                         Content.IsEnabled = true;
 
                                                         return;
@@ -390,6 +391,7 @@ namespace FenleRen.Views
                                                     if (private_event_agemin < private_event_agemax)
                                                     {
                                                         MaxAgeWarning.Text = "Max age must be larger than Min age!";
+                                                        try { await Navigation.PopPopupAsync(); } catch { };
                                                         Content.IsEnabled = true;
 
                                                         return;
@@ -468,6 +470,14 @@ namespace FenleRen.Views
                                                         }
                                                     }
                                                 }
+                                                else
+                                                {
+                                                    Content.IsEnabled = true;
+                                                    {
+                                                        try { await Navigation.PopPopupAsync(); } catch { };
+                                                        await Navigation.PopAsync();
+                                                    }
+                                                }
                                             }
                                             else
                                             {
@@ -502,6 +512,7 @@ namespace FenleRen.Views
                                                 if (private_event_agemin < 18)
                                                 {
                                                     MinAgeWarning.Text = "Guests must be at least 18!";
+                                                    try { await Navigation.PopPopupAsync(); } catch { };
                                                     Content.IsEnabled = true;
 
                                                     return;
@@ -513,6 +524,7 @@ namespace FenleRen.Views
                                                 if (private_event_agemax < private_event_agemin)
                                                 {
                                                     MaxAgeWarning.Text = "Max age must be larger than Min age!";
+                                                    try { await Navigation.PopPopupAsync(); } catch { };
                                                     Content.IsEnabled = true;
 
                                                     return;

@@ -80,7 +80,7 @@ namespace FenleRen.Views
 
 			rbtn8.IsVisible = true;
 			rbtn8.Content = $"Sporting events";
-			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sports") { rbtn8.IsChecked = true; }
+			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sporting events") { rbtn8.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn8);
 
 			rbtn9.IsVisible = true;
@@ -141,7 +141,7 @@ namespace FenleRen.Views
 				ListofTypes.Children.Add(rbtn7);
 
 				rbtn8.IsVisible = true;
-				rbtn8.Content = $"Sports";
+				rbtn8.Content = $"Sporting events";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sporting events") { rbtn8.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn8);
 

@@ -95,11 +95,12 @@ namespace Xamarin.Forms
             AddLogicalChild(page);
         }
 
-        // Removing the only page is ignored (Xamarin.Forms would throw, e.g. when a logged-in page removes itself).
+        // Removing the root page while it is shown throws, as Xamarin.Forms does.
         void INavigationHost.RemovePage(Page page)
         {
             int i = stack.IndexOf(page);
-            if (i < 0 || stack.Count == 1) return;
+            if (i == 0 && stack.Count == 1) throw new InvalidOperationException("Cannot remove root page when it is also the currently displayed page.");
+            if (i < 0) return;
             stack.RemoveAt(i);
             if (i == stack.Count)
             {

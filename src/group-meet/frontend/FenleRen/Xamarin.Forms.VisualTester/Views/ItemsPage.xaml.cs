@@ -355,7 +355,7 @@ namespace FenleRen.Views
             picker.ItemsSource = new string[]
             {
                 "Music", "Bars", "Clubbing", "Restaurants", "Comedy", "Outdoors", "Movies", "Arts",
-                "Community", "Group Classes", "Sports", "Parks", "Book clubs", "Festivals", "Other"
+                "Community", "Group classes", "Sporting events", "Parks", "Book clubs", "Festivals", "Other"
             };
             stackLayout9.Children.Add(picker);
             var boxView4 = new BoxView
