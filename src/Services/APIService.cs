@@ -411,7 +411,7 @@ namespace FenleRen.Services
 
             if (Device.RuntimePlatform == "Android")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -438,7 +438,7 @@ namespace FenleRen.Services
             }
             else if (Device.RuntimePlatform == "iOS")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -465,7 +465,7 @@ namespace FenleRen.Services
             }
             else
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "types=(cities)&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -656,7 +656,7 @@ namespace FenleRen.Services
 
             if (Device.RuntimePlatform == "Android")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -683,7 +683,7 @@ namespace FenleRen.Services
             }
             else if (Device.RuntimePlatform == "iOS")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -710,7 +710,7 @@ namespace FenleRen.Services
             }
             else
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&types=geocode" + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -758,7 +758,7 @@ namespace FenleRen.Services
 
             if (Device.RuntimePlatform == "Android")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey_Android + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -785,7 +785,7 @@ namespace FenleRen.Services
             }
             else if (Device.RuntimePlatform == "iOS")
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey_iOS + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -812,7 +812,7 @@ namespace FenleRen.Services
             }
             else
             {
-                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + userinput + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
+                HttpRequestMessage googleRequest = new HttpRequestMessage(HttpMethod.Get, AppSettings.GoogleApiUrl + "&input=" + Uri.EscapeDataString(userinput) + "&key=" + AppSettings.GoogleMapsAPIKey + "&sessiontoken=" + sessiontoken);
 
                 HttpResponseMessage googleResponse = await httpClient.SendAsync(googleRequest, HttpCompletionOption.ResponseContentRead, cancellation_token);
 
@@ -1366,7 +1366,7 @@ namespace FenleRen.Services
             HttpClient httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
 
-            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_event/" + "GetKeywordsPublicEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + keywords);
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/public_event/" + "GetKeywordsPublicEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + Uri.EscapeDataString(keywords));
             var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
             var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
@@ -1686,7 +1686,7 @@ namespace FenleRen.Services
             HttpClient httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", access_token);
 
-            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetKeywordsPrivateEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Age=" + user_Age + "&Gender=" + user_Gender + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + keywords);
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/private_event/" + "GetKeywordsPrivateEvents/" + "userId=" + userId.ToString() + "&City=" + user_City + "&State=" + user_State + "&Age=" + user_Age + "&Gender=" + user_Gender + "&Date=" + date + "&id=" + id.ToString() + "&keywords=" + Uri.EscapeDataString(keywords));
             var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
             var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 

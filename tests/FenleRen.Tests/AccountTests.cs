@@ -109,6 +109,22 @@ namespace FenleRen.Tests
             Assert.False(await APIService.Login(uniqueId, "old-pw"));
         }
 
+        // A user id holding '#' reaches the server whole: Forgot password asks its own questions and the friend search finds
+        // that user, not the one whose id is the part before the '#'.
+        [Fact]
+        public async Task A_user_id_with_a_hash_is_sent_whole()
+        {
+            var (_, uniqueId) = await RegisterUser("pw");
+            var id = Guid.NewGuid();
+            Assert.True(await APIService.Register(id, "Bea", uniqueId + "#2", "bea@example.org", "pw", "user", 28, "Female", "Austin", "placeholder", "TX",
+                "I like long walks, board games and going to concerts with new people around town.", "", "", "", "", "", "", "", "", "", "", "",
+                "", "Your first school?", "Elm", "Your first car?", "Beetle", 1, DateTime.Now.ToString()));
+
+            Assert.Equal("Your first school?", (await APIService.UserGetSecQ(uniqueId + "#2")).SecQ1);
+            Assert.True(await APIService.Login(uniqueId, "pw"));
+            Assert.Equal(id, (await APIService.FindFriend(Guid.Parse(Preferences.Get("user_id", string.Empty)), uniqueId + "#2")).friendfound.Single().friend_id);
+        }
+
         // The flyout's Logout opens the login page, which logs the user out: the flyout then offers to log in.
         [Fact]
         public void Log_out_turns_the_flyout_item_into_login()
@@ -216,6 +232,8 @@ namespace FenleRen.Tests
             Assert.Equal(new[] { "Austin, TX, USA" }, (await APIService.GoogleLocation("AUS")).predictions.Select(p => p.description));
             Assert.Equal(new[] { "12 Congress Avenue, Austin, TX, USA", "12 Congress Street, Portland, ME, USA" },
                 (await APIService.GoogleLocationAddress("12 cong")).predictions.Select(p => p.description));
+            // an address with a '#' (a suite) is searched as typed, with the key that follows it
+            Assert.Equal("ZERO_RESULTS", (await APIService.GoogleLocationAddress("12 Congress Avenue #4")).status);
             var none = await APIService.GoogleLocation("Zzyzx");
             Assert.Equal(("ZERO_RESULTS", 0), (none.status, none.predictions.Count));
 

@@ -79,6 +79,18 @@ namespace FenleRen.Tests
             Assert.Equal(("Jazz night", "Music", city, "1 Main St"), (detail.Name, detail.Type, detail.City, detail.Address));
         }
 
+        // Keywords are sent as typed: "C#" finds the event that names it, not every event holding a "c".
+        [Fact]
+        public async Task Keywords_with_a_hash_are_searched_whole()
+        {
+            var city = "Elgin" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            await SignedIn();
+            Assert.NotNull(await Public("C# meetup", "Community", city, 1, 18));
+            Assert.NotNull(await Public("Comedy club", "Comedy", city, 1, 20));
+
+            Assert.Equal(new[] { "C# meetup" }, (await Browser(city).ExecuteLoadPublicEventsKeywordsCommand("C#")).Select(e => e.name));
+        }
+
         [Fact]
         public async Task Private_events_are_listed_to_guests_who_fit_the_hosts_age_and_gender()
         {

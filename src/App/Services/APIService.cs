@@ -585,7 +585,7 @@ namespace FenleRen.Services
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             var json = string.Empty;
 
-            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/getusersecq/UniqUserID="+UniqUserID);
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/getusersecq/UniqUserID="+Uri.EscapeDataString(UniqUserID));
             var reply = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
             json = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
 
@@ -692,7 +692,7 @@ namespace FenleRen.Services
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             
             //call api to find the friend
-            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/findfriends/userId=" + userId.ToString() + "&friend_UniqID=" + FriendsModel.user_UniqueId);
+            var request = new HttpRequestMessage(HttpMethod.Get, AppSettings.ApiUrl + "api/user/findfriends/userId=" + userId.ToString() + "&friend_UniqID=" + Uri.EscapeDataString(FriendsModel.user_UniqueId));
             var reply = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead);
             var json = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
 
