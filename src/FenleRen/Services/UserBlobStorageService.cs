@@ -255,8 +255,8 @@ namespace FenleRen.Services
                 }
                 if (foldertype.Contains("other"))
                 {
-                    //Get All Items For The User Anyway
-                    result = await userblobContainer.ListBlobsSegmentedAsync(userId.ToString() + "/other/", continuationToken);
+                    //Get The Items Of That Picture's Folder (other/pic1 ... other/pic4)
+                    result = await userblobContainer.ListBlobsSegmentedAsync(userId.ToString() + "/" + foldertype + "/", continuationToken);
                 }
                 if (foldertype == "all")
                 {
