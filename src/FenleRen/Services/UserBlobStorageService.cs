@@ -358,7 +358,8 @@ namespace FenleRen.Services
                                     var newBlob = userblobContainer.GetBlockBlobReference(oldBlobName.Replace(oldextension, newextension));
                                     if(oldBlob != null && newBlob != null)
                                     {
-                                        await newBlob.StartCopyAsync(oldBlob).ContinueWith(async u => await oldBlob.DeleteIfExistsAsync());
+                                        await newBlob.StartCopyAsync(oldBlob);
+                                        await oldBlob.DeleteIfExistsAsync();
                                     }
 
                                 }
