@@ -2,11 +2,6 @@ using System.Collections.Generic;
 
 namespace FenleRen.Models
 {
-    public class GoogleLocation
-    {
-        public string userinput { get; set; }
-    }
-
     public class Prediction
     {
         public string description { get; set; }

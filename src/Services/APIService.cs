@@ -25,9 +25,6 @@ namespace FenleRen.Services
 
             var access_token = Preferences.Get("access_token", string.Empty);
 
-            FriendsList I = new FriendsList();
-            I.invitee_id = userId;
-            I.invited_id = FriendId;
 
 
             if (!APIService.IsConnected())
@@ -393,9 +390,6 @@ namespace FenleRen.Services
         #region Google
         public static async Task<RootObject> GoogleLocation(string userinput)
         {
-            GoogleLocation model = new GoogleLocation();
-            model.userinput = userinput;
-
             if (!APIService.IsConnected())
             {
                 return null;
@@ -420,7 +414,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -447,7 +440,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -474,7 +466,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -638,9 +629,6 @@ namespace FenleRen.Services
 
         public static async Task<RootObject> GoogleLocationCity(string userinput)
         {
-            GoogleLocation model = new GoogleLocation();
-            model.userinput = userinput;
-
             CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromMinutes(2));
             var cancellation_token = cts.Token; // you will need this to cancel the operation
 
@@ -665,7 +653,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -692,7 +679,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -719,7 +705,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -740,9 +725,6 @@ namespace FenleRen.Services
 
         public static async Task<RootObject> GoogleLocationAddress(string userinput)
         {
-            GoogleLocation model = new GoogleLocation();
-            model.userinput = userinput;
-
             CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromMinutes(2));
             var cancellation_token = cts.Token; // you will need this to cancel the operation
 
@@ -767,7 +749,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -794,7 +775,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);
@@ -821,7 +801,6 @@ namespace FenleRen.Services
                 if (!GooglejsonResult.Equals(String.Empty))
                 {
 
-                    RootObject googlePredictionData = new RootObject();
                     try
                     {
                         return JsonConvert.DeserializeObject<RootObject>(GooglejsonResult);

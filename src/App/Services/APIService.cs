@@ -730,9 +730,6 @@ namespace FenleRen.Services
             var token = Preferences.Get("access_token", string.Empty);
 
 
-            FriendsList postFriends = new FriendsList();
-            postFriends.invitee_id = userId;
-            postFriends.invited_id = FriendId;
 
             //check if internet
             if (!IsConnected())
@@ -790,9 +787,6 @@ namespace FenleRen.Services
             var token = Preferences.Get("access_token", string.Empty);
 
 
-            FriendsList postFriends = new FriendsList();
-            postFriends.invitee_id = userId;
-            postFriends.invited_id = FriendId;
 
             //check if internet
             if (!IsConnected())
@@ -857,9 +851,6 @@ namespace FenleRen.Services
             var token = Preferences.Get("access_token", string.Empty);
 
 
-            FriendsList postFriends = new FriendsList();
-            postFriends.invitee_id = userId;
-            postFriends.invited_id = FriendId;
 
             //check if internet
             if (!IsConnected())
@@ -965,9 +956,6 @@ namespace FenleRen.Services
             var token = Preferences.Get("access_token", string.Empty);
 
 
-            FriendsList postFriends = new FriendsList();
-            postFriends.invitee_id = userId;
-            postFriends.invited_id = FriendId;
 
             //check if internet
             if (!IsConnected())
