@@ -22,7 +22,7 @@ namespace FenleRen.Services
             if (!_actionMappings.TryGetValue(action, out var mappedAction))
                 return;
 
-            var eceptions = new List<Exception>();
+            var exceptions = new List<Exception>();
 
             //Raise the event for each observer, collecting all exceptions that occured
             foreach (var handler in ActionTriggered?.GetInvocationList())
@@ -33,12 +33,12 @@ namespace FenleRen.Services
                 }
                 catch (Exception e)
                 {
-                    eceptions.Add(e);
+                    exceptions.Add(e);
                 }
             }
 
-            if (eceptions.Any())
-                throw new AggregateException(eceptions);
+            if (exceptions.Any())
+                throw new AggregateException(exceptions);
         }
 
         #endregion
