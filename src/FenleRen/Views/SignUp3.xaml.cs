@@ -505,7 +505,7 @@ namespace FenleRen.Views
                     ActivityIndicator.IsRunning = false;
                     TabbedPage tabs = (TabbedPage)(this.Parent as SignUpTab);
                     tabs.CurrentPage = tabs.Children[0];
-
+                    return;
                 }
 
             }
