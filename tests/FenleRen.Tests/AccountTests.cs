@@ -92,6 +92,66 @@ namespace FenleRen.Tests
             Assert.Equal("What was your childhood nickname?", profile.SecQ1);
         }
 
+        // A picture file as the gallery hands it over, told apart by its last byte.
+        internal static string PictureFile(char mark)
+        {
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kadwi-" + Guid.NewGuid().ToString("N") + ".png");
+            System.IO.File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==").Append((byte)mark).ToArray());
+            return path;
+        }
+
+        // The marks of a user's other pictures in blob storage (Azurite), in their order on the profile.
+        internal static string OtherPictures(UiLoop loop, Guid id) => new string(loop.Run(() => UserBlobStorageService.GetSingleUserBlob(id, "other"))
+            .Select(p => (char)loop.Run(() => new System.Net.Http.HttpClient().GetByteArrayAsync(p.ImageURL)).Last()).ToArray());
+
+        // SignUp3 (pictures in Azurite): a user ID taken meanwhile stops the sign-up; the account gets the pictures shown, not a deleted one.
+        [Fact]
+        public void Sign_up_stops_at_a_taken_user_id_and_uploads_the_pictures_shown()
+        {
+            var loop = UiLoop.Install();
+            var (_, takenId) = loop.Run(() => RegisterUser("pw"));
+            new App().SendStart();
+            var tabs = new Views.SignUpTab();
+            loop.Run(() => Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(tabs)));
+            var page = (Views.SignUp3)tabs.Children[3];
+            tabs.CurrentPage = page;
+            // What the first three tabs store.
+            foreach (var (key, value) in new[] { ("username", "Ada"), ("uniqID", takenId), ("email", "ada@example.org"), ("password", "pw"), ("Confirmpassword", "pw"),
+                ("UserIdInUse", "false"), ("SelectedQ1", "Your first pet?"), ("AnswerSecQ1", "Rex"), ("SelectedQ2", "Your first city?"), ("AnswerSecQ2", "Paris"),
+                ("gender", "Other"), ("city", "Austin"), ("state", "TX"), ("user_Description", "I like long walks, board games and going to concerts with new people around town.") })
+                Preferences.Set(key, value);
+            Preferences.Set("age", 30);
+            foreach (var taste in new[] { "Movies", "TV", "Books", "Music", "Sports", "Work", "Hobbies", "Activities", "Comm", "Family", "Conversation" })
+                CrossSettings.Current.AddOrUpdateValue(taste, "[\"Other\"]");
+            void Tap(string name) { var v = page.FindByName<View>(name); loop.Post(() => ((TapGestureRecognizer)v.GestureRecognizers[0]).SendTapped(v)); loop.RunUntilIdle(TimeSpan.FromSeconds(10)); }
+            foreach (var (slot, mark) in new[] { (1, 'a'), (2, 'b'), (3, 'c') })
+            {
+                Plugin.Media.CrossMedia.NextPhotoPath = PictureFile(mark);
+                Tap("OtherPic" + slot);
+            }
+            page.FindByName<ImageButton>("DeletePic2Button").SendClicked();      // c moves into b's place
+            page.FindByName<CheckBox>("CheckTerms").IsChecked = true;
+            var screen = new System.IO.StringWriter();
+            Screen.Out = screen;
+            try
+            {
+                Tap("btnSignUp3");
+                Assert.Contains("This user ID is already in use", screen.ToString());
+                Assert.DoesNotContain("registered with these credentials", screen.ToString());
+                Assert.Same(tabs.Children[0], tabs.CurrentPage);
+
+                var uniqueId = "pics" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                Preferences.Set("uniqID", uniqueId);
+                Tap("btnSignUp3");
+                Assert.Contains("Your account has been created", screen.ToString());
+                Assert.Equal("ac", OtherPictures(loop, fixture.Server.Store.FindByUniqueId(uniqueId).id));
+            }
+            finally
+            {
+                Screen.Out = null;
+            }
+        }
+
         // PopUpPageForgotPassword: the questions of a user id, then the reset that only right answers (any case) carry out.
         [Fact]
         public async Task Forgot_password_resets_only_with_the_right_answers()

@@ -328,12 +328,16 @@ namespace FenleRen.Views
             if (OtherPic3.Source != null)
             {
                 OtherPic2.Source = OtherPic3.Source;
+                photo2 = photo3;
+                otherpic2done = otherpic3done;
                 DeletePic2Button.IsVisible = true;
                 DeletePic3Clicked(sender, e);
             }
             else if (OtherPic4.Source != null)
             {
                 OtherPic2.Source = OtherPic4.Source;
+                photo2 = photo4;
+                otherpic2done = otherpic4done;
                 DeletePic2Button.IsVisible = true;
                 DeletePic4Clicked(sender, e);
             }
@@ -348,6 +352,8 @@ namespace FenleRen.Views
             if (OtherPic4.Source != null)
             {
                 OtherPic3.Source = OtherPic4.Source;
+                photo3 = photo4;
+                otherpic3done = otherpic4done;
                 DeletePic3Button.IsVisible = true;
                 DeletePic4Clicked(sender, e);
             }
@@ -389,7 +395,7 @@ namespace FenleRen.Views
 
             }
 
-            if(photo != null)
+            if(photo != null && profilepicdone == 1)
             {
 
                 if(photo.Path != null)
@@ -410,7 +416,7 @@ namespace FenleRen.Views
                 Preferences.Set("user_picURL", AppSettings.DefaultProfilePicURL);
             }
 
-            if(photo1 != null)
+            if(photo1 != null && otherpic1done == 1)
             {
                 if(photo1.Path != null)
                 {
@@ -419,7 +425,7 @@ namespace FenleRen.Views
                 }         
             }
 
-            if (photo2 != null)
+            if (photo2 != null && otherpic2done == 1)
             {
                 if (photo2.Path != null)
                 {
@@ -428,7 +434,7 @@ namespace FenleRen.Views
                 }              
             }
 
-            if (photo3 != null)
+            if (photo3 != null && otherpic3done == 1)
             {
                 if (photo3.Path != null)
                 {
@@ -438,7 +444,7 @@ namespace FenleRen.Views
               
             }
 
-            if (photo4 != null)
+            if (photo4 != null && otherpic4done == 1)
             {
                 if (photo4.Path != null)
                 {
