@@ -152,6 +152,31 @@ namespace FenleRen.Tests
             }
         }
 
+        // ProfilePage (pictures in Azurite): deleting the second of four pictures moves the third and the fourth down.
+        [Fact]
+        public void Profile_picture_deleted_moves_the_later_ones_down()
+        {
+            var loop = UiLoop.Install();
+            var (id, uniqueId) = loop.Run(() => RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new Views.ProfilePage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            foreach (var (slot, mark) in new[] { (1, 'a'), (2, 'b'), (3, 'c'), (4, 'd') })
+            {
+                Plugin.Media.CrossMedia.NextPhotoPath = PictureFile(mark);
+                var picture = page.FindByName<View>("OtherPic" + slot);
+                loop.Post(() => ((TapGestureRecognizer)picture.GestureRecognizers[0]).SendTapped(picture));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            Assert.Equal("abcd", OtherPictures(loop, id));
+
+            loop.Post(() => page.FindByName<ImageButton>("DeletePic2Button").SendClicked());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("acd", OtherPictures(loop, id));
+        }
+
         // PopUpPageForgotPassword: the questions of a user id, then the reset that only right answers (any case) carry out.
         [Fact]
         public async Task Forgot_password_resets_only_with_the_right_answers()

@@ -365,9 +365,9 @@ namespace FenleRen.Views
                 OtherPic3.Source = OtherPic4.Source;
                 OtherPic4.Source = null;
                 //Delete pic and rename it
-                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2").
-                    ContinueWith(async u => { return await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic3"); }).
-                    ContinueWith(async u => { return await UserBlobStorageService.RenameAsync(userId, "/other/pic3", "/other/pic4"); });
+                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2");
+                await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic3");
+                await UserBlobStorageService.RenameAsync(userId, "/other/pic3", "/other/pic4");
                 DeletePic2Button.IsVisible = true;
                 DeletePic3Button.IsVisible = true;
                 DeletePic4Button.IsVisible = false;
@@ -378,8 +378,8 @@ namespace FenleRen.Views
                 OtherPic2.Source = OtherPic3.Source;
                 OtherPic3.Source = null;
                 //Delete pic and rename it
-                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2").
-                    ContinueWith(async u => { return await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic3"); });
+                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2");
+                await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic3");
                 DeletePic2Button.IsVisible = true;
                 DeletePic3Button.IsVisible = false;
                 otherpic3done = 0;
@@ -390,8 +390,8 @@ namespace FenleRen.Views
                 OtherPic2.Source = OtherPic4.Source;
                 OtherPic4.Source = null;
                 //Delete pic and rename it
-                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2").
-                    ContinueWith(async u => { return await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic4"); });
+                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic2");
+                await UserBlobStorageService.RenameAsync(userId, "/other/pic2", "/other/pic4");
                 DeletePic4Clicked(sender, e);
                 DeletePic2Button.IsVisible = true;
                 otherpic3done = 0;
@@ -415,8 +415,8 @@ namespace FenleRen.Views
                 OtherPic3.Source = OtherPic4.Source;
                 OtherPic4.Source = null;
                 //Delete pic and rename it
-                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic3").
-                    ContinueWith(async u => { return await UserBlobStorageService.RenameAsync(userId, "/other/pic3", "/other/pic4"); });
+                await UserBlobStorageService.DeleteUserBlobExtension(userId, "/other/pic3");
+                await UserBlobStorageService.RenameAsync(userId, "/other/pic3", "/other/pic4");
                 otherpic4done = 0;
                 DeletePic4Button.IsVisible = false;
                 DeletePic3Button.IsVisible = true;
