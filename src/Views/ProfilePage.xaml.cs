@@ -289,7 +289,7 @@ namespace FenleRen.Views
 
                     UserGender = ChangeUserGender.Title;
 
-                    if (photo != null)
+                    if (photo != null && profilepicdone == 1)
                     {
                         try
                         {
