@@ -93,10 +93,6 @@ namespace FenleRen.Views
 
             var item = (e.CurrentSelection.FirstOrDefault() as CityPrediction)?.CityPred;
 
-            MessagingCenter.Send(new SelectedCity { Myvalue = item }, "PopUpCity");
-
-
-
             var RawAddress = item;
 
             try
@@ -120,6 +116,7 @@ namespace FenleRen.Views
                     else
                     {
                         await DisplayAlert("Oops!", "Please select a valid city", "Go back");
+                        return;
                     }
 
                 }
@@ -129,6 +126,7 @@ namespace FenleRen.Views
                     SelectedStateStr = location[1].Trim();
                 }
 
+                MessagingCenter.Send(new SelectedCity { Myvalue = item }, "PopUpCity");
                 CrossSettings.Current.AddOrUpdateValue("EventCity", SelectedCityStr);
                 CrossSettings.Current.AddOrUpdateValue("EventState", SelectedStateStr);
 
