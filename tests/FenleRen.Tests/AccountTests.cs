@@ -152,6 +152,25 @@ namespace FenleRen.Tests
             }
         }
 
+        // SignUp2: with no city picked, "About you" stays and asks for all fields instead of taking its "City, State" label as the city.
+        [Fact]
+        public void Sign_up_about_you_needs_a_city()
+        {
+            var loop = UiLoop.Install();
+            new App().SendStart();
+            var tabs = new Views.SignUpTab();
+            loop.Run(() => Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(tabs)));
+            var page = (Views.SignUp2)tabs.Children[1];
+            tabs.CurrentPage = page;
+            page.FindByName<Entry>("EntAge").Text = "30";
+            page.FindByName<Picker>("EntGender").SelectedIndex = 2;
+            page.FindByName<Editor>("EntDescription").Text = "I like long walks, board games and going to concerts with new people around town.";
+            loop.Post(() => page.FindByName<Button>("btnSignUp2").SendClicked());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Same(page, tabs.CurrentPage);
+            Assert.Equal("Please complete all fields", page.FindByName<Label>("MissingInfoWarning").Text);
+        }
+
         // ProfilePage (pictures in Azurite): deleting the second of four pictures moves the third and the fourth down.
         [Fact]
         public void Profile_picture_deleted_moves_the_later_ones_down()

@@ -122,7 +122,7 @@ namespace FenleRen.Views
         {
             Preferences.ContainsKey("GenderFired");
 
-            if (!string.IsNullOrEmpty(EntAge.Text) && EntGender.SelectedIndex != -1 && !string.IsNullOrEmpty(EntDescription.Text))
+            if (!string.IsNullOrEmpty(EntAge.Text) && EntGender.SelectedIndex != -1 && !string.IsNullOrEmpty(EntDescription.Text) && EntCitySearch.Text != "City, State")
             {
                 var profanityFilter = new ProfanityFilter.ProfanityFilter();
                 profanityFilter.AddProfanity("dick");
