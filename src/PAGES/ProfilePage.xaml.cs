@@ -252,8 +252,7 @@ namespace FenleRen.Views
                             {
                                 await UserBlobStorageService.DeleteUserBlob(userId, "all");
                                 MessagingCenter.Send("true", "ProfileDeleted");
-                                new App().PostDeleteProfile();
-                                var instance = new App();
+                                ((App)Application.Current).PostDeleteProfile();
                                 try
                                 {
                                     await Navigation.PopPopupAsync();
@@ -295,8 +294,7 @@ namespace FenleRen.Views
                         {
                             await UserBlobStorageService.DeleteUserBlob(userId, "all");
                             MessagingCenter.Send("true", "ProfileDeleted");
-                            new App().PostDeleteProfile();
-                            var instance = new App();
+                            ((App)Application.Current).PostDeleteProfile();
                             try
                             {
                                 await Navigation.PopPopupAsync();

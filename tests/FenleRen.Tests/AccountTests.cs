@@ -292,6 +292,26 @@ namespace FenleRen.Tests
             Assert.False(await APIService.Login(uniqueId, "pw"));
         }
 
+        // ProfilePage (pictures in Azurite): deleting the profile keeps the running app the current one and offers to log in.
+        [Fact]
+        public void Delete_profile_on_the_profile_page_keeps_the_app_and_offers_login()
+        {
+            var loop = UiLoop.Install();
+            var (_, uniqueId) = loop.Run(() => RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw")));
+            var app = new App();
+            app.SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new Views.ProfilePage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => page.DeleteProfile_Clicked(page, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.False(loop.Run(() => APIService.CheckUniqID(uniqueId)));
+            Assert.Same(app, Application.Current);
+            Assert.IsType<Views.PopUpPageLogin>(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last());
+        }
+
         // LoginPage registers the phone for push notifications once logged in, tagged with the user.
         [Fact]
         public async Task Login_registers_the_phone_for_push_notifications()
