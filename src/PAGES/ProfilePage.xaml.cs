@@ -399,6 +399,8 @@ namespace FenleRen.Views
                         AgeWarning.Text = "";
                     }
                 }
+                else
+                    AgeWarning.Text = "Please enter your age";
             }
             else
             {

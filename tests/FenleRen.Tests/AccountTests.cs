@@ -171,6 +171,26 @@ namespace FenleRen.Tests
             Assert.Equal("Please complete all fields", page.FindByName<Label>("MissingInfoWarning").Text);
         }
 
+        // ProfilePage: an age that is no whole number ("31.") gets the age warning, rather than failing when the edit is confirmed.
+        [Fact]
+        public void Profile_edit_warns_of_an_age_that_is_no_whole_number()
+        {
+            var loop = UiLoop.Install();
+            var (_, uniqueId) = loop.Run(() => RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new Views.ProfilePage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            page.FindByName<ImageButton>("EditProfileInfo").SendClicked();
+            page.FindByName<Entry>("ChangeUserAge").Text = "31.";
+            loop.Post(() => page.FindByName<ImageButton>("ConfirmEditProfile").SendClicked());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(loop.Errors);
+            Assert.Equal("Please enter your age", page.FindByName<Label>("AgeWarning").Text);
+        }
+
         // ProfilePage (pictures in Azurite): deleting the second of four pictures moves the third and the fourth down.
         [Fact]
         public void Profile_picture_deleted_moves_the_later_ones_down()
