@@ -99,19 +99,10 @@ namespace FenleRen.Views
 
         private async void Button_ClickedTV(object sender, EventArgs e)
         {
-            var TV = listTV.Where(w => w.IsChecked).ToList();
             var selectedTV = listTV.Where(kvp => kvp.IsChecked == true).Select(kvp => kvp.Text).ToList();
 
             if (selectedTV.Count > 0)
             {
-                List<int> selectedIndices = new List<int>();
-
-                foreach (var selectedItem in TV)
-                {
-                    selectedIndices.Add(listTV.IndexOf(selectedItem));
-                }
-
-
                 var serializedlist = JsonConvert.SerializeObject(selectedTV);
                 CrossSettings.Current.AddOrUpdateValue("TV", serializedlist);
 

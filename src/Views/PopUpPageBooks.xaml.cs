@@ -84,17 +84,10 @@ namespace FenleRen.Views
 
 		private async void Button_ClickedBooks(object sender, EventArgs e)
 		{
-			var active = listBooks.Where(w => w.IsChecked).ToList();
 			List<string> selected = listBooks.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
 
 			if (selected.Count > 0)
 			{
-				List<int> listInd = new List<int>();
-				foreach (var item in active)
-				{
-					listInd.Add(listBooks.IndexOf(item));
-				}
-
 				string json = JsonConvert.SerializeObject(selected);
 				Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("Books", json);
 

@@ -74,7 +74,7 @@ namespace FenleRen.Views
 
             else
             {
-                RowFinalWarning.Height = new GridLength(1, GridUnitType.Auto);
+                RowFinalWarning.Height = GridLength.Auto;
                 FinalWarning.Text = "Oops, something went wrong!";
             }
         }

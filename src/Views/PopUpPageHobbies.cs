@@ -83,8 +83,6 @@ namespace FenleRen.Views
         async void Button_ClickedHobbies(System.Object sender, System.EventArgs e)
         {
             // Вытаскиваем тексты, которые пользователь отметил галочками
-            List<Model> checkedOption = listHobbies.Where(w => w.IsChecked == true).ToList();
-
             List<string> checkedOptions = listHobbies
                                         .Where(kvp => kvp.IsChecked == true)
                                         .Select(kvp => kvp.Text)
@@ -92,13 +90,6 @@ namespace FenleRen.Views
 
             if (checkedOptions.Count > 0)
             {
-                // тут что-то делаем с вариантами, которые пользователь выбрал
-                List<int> listRowHobbies = new List<int>();
-                foreach (var item in checkedOption)
-                {
-                    listRowHobbies.Add(listHobbies.IndexOf(item));
-                }
-
             string jsonStrHobby = JsonConvert.SerializeObject(checkedOptions);
             CrossSettings.Current.AddOrUpdateValue("Hobbies", jsonStrHobby);
             

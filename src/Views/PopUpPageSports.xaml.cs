@@ -77,20 +77,11 @@ namespace FenleRen.Views
 
         private async void Button_ClickedSports(object sender, EventArgs e)
         {
-            List<Model> plata = listSports.Where(w => w.IsChecked).ToList();
-
             List<string> list = listSports.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
 
             //Adding them to CrossSettings:
             if (list.Count > 0)
             {
-                var SportsList = new List<int>();
-                foreach (var selected in plata)
-                {
-                    SportsList.Add(listSports.IndexOf(selected));
-
-                }
-
                 string serialized = JsonConvert.SerializeObject(list); CrossSettings.Current.AddOrUpdateValue("Sports", serialized); Xamarin.Forms.MessagingCenter.Send("true", "Sports");
                 try { await Navigation.PopPopupAsync(); } catch { }
 

@@ -91,14 +91,14 @@ namespace FenleRen.Views
             ChangeUserEmail.IsEnabled = false;
             ChangePassword.IsEnabled = false;
             EditProfileInfo.IsEnabled = true;
-            EditProfileInfo.HeightRequest = Device.RuntimePlatform == Device.Android ? 50 : (Device.RuntimePlatform == Device.iOS ? 50 : 50);
-            EditProfileInfo.WidthRequest = Device.RuntimePlatform == Device.Android ? 50 : (Device.RuntimePlatform == Device.iOS ? 50 : 50);
+            EditProfileInfo.HeightRequest = 50;
+            EditProfileInfo.WidthRequest = 50;
             ConfirmEditProfile.IsEnabled = false;
-            ConfirmEditProfile.HeightRequest = Device.RuntimePlatform == Device.Android ? 25 : (Device.RuntimePlatform == Device.iOS ? 25 : 25);
-            ConfirmEditProfile.WidthRequest = Device.RuntimePlatform == Device.Android ? 25 : (Device.RuntimePlatform == Device.iOS ? 25 : 25);
+            ConfirmEditProfile.HeightRequest = 25;
+            ConfirmEditProfile.WidthRequest = 25;
             CancelEditProfile.IsEnabled = false;
-            CancelEditProfile.HeightRequest = Device.RuntimePlatform == Device.Android ? 25 : (Device.RuntimePlatform == Device.iOS ? 25 : 25);
-            CancelEditProfile.WidthRequest = Device.RuntimePlatform == Device.Android ? 25 : (Device.RuntimePlatform == Device.iOS ? 25 : 25);
+            CancelEditProfile.HeightRequest = 25;
+            CancelEditProfile.WidthRequest = 25;
             ChangeUserName.Placeholder = App._userprofileviewModel.UserName;
             ChangeUserName.HorizontalOptions = LayoutOptions.Start;
             ChangeCityState.Text = App._userprofileviewModel.CityState;
@@ -119,7 +119,7 @@ namespace FenleRen.Views
             IsBusy = false;
             RowEditPref.Height = GridLength.Auto;
             RowActivityIndicPref.Height = GridLength.Star;
-            RowConfirmPref.Height = new GridLength(Device.RuntimePlatform == Device.Android ? 0 : (Device.RuntimePlatform == Device.iOS ? 0 : 0));
+            RowConfirmPref.Height = new GridLength(0);
             StackButtonsPref.Opacity = 0;
             StackButtonsPref.IsEnabled = false;
             btnConfirmPref.Opacity = 0;
@@ -160,7 +160,7 @@ namespace FenleRen.Views
         protected override async void OnDisappearing()
         {
             base.OnDisappearing();
-            if (!ChangingPic | !ChangingPic)
+            if (!ChangingPic)
             {
                 if (StackButtonsPref.IsVisible)
                 {

@@ -63,17 +63,9 @@ namespace FenleRen.Views
 
         async void Button_ClickedConversation(object sender, EventArgs e)
         {
-            List<Model> myListWithTrueValues = ListConversation.Where(w => w.IsChecked).ToList();
-
             List<string> onlyRedTxt = ListConversation.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
             if (onlyRedTxt.Count > 0)
             {
-                var SaveIndex = new List<int>();
-                foreach (var l in myListWithTrueValues)
-                {
-                    SaveIndex.Add(ListConversation.IndexOf(l));
-
-                }
                 var ListConv = JsonConvert.SerializeObject(onlyRedTxt);
                 CrossSettings.Current.AddOrUpdateValue("Conversation", ListConv);
                 MessagingCenter.Send("true", "Conversation");

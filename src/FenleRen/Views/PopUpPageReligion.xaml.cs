@@ -84,14 +84,7 @@ namespace FenleRen.Views
             catch { }
 
 
-            List<Model> list = listReligion.Where(w => w.IsChecked).ToList<Model>();
             List<string> ReligionList = listReligion.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList<string>();
-
-            List<int> _ReligionList = new List<int>();
-            foreach (var element in list)
-            {
-                _ReligionList.Add(listReligion.IndexOf(element));
-            }
 
             var json = JsonConvert.SerializeObject(ReligionList);
             CrossSettings.Current.AddOrUpdateValue("Religion", json);

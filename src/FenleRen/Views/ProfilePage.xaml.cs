@@ -110,16 +110,16 @@ namespace FenleRen.Views
             //If photo has a bad quality, we scale it up to 1000x1000
             if (originalWidth < 1000 || originalHeight < 1000)
             {
-                double ratiow = ((double)1000 / (double)originalWidth);
-                double ratioh = ((double)1000 / (double)originalHeight);
+                double ratiow = 1000 / originalWidth;
+                double ratioh = 1000 / originalHeight;
                 double finalratio = Math.Max(ratiow, ratioh);
                 optimal_width = (int)(originalWidth * finalratio);
                 optimal_height = (int)(originalHeight * finalratio);
             }
             else if (originalWidth > 1000 && originalHeight > 1000)
             {
-                double ratiow = (double)originalWidth / (double)1000;
-                double ratioh = (double)originalHeight / (double)1000;
+                double ratiow = originalWidth / 1000;
+                double ratioh = originalHeight / 1000;
                 double finalratio = Math.Min(ratiow, ratioh);
                 optimal_width = (int)(originalWidth / finalratio);
                 optimal_height = (int)(originalHeight / finalratio);

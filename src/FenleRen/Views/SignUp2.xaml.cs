@@ -120,8 +120,6 @@ namespace FenleRen.Views
 
         async void btnSignUp2_clicked(object sender, EventArgs e)
         {
-            Preferences.ContainsKey("GenderFired");
-
             if (!string.IsNullOrEmpty(EntAge.Text) && EntGender.SelectedIndex != -1 && !string.IsNullOrEmpty(EntDescription.Text) && EntCitySearch.Text != "City, State")
             {
                 var profanityFilter = new ProfanityFilter.ProfanityFilter();

@@ -56,23 +56,23 @@ namespace FenleRen.Views
             byte[] data = new byte[0];
             if (gallery_pic_nb == 0)
             {
-                data = await ProfilePic.GetImageAsJpgAsync(90, (int)desiredWidth, (int)desiredHeight);
+                data = await ProfilePic.GetImageAsJpgAsync(90, desiredWidth, desiredHeight);
             }
             else if (gallery_pic_nb == 1)
             {
-                data = await OtherPic1.GetImageAsJpgAsync(90, (int)desiredWidth, (int)desiredHeight);
+                data = await OtherPic1.GetImageAsJpgAsync(90, desiredWidth, desiredHeight);
             }
             else if (gallery_pic_nb == 2)
             {
-                data = await OtherPic2.GetImageAsJpgAsync(90, (int)desiredWidth, (int)desiredHeight);
+                data = await OtherPic2.GetImageAsJpgAsync(90, desiredWidth, desiredHeight);
             }
             else if (gallery_pic_nb == 3)
             {
-                data = await OtherPic3.GetImageAsJpgAsync(90, (int)desiredWidth, (int)desiredHeight);
+                data = await OtherPic3.GetImageAsJpgAsync(90, desiredWidth, desiredHeight);
             }
             else if (gallery_pic_nb == 4)
             {
-                data = await OtherPic4.GetImageAsJpgAsync(90, (int)desiredWidth, (int)desiredHeight);
+                data = await OtherPic4.GetImageAsJpgAsync(90, desiredWidth, desiredHeight);
             }
 
             if (data != null)

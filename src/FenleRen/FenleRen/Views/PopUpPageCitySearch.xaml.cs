@@ -93,12 +93,10 @@ namespace FenleRen.Views
 
             var item = (e.CurrentSelection.FirstOrDefault() as CityPrediction)?.CityPred;
 
-            var RawAddress = item;
-
             try
             {
 
-                var location = RawAddress.Split(',');
+                var location = item.Split(',');
                 try
                 {
                     if (location.Last().Trim() == "USA" & location.Length > 2)

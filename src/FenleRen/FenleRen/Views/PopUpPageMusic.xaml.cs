@@ -87,18 +87,10 @@ namespace FenleRen.Views
 
         async void Button_ClickedMusic(object sender, EventArgs e)
         {
-            List<Model> resultList = listMusic.Where(w => w.IsChecked == true).ToList();
             List<string> newMusicList = listMusic.Where(kvp => kvp.IsChecked == true).Select(kvp => kvp.Text).ToList();
 
             if (newMusicList.Count > 0)
             {
-                List<int> saveListIndex = new List<int>();
-
-                foreach (Model selMod in resultList)
-                {
-                    saveListIndex.Add(listMusic.IndexOf(selMod));
-                }
-
                 String list = Newtonsoft.Json.JsonConvert.SerializeObject(newMusicList);
                 CrossSettings.Current.AddOrUpdateValue("Music", list);
 

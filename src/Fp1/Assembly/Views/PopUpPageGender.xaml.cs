@@ -56,13 +56,7 @@ namespace FenleRen.Views
         /// </summary>
         protected override void OnDisappearing()
         {
-            List<Model> selected = listGender.Where(w => w.IsChecked).ToList();
             List<string> selectedGenders = listGender.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
-            List<int> selectedIndex = new List<int>();
-            foreach (var item in selected)
-            {
-                selectedIndex.Add(listGender.IndexOf(item));
-            }
 
             string selectedGendersz = JsonConvert.SerializeObject(selectedGenders);
 

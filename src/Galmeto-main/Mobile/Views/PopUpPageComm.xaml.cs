@@ -66,17 +66,9 @@ namespace FenleRen.Views
         // Close the page when you tap Done and save the contact options that are checked to the settings
         private async void Button_ClickedComm(object sender, EventArgs e)
         {
-            List<Model> contactResult = listComm.Where(w => w.IsChecked == true).ToList();
             var checkedInfo = listComm.Where(kvp => kvp.IsChecked == true).Select(kvp => kvp.Text).ToList();
             if (checkedInfo.Count > 0)
             {
-                List<int> selecteditems = new List<int>();
-                foreach (var items in contactResult)
-                {
-                    selecteditems.Add(listComm.IndexOf(items));
-                }
-               
-
                 //Storing the  selection to user settings.
                 var data = JsonConvert.SerializeObject(checkedInfo);
                 CrossSettings.Current.AddOrUpdateValue("Comm", data);

@@ -70,14 +70,8 @@ namespace FenleRen.Views
             catch
             {
             }
-            List<Model> checkedLista = listPolitic.Where(w => w.IsChecked == true).ToList();
             List<string> checkedStr = listPolitic.Where(kvp => kvp.IsChecked == true).Select(kvp => kvp.Text).ToList();
 
-            List<int> positions = new List<int>();
-            foreach (var p in checkedLista)
-            {
-                positions.Add(listPolitic.IndexOf(p));
-            }
             string pols = JsonConvert.SerializeObject(checkedStr);
 
             CrossSettings.Current.AddOrUpdateValue("Politic", pols);

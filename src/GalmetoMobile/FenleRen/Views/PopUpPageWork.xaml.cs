@@ -91,16 +91,10 @@ namespace FenleRen.Views
 
         async void Button_ClickedWork(System.Object sender, System.EventArgs e)
         {
-            var m = listWork.Where(w => w.IsChecked).ToList();
             var selectedItemsList = listWork.Where(kvp => kvp.IsChecked)
                                                           .Select(kvp => kvp.Text).ToList();
             if (selectedItemsList.Count > 0)
             {
-                var list = new List<int>();
-                foreach (var elem in m)
-                {
-                    list.Add(listWork.IndexOf(elem));
-                }
                 var stringList = JsonConvert.SerializeObject(selectedItemsList);
                 CrossSettings.Current.AddOrUpdateValue("Work", stringList);
                 MessagingCenter.Send<string>("true", "Work");

@@ -71,15 +71,9 @@ namespace FenleRen.Views
         private async void Button_ClickedActiv(object sender, EventArgs e)
         {
 
-            var updatedItems = listActiv.Where(w => w.IsChecked).ToList();
             var filterList = listActiv.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
             if (filterList.Count > 0)
             {
-                var items = new List<int>();
-                foreach (var item in updatedItems)
-                {
-                    items.Add(listActiv.IndexOf(item));
-                }
                 string serialized = JsonConvert.SerializeObject(filterList);
                 CrossSettings.Current.AddOrUpdateValue("Activities", serialized);
                 MessagingCenter.Send("true", "Activities");
