@@ -73,8 +73,8 @@ namespace FenleRen.Views
             }
             else
             {
-                var re = JsonConvert.DeserializeObject<List<string>>(CrossSettings.Current.GetValueOrDefault("TV", ""));
-                foreach (var element in re)
+                var savedTV = JsonConvert.DeserializeObject<List<string>>(CrossSettings.Current.GetValueOrDefault("TV", ""));
+                foreach (var element in savedTV)
                 {
 
 

@@ -235,9 +235,9 @@ namespace FenleRen.Views
                 if (action6 == "Confirm")
                 {
                     Guid userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
-                    bool checkBool = await APIService.CheckOwnsPrivateEvents(userId);
+                    bool ownsPrivateEvents = await APIService.CheckOwnsPrivateEvents(userId);
 
-                    if (checkBool)
+                    if (ownsPrivateEvents)
                     {
                         string action7 = await DisplayActionSheet("Transfer events ownership to your friends?", "Yes, go back", null, "No, also delete my events");
 
@@ -283,7 +283,7 @@ namespace FenleRen.Views
                             return;
                         }
                     }
-                    else if (checkBool == false)
+                    else if (ownsPrivateEvents == false)
                     {
                         Content.IsEnabled = false;
 

@@ -60,8 +60,8 @@ namespace FenleRen.Views
 			}
 			else
 			{
-				var deserializedProduct = JsonConvert.DeserializeObject<List<string>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Books", string.Empty));
-				foreach (var element in deserializedProduct)
+				var savedBooks = JsonConvert.DeserializeObject<List<string>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Books", string.Empty));
+				foreach (var element in savedBooks)
 				{
 					listBooks
 				 .Where(m => m.Text.Contains(element))

@@ -39,11 +39,11 @@ namespace FenleRen.Views
             if (!string.IsNullOrEmpty(ConfirmNewPassword.Text) && !string.IsNullOrEmpty(NewPassword.Text) && !string.IsNullOrEmpty(OldPassword.Text)
                 && NewPassword.Text == ConfirmNewPassword.Text  && string.IsNullOrEmpty(OldPasswordWarning.Text) && string.IsNullOrEmpty(NewPasswordWarning.Text) && string.IsNullOrEmpty(ConfirmNewPasswordWarning.Text))
             {
-                var email = Guid.Parse(Preferences.Get("user_id", string.Empty));
+                var userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
                 var old_password = OldPassword.Text;
                 var new_password = ConfirmNewPassword.Text;
 
-                var updated = await APIService.UpdateUserPassword(email, old_password, new_password);
+                var updated = await APIService.UpdateUserPassword(userId, old_password, new_password);
 
                 if (!updated && CrossSettings.Current.GetValueOrDefault("ResponseCode", string.Empty) == "Login again")
                 {

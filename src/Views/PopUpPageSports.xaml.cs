@@ -59,8 +59,8 @@ namespace FenleRen.Views
             }
             else
             {
-                List<string> get = JsonConvert.DeserializeObject<List<string>>(CrossSettings.Current.GetValueOrDefault("Sports", string.Empty, null));
-                foreach (var element in get)
+                List<string> savedSports = JsonConvert.DeserializeObject<List<string>>(CrossSettings.Current.GetValueOrDefault("Sports", string.Empty, null));
+                foreach (var element in savedSports)
                 {
                     listSports.Where(m => m.Text.Contains(element)).ToList().ForEach(w => w.IsChecked = true);
                     listView.ItemsSource = listSports;

@@ -315,8 +315,8 @@ namespace FenleRen.Views
                         UserPicURL = AppSettings.DefaultProfilePicURL;
                     }
 
-                    string City = "user";
-                    string State = "placeholder";
+                    string role = "user";
+                    string zipcode = "placeholder";
 
                     string[] CityStateArray = CityState.Split(',');
                     string user_City = App._userprofileviewModel.userCity;
@@ -339,7 +339,7 @@ namespace FenleRen.Views
                     }
 
 
-                    bool isUpdateSuccess = await APIService.UpdateUserContact(Guid.Parse(Preferences.Get("user_id", string.Empty)), UserName, UserUniqueID, UserEmail, City, UserAge, UserGender, user_City, State, user_State, UserPicURL, user_Description);
+                    bool isUpdateSuccess = await APIService.UpdateUserContact(Guid.Parse(Preferences.Get("user_id", string.Empty)), UserName, UserUniqueID, UserEmail, role, UserAge, UserGender, user_City, zipcode, user_State, UserPicURL, user_Description);
 
                     if (CrossSettings.Current.GetValueOrDefault("ResponseCode", string.Empty) == "Login again")
                     {

@@ -63,10 +63,10 @@ namespace FenleRen.Views
 
         async void Button_ClickedConversation(object sender, EventArgs e)
         {
-            List<string> onlyRedTxt = ListConversation.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
-            if (onlyRedTxt.Count > 0)
+            List<string> selectedTopics = ListConversation.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
+            if (selectedTopics.Count > 0)
             {
-                var ListConv = JsonConvert.SerializeObject(onlyRedTxt);
+                var ListConv = JsonConvert.SerializeObject(selectedTopics);
                 CrossSettings.Current.AddOrUpdateValue("Conversation", ListConv);
                 MessagingCenter.Send("true", "Conversation");
                 try

@@ -184,11 +184,11 @@ namespace FenleRen.Views
                             GenderWarning.Text = string.Empty;
                             CityWarning.Text = string.Empty;
 
-                            var thing = (SignUpTab)this.Parent;
+                            var parent = (SignUpTab)this.Parent;
 
-                            thing.CurrentPage = thing.Children[2];
+                            parent.CurrentPage = parent.Children[2];
 
-                            thing.iconColor2 = Color.DarkGray;
+                            parent.iconColor2 = Color.DarkGray;
                         }
                         catch (Exception)
                         {

@@ -223,9 +223,9 @@ namespace FenleRen.Views
                 (CrossSettings.Current.GetValueOrDefault("Family", string.Empty) != "") &
                 (CrossSettings.Current.GetValueOrDefault("Conversation", string.Empty) != ""))
             {
-                var routineTab = Parent as SignUpTab;
-                routineTab.CurrentPage = routineTab.Children[3];
-                routineTab.iconColor3 = Color.DarkGray;
+                var parent = Parent as SignUpTab;
+                parent.CurrentPage = parent.Children[3];
+                parent.iconColor3 = Color.DarkGray;
             }
 
             else
