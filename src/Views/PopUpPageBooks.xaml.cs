@@ -60,8 +60,8 @@ namespace FenleRen.Views
 			}
 			else
 			{
-				var deserializedProduct = JsonConvert.DeserializeObject<List<string>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Books", string.Empty));
-				foreach (var element in deserializedProduct)
+				var savedBooks = JsonConvert.DeserializeObject<List<string>>(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Books", string.Empty));
+				foreach (var element in savedBooks)
 				{
 					listBooks
 				 .Where(m => m.Text.Contains(element))
@@ -84,17 +84,10 @@ namespace FenleRen.Views
 
 		private async void Button_ClickedBooks(object sender, EventArgs e)
 		{
-			var active = listBooks.Where(w => w.IsChecked).ToList();
 			List<string> selected = listBooks.Where(kvp => kvp.IsChecked).Select(kvp => kvp.Text).ToList();
 
 			if (selected.Count > 0)
 			{
-				List<int> listInd = new List<int>();
-				foreach (var item in active)
-				{
-					listInd.Add(listBooks.IndexOf(item));
-				}
-
 				string json = JsonConvert.SerializeObject(selected);
 				Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("Books", json);
 

@@ -120,9 +120,7 @@ namespace FenleRen.Views
 
         async void btnSignUp2_clicked(object sender, EventArgs e)
         {
-            Preferences.ContainsKey("GenderFired");
-
-            if (!string.IsNullOrEmpty(EntAge.Text) && EntGender.SelectedIndex != -1 && !string.IsNullOrEmpty(EntDescription.Text))
+            if (!string.IsNullOrEmpty(EntAge.Text) && EntGender.SelectedIndex != -1 && !string.IsNullOrEmpty(EntDescription.Text) && EntCitySearch.Text != "City, State")
             {
                 var profanityFilter = new ProfanityFilter.ProfanityFilter();
                 profanityFilter.AddProfanity("dick");
@@ -186,11 +184,11 @@ namespace FenleRen.Views
                             GenderWarning.Text = string.Empty;
                             CityWarning.Text = string.Empty;
 
-                            var thing = (SignUpTab)this.Parent;
+                            var parent = (SignUpTab)this.Parent;
 
-                            thing.CurrentPage = thing.Children[2];
+                            parent.CurrentPage = parent.Children[2];
 
-                            thing.iconColor2 = Color.DarkGray;
+                            parent.iconColor2 = Color.DarkGray;
                         }
                         catch (Exception)
                         {

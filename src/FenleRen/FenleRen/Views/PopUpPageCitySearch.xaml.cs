@@ -93,16 +93,10 @@ namespace FenleRen.Views
 
             var item = (e.CurrentSelection.FirstOrDefault() as CityPrediction)?.CityPred;
 
-            MessagingCenter.Send(new SelectedCity { Myvalue = item }, "PopUpCity");
-
-
-
-            var RawAddress = item;
-
             try
             {
 
-                var location = RawAddress.Split(',');
+                var location = item.Split(',');
                 try
                 {
                     if (location.Last().Trim() == "USA" & location.Length > 2)
@@ -120,6 +114,7 @@ namespace FenleRen.Views
                     else
                     {
                         await DisplayAlert("Oops!", "Please select a valid city", "Go back");
+                        return;
                     }
 
                 }
@@ -129,6 +124,7 @@ namespace FenleRen.Views
                     SelectedStateStr = location[1].Trim();
                 }
 
+                MessagingCenter.Send(new SelectedCity { Myvalue = item }, "PopUpCity");
                 CrossSettings.Current.AddOrUpdateValue("EventCity", SelectedCityStr);
                 CrossSettings.Current.AddOrUpdateValue("EventState", SelectedStateStr);
 
