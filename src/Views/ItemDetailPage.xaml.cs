@@ -132,6 +132,11 @@ namespace FenleRen.Views
                     await Navigation.PushPopupAsync(new PopUpPageLogin());
                 }
 
+                if (_itemdetailviewModel.Id == Guid.Empty)  //event not loaded: deleted by its host, or login needed
+                {
+                    return;
+                }
+
                 BindingContext = _itemdetailviewModel;
 
                 EventPic.Source = _itemdetailviewModel.EventPicSource;

@@ -7,6 +7,8 @@ using FenleRen.Services;
 using FenleRen.ViewModels;
 using Plugin.Settings;
 using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -148,6 +150,36 @@ namespace FenleRen.Tests
             var detail = new ItemDetailViewModel();
             await detail.LoadPublicEventId();
             Assert.Equal(("Run 11", city), (detail.Name, detail.City));
+        }
+
+        // The browse pages go on working after their test: they run with the pages test, last.
+        [Collection("pages")]
+        public class Pages
+        {
+            readonly ServerFixture fixture;
+            public Pages(ServerFixture fixture) { this.fixture = fixture; }
+
+            // A private event that its host deleted after it was listed opens on its (empty) details page, with no error.
+            [Fact]
+            public void A_listed_private_event_deleted_since_opens_without_error()
+            {
+                var loop = UiLoop.Install();
+                var city = "Manor" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                var host = loop.Run(() => SignedIn(40, "Male"));
+                var created = loop.Run(() => Private(host, "Rooftop drinks", city, "[\"Female\"]", 25, 35));
+                loop.Run(() => SignedIn(30, "Female"));
+                new App().SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var browse = Browser(city);
+                var listed = Assert.Single(loop.Run(() => browse.ExecuteLoadPrivateEventsCommand(false)));
+                lock (fixture.Server.Store.Gate)
+                    fixture.Server.Store.PrivateEvents.Remove(created.id);
+
+                browse.OnPrivateEventSelected(listed);
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.IsType<Views.ItemDetailPage>(Shell.Current.CurrentPage);
+                Assert.Empty(loop.Errors);
+            }
         }
     }
 }
