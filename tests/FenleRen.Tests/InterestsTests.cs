@@ -123,7 +123,7 @@ namespace FenleRen.Tests
             Assert.False(await APIService.CheckPublicInterest(ada, ev));
         }
 
-        // PopUpPagePublicPref refuses with its own text when Max age is left empty.
+        // PopUpPagePublicPref refuses with its own text when Max age is left empty, or typed and cleared again.
         [Fact]
         public void Saying_interested_without_a_max_age_is_refused_by_the_page()
         {
@@ -133,9 +133,14 @@ namespace FenleRen.Tests
             page.FindByName<Entry>("MinAgePicker").Text = "25";
             page.FindByName<Picker>("MinSizePicker").SelectedIndex = 0;
             page.FindByName<Picker>("MaxSizePicker").SelectedIndex = 2;
-            page.FindByName<Button>("btnCreatePublicInterest").SendClicked();
-            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
-            Assert.Equal("Please complete all fields", page.FindByName<Label>("InterestStatus").Text);
+            foreach (var maxAge in new[] { null, "" })
+            {
+                page.FindByName<Entry>("MaxAgePicker").Text = maxAge;
+                page.FindByName<Button>("btnCreatePublicInterest").SendClicked();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+                Assert.Empty(loop.Errors);
+                Assert.Equal("Please complete all fields", page.FindByName<Label>("InterestStatus").Text);
+            }
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace FenleRen.Views
 
             //Check form has been completed
             if (GroupSizeWarning.Text == "" & MinAgeWarning.Text == "" & MaxAgeWarning.Text == ""
-                & MinAgePicker.Text != null & MaxAgePicker.Text != null
+                & int.TryParse(MinAgePicker.Text, out int agemin) & int.TryParse(MaxAgePicker.Text, out int agemax)
                 & MaxSizePicker.SelectedIndex != -1 & MinSizePicker.SelectedIndex != -1
                 & gender != string.Empty)
             {
@@ -77,8 +77,6 @@ namespace FenleRen.Views
                 //Save interest to database
 
                 //Non gender specific preferences
-                int agemax = int.Parse(MaxAgePicker.Text);
-                int agemin = int.Parse(MinAgePicker.Text);
                 int sizemax = int.Parse(MaxSizePicker.ItemsSource[MaxSizePicker.SelectedIndex].ToString());
                 int sizemin = int.Parse(MinSizePicker.ItemsSource[MinSizePicker.SelectedIndex].ToString());
                 
