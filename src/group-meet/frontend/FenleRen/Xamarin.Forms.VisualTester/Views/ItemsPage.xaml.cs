@@ -46,7 +46,7 @@ namespace FenleRen.Views
             grid.RowDefinitions.Add(rowCollectionPublic);
             grid.RowDefinitions.Add(rowCollectionPrivate);
 
-            var stackLayout = new StackLayout
+            var headerLayout = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Spacing = 0,
@@ -54,21 +54,21 @@ namespace FenleRen.Views
                 Margin = new Thickness(0, 0, 0, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            Grid.SetRow(stackLayout, 0);
+            Grid.SetRow(headerLayout, 0);
 
             // Header: "Filter by" with apply / clear buttons
-            var grid2 = new Grid
+            var headerGrid = new Grid
             {
                 Margin = new Thickness(2, 5, 2, 5),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 ColumnSpacing = 5,
                 Padding = new Thickness(0)
             };
-            grid2.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            grid2.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            grid2.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            headerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var label = new Label
+            var filterByLabel = new Label
             {
                 Text = "Filter by:",
                 TextColor = Color.DarkSlateGray,
@@ -77,24 +77,24 @@ namespace FenleRen.Views
                 HorizontalTextAlignment = TextAlignment.Start,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            Grid.SetRow(label, 0);
-            Grid.SetColumn(label, 0);
-            grid2.Children.Add(label);
+            Grid.SetRow(filterByLabel, 0);
+            Grid.SetColumn(filterByLabel, 0);
+            headerGrid.Children.Add(filterByLabel);
 
-            var grid3 = new StackLayout
+            var filterButtons = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 HeightRequest = 35
             };
-            Grid.SetRow(grid3, 0);
-            Grid.SetColumn(grid3, 1);
+            Grid.SetRow(filterButtons, 0);
+            Grid.SetColumn(filterButtons, 1);
 
-            var linearGradientBrush = new LinearGradientBrush { EndPoint = new Point(1, 0) };
-            linearGradientBrush.GradientStops.Add(new GradientStop { Color = orangeGradientStart, Offset = 0.1f });
-            linearGradientBrush.GradientStops.Add(new GradientStop { Color = orangeGradientEnd, Offset = 1f });
-            var frame = new Frame
+            var applyBackground = new LinearGradientBrush { EndPoint = new Point(1, 0) };
+            applyBackground.GradientStops.Add(new GradientStop { Color = orangeGradientStart, Offset = 0.1f });
+            applyBackground.GradientStops.Add(new GradientStop { Color = orangeGradientEnd, Offset = 1f });
+            var buttonApplyFilters = new Frame
             {
                 StyleId = "ButtonApplyFilters",
                 CornerRadius = 20f,
@@ -103,12 +103,12 @@ namespace FenleRen.Views
                 VerticalOptions = LayoutOptions.Center,
                 HeightRequest = 35,
                 WidthRequest = 75,
-                Background = linearGradientBrush
+                Background = applyBackground
             };
-            var tapGestureRecognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            tapGestureRecognizer.Tapped += this.ApplyFiltersClicked;
-            frame.GestureRecognizers.Add(tapGestureRecognizer);
-            var label2 = new Label
+            var applyTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            applyTap.Tapped += this.ApplyFiltersClicked;
+            buttonApplyFilters.GestureRecognizers.Add(applyTap);
+            var applyLabel = new Label
             {
                 Text = "Apply",
                 FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)),
@@ -116,16 +116,16 @@ namespace FenleRen.Views
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            var tapGestureRecognizer2 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            tapGestureRecognizer2.Tapped += this.ApplyFiltersClicked;
-            label2.GestureRecognizers.Add(tapGestureRecognizer2);
-            frame.Content = label2;
-            grid3.Children.Add(frame);
+            var applyLabelTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            applyLabelTap.Tapped += this.ApplyFiltersClicked;
+            applyLabel.GestureRecognizers.Add(applyLabelTap);
+            buttonApplyFilters.Content = applyLabel;
+            filterButtons.Children.Add(buttonApplyFilters);
 
-            var linearGradientBrush2 = new LinearGradientBrush { EndPoint = new Point(1, 0) };
-            linearGradientBrush2.GradientStops.Add(new GradientStop { Color = orangeGradientStart, Offset = 0.1f });
-            linearGradientBrush2.GradientStops.Add(new GradientStop { Color = orangeGradientEnd, Offset = 1f });
-            var frame2 = new Frame
+            var clearFiltersBackground = new LinearGradientBrush { EndPoint = new Point(1, 0) };
+            clearFiltersBackground.GradientStops.Add(new GradientStop { Color = orangeGradientStart, Offset = 0.1f });
+            clearFiltersBackground.GradientStops.Add(new GradientStop { Color = orangeGradientEnd, Offset = 1f });
+            var buttonClearFilters = new Frame
             {
                 StyleId = "ButtonClearFilters",
                 CornerRadius = 20f,
@@ -134,12 +134,12 @@ namespace FenleRen.Views
                 HeightRequest = 35,
                 WidthRequest = 100,
                 Padding = new Thickness(5),
-                Background = linearGradientBrush2
+                Background = clearFiltersBackground
             };
-            var tapGestureRecognizer3 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            tapGestureRecognizer3.Tapped += this.ClearFiltersClicked;
-            frame2.GestureRecognizers.Add(tapGestureRecognizer3);
-            var label3 = new Label
+            var clearFiltersTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            clearFiltersTap.Tapped += this.ClearFiltersClicked;
+            buttonClearFilters.GestureRecognizers.Add(clearFiltersTap);
+            var clearFiltersLabel = new Label
             {
                 Text = "Clear filters",
                 FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)),
@@ -147,13 +147,13 @@ namespace FenleRen.Views
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-            var tapGestureRecognizer4 = new TapGestureRecognizer();
-            tapGestureRecognizer4.Tapped += this.ClearFiltersClicked;
-            label3.GestureRecognizers.Add(tapGestureRecognizer4);
-            frame2.Content = label3;
-            grid3.Children.Add(frame2);
-            grid2.Children.Add(grid3);
-            stackLayout.Children.Add(grid2);
+            var clearFiltersLabelTap = new TapGestureRecognizer();
+            clearFiltersLabelTap.Tapped += this.ClearFiltersClicked;
+            clearFiltersLabel.GestureRecognizers.Add(clearFiltersLabelTap);
+            buttonClearFilters.Content = clearFiltersLabel;
+            filterButtons.Children.Add(buttonClearFilters);
+            headerGrid.Children.Add(filterButtons);
+            headerLayout.Children.Add(headerGrid);
 
             // Filter controls
             var filterGrid = new Grid
@@ -172,21 +172,21 @@ namespace FenleRen.Views
             filterGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             filterGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var stackLayout2 = new StackLayout
+            var cityFilter = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            Grid.SetRow(stackLayout2, 0);
-            Grid.SetColumn(stackLayout2, 0);
-            var stackLayout3 = new StackLayout
+            Grid.SetRow(cityFilter, 0);
+            Grid.SetColumn(cityFilter, 0);
+            var cityField = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            var entry = new Label
+            var entCitySearch = new Label
             {
                 StyleId = "EntCitySearch",
                 Text = "City, State",
@@ -197,11 +197,11 @@ namespace FenleRen.Views
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center
             };
-            var tapGestureRecognizer5 = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            tapGestureRecognizer5.Tapped += this.StartCitySearch;
-            entry.GestureRecognizers.Add(tapGestureRecognizer5);
-            stackLayout3.Children.Add(entry);
-            var boxView = new BoxView
+            var citySearchTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            citySearchTap.Tapped += this.StartCitySearch;
+            entCitySearch.GestureRecognizers.Add(citySearchTap);
+            cityField.Children.Add(entCitySearch);
+            var cityUnderline = new BoxView
             {
                 HeightRequest = 1,
                 BackgroundColor = Color.DarkSlateGray,
@@ -209,9 +209,9 @@ namespace FenleRen.Views
                 VerticalOptions = LayoutOptions.Start,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            stackLayout3.Children.Add(boxView);
-            stackLayout2.Children.Add(stackLayout3);
-            var image = new Image
+            cityField.Children.Add(cityUnderline);
+            cityFilter.Children.Add(cityField);
+            var cityIcon = new Image
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Start,
@@ -223,26 +223,26 @@ namespace FenleRen.Views
                     Size = 16
                 }
             };
-            stackLayout2.Children.Add(image);
-            filterGrid.Children.Add(stackLayout2);
+            cityFilter.Children.Add(cityIcon);
+            filterGrid.Children.Add(cityFilter);
 
-            var stackLayout4 = new StackLayout
+            var timeFilter = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            Grid.SetRow(stackLayout4, 0);
-            Grid.SetColumn(stackLayout4, 1);
-            var stackLayout5 = new StackLayout
+            Grid.SetRow(timeFilter, 0);
+            Grid.SetColumn(timeFilter, 1);
+            var timeField = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            var pickerTime = new BorderlessPicker
+            var timePicker = new BorderlessPicker
             {
                 StyleId = "TimePicker",
                 FontSize = 12,
@@ -252,20 +252,20 @@ namespace FenleRen.Views
                 HorizontalTextAlignment = TextAlignment.Center,
                 TitleColor = Color.DarkSlateGray
             };
-            pickerTime.SelectedIndexChanged += this.TimePickerClicked;
-            pickerTime.SelectedItem = "SelectedTime";
-            pickerTime.BackgroundColor = Color.Transparent;
-            pickerTime.ItemsSource = new string[] { "Morning", "Afternoon", "Evening", "Night" };
-            stackLayout5.Children.Add(pickerTime);
-            var boxView2 = new BoxView
+            timePicker.SelectedIndexChanged += this.TimePickerClicked;
+            timePicker.SelectedItem = "SelectedTime";
+            timePicker.BackgroundColor = Color.Transparent;
+            timePicker.ItemsSource = new string[] { "Morning", "Afternoon", "Evening", "Night" };
+            timeField.Children.Add(timePicker);
+            var timeUnderline = new BoxView
             {
                 HeightRequest = 1,
                 BackgroundColor = Color.DarkSlateGray,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            stackLayout5.Children.Add(boxView2);
-            stackLayout4.Children.Add(stackLayout5);
-            var image2 = new Image
+            timeField.Children.Add(timeUnderline);
+            timeFilter.Children.Add(timeField);
+            var timeIcon = new Image
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Start,
@@ -277,18 +277,18 @@ namespace FenleRen.Views
                     Size = 16
                 }
             };
-            stackLayout4.Children.Add(image2);
-            filterGrid.Children.Add(stackLayout4);
+            timeFilter.Children.Add(timeIcon);
+            filterGrid.Children.Add(timeFilter);
 
-            var stackLayout6 = new StackLayout
+            var dateFilter = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
-            Grid.SetRow(stackLayout6, 0);
-            Grid.SetColumn(stackLayout6, 2);
-            var stackLayout7 = new StackLayout
+            Grid.SetRow(dateFilter, 0);
+            Grid.SetColumn(dateFilter, 2);
+            var dateField = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -303,16 +303,16 @@ namespace FenleRen.Views
             };
             datePicker.DateSelected += this.SelectedDate;
             datePicker.FontSize = 12;
-            stackLayout7.Children.Add(datePicker);
-            var boxView3 = new BoxView
+            dateField.Children.Add(datePicker);
+            var dateUnderline = new BoxView
             {
                 HeightRequest = 1,
                 BackgroundColor = Color.DarkSlateGray,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            stackLayout7.Children.Add(boxView3);
-            stackLayout6.Children.Add(stackLayout7);
-            var image3 = new Image
+            dateField.Children.Add(dateUnderline);
+            dateFilter.Children.Add(dateField);
+            var dateIcon = new Image
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -324,49 +324,49 @@ namespace FenleRen.Views
                     Size = 16
                 }
             };
-            stackLayout6.Children.Add(image3);
-            filterGrid.Children.Add(stackLayout6);
+            dateFilter.Children.Add(dateIcon);
+            filterGrid.Children.Add(dateFilter);
 
-            var stackLayout8 = new StackLayout
+            var typeFilter = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.Start
             };
-            Grid.SetRow(stackLayout8, 1);
-            Grid.SetColumn(stackLayout8, 0);
-            var stackLayout9 = new StackLayout
+            Grid.SetRow(typeFilter, 1);
+            Grid.SetColumn(typeFilter, 0);
+            var typeField = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 VerticalOptions = LayoutOptions.Start
             };
-            var picker = new BorderlessPicker
+            var typePicker = new BorderlessPicker
             {
                 StyleId = "TypePicker",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Start,
                 Title = "Event type"
             };
-            picker.SelectedIndexChanged += this.TypePickerClicked;
-            picker.FontSize = 12;
-            picker.TitleColor = Color.DarkSlateGray;
-            picker.SelectedItem = "SelectedType";
-            picker.ItemsSource = new string[]
+            typePicker.SelectedIndexChanged += this.TypePickerClicked;
+            typePicker.FontSize = 12;
+            typePicker.TitleColor = Color.DarkSlateGray;
+            typePicker.SelectedItem = "SelectedType";
+            typePicker.ItemsSource = new string[]
             {
                 "Music", "Bars", "Clubbing", "Restaurants", "Comedy", "Outdoors", "Movies", "Arts",
                 "Community", "Group classes", "Sporting events", "Parks", "Book clubs", "Festivals", "Other"
             };
-            stackLayout9.Children.Add(picker);
-            var boxView4 = new BoxView
+            typeField.Children.Add(typePicker);
+            var typeUnderline = new BoxView
             {
                 HeightRequest = 1,
                 BackgroundColor = Color.DarkSlateGray,
                 Margin = new Thickness(0, 0, 0, 0)
             };
-            stackLayout9.Children.Add(boxView4);
-            stackLayout8.Children.Add(stackLayout9);
-            var image4 = new Image
+            typeField.Children.Add(typeUnderline);
+            typeFilter.Children.Add(typeField);
+            var typeIcon = new Image
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -378,25 +378,25 @@ namespace FenleRen.Views
                     Size = 16
                 }
             };
-            stackLayout8.Children.Add(image4);
-            filterGrid.Children.Add(stackLayout8);
+            typeFilter.Children.Add(typeIcon);
+            filterGrid.Children.Add(typeFilter);
 
-            var stackLayout10 = new StackLayout
+            var privateEventsRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center
             };
-            Grid.SetRow(stackLayout10, 1);
-            Grid.SetColumn(stackLayout10, 1);
-            Grid.SetColumnSpan(stackLayout10, 2);
-            var label4 = new Label
+            Grid.SetRow(privateEventsRow, 1);
+            Grid.SetColumn(privateEventsRow, 1);
+            Grid.SetColumnSpan(privateEventsRow, 2);
+            var privateEventsLabel = new Label
             {
                 Text = "Private events",
                 TextColor = Color.DarkSlateGray,
                 FontSize = 16
             };
-            stackLayout10.Children.Add(label4);
+            privateEventsRow.Children.Add(privateEventsLabel);
             var privateSwitch = new Switch
             {
                 StyleId = "PrivateEventsToggled",
@@ -404,26 +404,26 @@ namespace FenleRen.Views
                 ThumbColor = orangeGradientStart
             };
             privateSwitch.Toggled += this.LoadPrivateEvents;
-            stackLayout10.Children.Add(privateSwitch);
-            filterGrid.Children.Add(stackLayout10);
+            privateEventsRow.Children.Add(privateSwitch);
+            filterGrid.Children.Add(privateEventsRow);
 
-            var stackLayout11 = new StackLayout
+            var keywordsSearch = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Margin = new Thickness(10, 0, 10, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center
             };
-            Grid.SetRow(stackLayout11, 2);
-            Grid.SetColumn(stackLayout11, 0);
-            Grid.SetColumnSpan(stackLayout11, 3);
-            var stackLayout12 = new StackLayout
+            Grid.SetRow(keywordsSearch, 2);
+            Grid.SetColumn(keywordsSearch, 0);
+            Grid.SetColumnSpan(keywordsSearch, 3);
+            var keywordsRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center
             };
-            var editor = new Editor
+            var searchKeywords = new Editor
             {
                 StyleId = "SearchKeywords",
                 Margin = new Thickness(10, 0, 10, 0),
@@ -436,10 +436,10 @@ namespace FenleRen.Views
                 IsSpellCheckEnabled = true,
                 IsTextPredictionEnabled = true
             };
-            Grid.SetRow(editor, 2);
-            Grid.SetColumn(editor, 0);
-            Grid.SetColumnSpan(editor, 3);
-            stackLayout12.Children.Add(editor);
+            Grid.SetRow(searchKeywords, 2);
+            Grid.SetColumn(searchKeywords, 0);
+            Grid.SetColumnSpan(searchKeywords, 3);
+            keywordsRow.Children.Add(searchKeywords);
             var searchKeywordsButtonSource = new FontImageSource
             {
                 StyleId = "SearchKeywordsButtonSource",
@@ -448,36 +448,36 @@ namespace FenleRen.Views
                 Color = orangeGradientEnd,
                 Size = 18
             };
-            var imageButton = new ImageButton
+            var searchKeywordsButton = new ImageButton
             {
                 VerticalOptions = LayoutOptions.Center,
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.End,
                 Source = searchKeywordsButtonSource
             };
-            imageButton.Clicked += this.StartSearchKeywords;
-            stackLayout12.Children.Add(imageButton);
-            stackLayout11.Children.Add(stackLayout12);
-            var boxView5 = new BoxView
+            searchKeywordsButton.Clicked += this.StartSearchKeywords;
+            keywordsRow.Children.Add(searchKeywordsButton);
+            keywordsSearch.Children.Add(keywordsRow);
+            var keywordsUnderline = new BoxView
             {
                 Color = Color.DarkSlateGray,
                 BackgroundColor = Color.DarkSlateGray,
                 HeightRequest = 1,
                 IsVisible = Device.RuntimePlatform == Device.iOS
             };
-            stackLayout11.Children.Add(boxView5);
-            filterGrid.Children.Add(stackLayout11);
+            keywordsSearch.Children.Add(keywordsUnderline);
+            filterGrid.Children.Add(keywordsSearch);
 
-            var stackLayout13 = new StackLayout
+            var noEventFound = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            Grid.SetRow(stackLayout13, 3);
-            Grid.SetColumn(stackLayout13, 0);
-            Grid.SetColumnSpan(stackLayout13, 3);
-            var label5 = new Label
+            Grid.SetRow(noEventFound, 3);
+            Grid.SetColumn(noEventFound, 0);
+            Grid.SetColumnSpan(noEventFound, 3);
+            var noEventFound1 = new Label
             {
                 StyleId = "NoEventFound1",
                 Text = "",
@@ -488,8 +488,8 @@ namespace FenleRen.Views
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center
             };
-            stackLayout13.Children.Add(label5);
-            var label6 = new Label
+            noEventFound.Children.Add(noEventFound1);
+            var noEventFound2 = new Label
             {
                 StyleId = "NoEventFound2",
                 Text = "",
@@ -501,14 +501,14 @@ namespace FenleRen.Views
                 HorizontalTextAlignment = TextAlignment.Center,
                 TextDecorations = TextDecorations.Underline
             };
-            var tapGestureRecognizer6 = new TapGestureRecognizer { StyleId = "LblCreateEvent" };
-            tapGestureRecognizer6.Tapped += this.TapCreateEvent;
-            label6.GestureRecognizers.Add(tapGestureRecognizer6);
-            stackLayout13.Children.Add(label6);
-            filterGrid.Children.Add(stackLayout13);
+            var lblCreateEvent = new TapGestureRecognizer { StyleId = "LblCreateEvent" };
+            lblCreateEvent.Tapped += this.TapCreateEvent;
+            noEventFound2.GestureRecognizers.Add(lblCreateEvent);
+            noEventFound.Children.Add(noEventFound2);
+            filterGrid.Children.Add(noEventFound);
 
-            stackLayout.Children.Add(filterGrid);
-            grid.Children.Add(stackLayout);
+            headerLayout.Children.Add(filterGrid);
+            grid.Children.Add(headerLayout);
 
             var activityIndicator = new ActivityIndicator
             {
@@ -519,7 +519,7 @@ namespace FenleRen.Views
             Grid.SetRow(activityIndicator, 1);
             grid.Children.Add(activityIndicator);
 
-            var listView = new ListView
+            var collectionPublicEvents = new ListView
             {
                 StyleId = "CollectionPublicEvents",
                 VerticalScrollBarVisibility = ScrollBarVisibility.Always,
@@ -532,22 +532,22 @@ namespace FenleRen.Views
                 BackgroundColor = Color.White,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            Grid.SetRow(listView, 2);
-            listView.SetBinding(ListView.SelectedItemProperty, "SelectedPublicEvent");
-            listView.SetBinding(ListView.ItemsSourceProperty, "PublicEvents");
+            Grid.SetRow(collectionPublicEvents, 2);
+            collectionPublicEvents.SetBinding(ListView.SelectedItemProperty, "SelectedPublicEvent");
+            collectionPublicEvents.SetBinding(ListView.ItemsSourceProperty, "PublicEvents");
             var publicEventTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             publicEventTap.SetBinding(TapGestureRecognizer.CommandProperty, "PublicEventTapped");
-            listView.GestureRecognizers.Add(publicEventTap);
+            collectionPublicEvents.GestureRecognizers.Add(publicEventTap);
             var publicEventsTemplate = new DataTemplate();
             ((IDataTemplate)publicEventsTemplate).LoadTemplate = new PublicEventsTemplate
             {
-                parentValues = new object[] { publicEventsTemplate, listView, grid, this },
+                parentValues = new object[] { publicEventsTemplate, collectionPublicEvents, grid, this },
                 root = this
             }.LoadDataTemplate;
-            listView.ItemTemplate = publicEventsTemplate;
-            grid.Children.Add(listView);
+            collectionPublicEvents.ItemTemplate = publicEventsTemplate;
+            grid.Children.Add(collectionPublicEvents);
 
-            var listView2 = new ListView
+            var collectionPrivateEvents = new ListView
             {
                 StyleId = "CollectionPrivateEvents",
                 SelectionMode = ListViewSelectionMode.Single,
@@ -557,20 +557,20 @@ namespace FenleRen.Views
                 RowHeight = 230,
                 SeparatorVisibility = SeparatorVisibility.None
             };
-            Grid.SetRow(listView2, 3);
-            listView2.SetBinding(ListView.SelectedItemProperty, "SelectedPrivateEvent");
-            listView2.SetBinding(ListView.ItemsSourceProperty, "PrivateEvents");
+            Grid.SetRow(collectionPrivateEvents, 3);
+            collectionPrivateEvents.SetBinding(ListView.SelectedItemProperty, "SelectedPrivateEvent");
+            collectionPrivateEvents.SetBinding(ListView.ItemsSourceProperty, "PrivateEvents");
             var privateEventTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             privateEventTap.SetBinding(TapGestureRecognizer.CommandProperty, "PrivateEventTapped");
-            listView2.GestureRecognizers.Add(privateEventTap);
+            collectionPrivateEvents.GestureRecognizers.Add(privateEventTap);
             var privateEventsTemplate = new DataTemplate();
             ((IDataTemplate)privateEventsTemplate).LoadTemplate = new PrivateEventsTemplate
             {
-                parentValues = new object[] { privateEventsTemplate, listView2, grid, this },
+                parentValues = new object[] { privateEventsTemplate, collectionPrivateEvents, grid, this },
                 root = this
             }.LoadDataTemplate;
-            listView2.ItemTemplate = privateEventsTemplate;
-            grid.Children.Add(listView2);
+            collectionPrivateEvents.ItemTemplate = privateEventsTemplate;
+            grid.Children.Add(collectionPrivateEvents);
 
             var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
             NameScope.SetNameScope(this, nameScope);
@@ -582,43 +582,43 @@ namespace FenleRen.Views
             nameScope.RegisterName("RowActivityIndic", rowActivityIndic);
             nameScope.RegisterName("RowCollectionPublic", rowCollectionPublic);
             nameScope.RegisterName("RowCollectionPrivate", rowCollectionPrivate);
-            nameScope.RegisterName("ButtonApplyFilters", frame);
-            nameScope.RegisterName("ButtonClearFilters", frame2);
+            nameScope.RegisterName("ButtonApplyFilters", buttonApplyFilters);
+            nameScope.RegisterName("ButtonClearFilters", buttonClearFilters);
             nameScope.RegisterName("RowNotFound", rowNotFound);
-            nameScope.RegisterName("EntCitySearch", entry);
-            nameScope.RegisterName("TimePicker", pickerTime);
+            nameScope.RegisterName("EntCitySearch", entCitySearch);
+            nameScope.RegisterName("TimePicker", timePicker);
             nameScope.RegisterName("DatePicker", datePicker);
-            nameScope.RegisterName("TypePicker", picker);
+            nameScope.RegisterName("TypePicker", typePicker);
             nameScope.RegisterName("PrivateEventsToggled", privateSwitch);
-            nameScope.RegisterName("SearchKeywords", editor);
+            nameScope.RegisterName("SearchKeywords", searchKeywords);
             nameScope.RegisterName("SearchKeywordsButtonSource", searchKeywordsButtonSource);
-            nameScope.RegisterName("NoEventFound1", label5);
-            nameScope.RegisterName("NoEventFound2", label6);
-            nameScope.RegisterName("LblCreateEvent", tapGestureRecognizer6);
+            nameScope.RegisterName("NoEventFound1", noEventFound1);
+            nameScope.RegisterName("NoEventFound2", noEventFound2);
+            nameScope.RegisterName("LblCreateEvent", lblCreateEvent);
             nameScope.RegisterName("ActivIndic", activityIndicator);
-            nameScope.RegisterName("CollectionPublicEvents", listView);
-            nameScope.RegisterName("CollectionPrivateEvents", listView2);
+            nameScope.RegisterName("CollectionPublicEvents", collectionPublicEvents);
+            nameScope.RegisterName("CollectionPrivateEvents", collectionPrivateEvents);
 
             BrowseItemsPage = this;
             RowActivityIndic = rowActivityIndic;
             RowCollectionPublic = rowCollectionPublic;
             RowCollectionPrivate = rowCollectionPrivate;
-            ButtonApplyFilters = frame;
-            ButtonClearFilters = frame2;
+            ButtonApplyFilters = buttonApplyFilters;
+            ButtonClearFilters = buttonClearFilters;
             RowNotFound = rowNotFound;
-            EntCitySearch = entry;
-            TimePicker = pickerTime;
+            EntCitySearch = entCitySearch;
+            TimePicker = timePicker;
             DatePicker = datePicker;
-            TypePicker = picker;
+            TypePicker = typePicker;
             PrivateEventsToggled = privateSwitch;
-            SearchKeywords = editor;
+            SearchKeywords = searchKeywords;
             SearchKeywordsButtonSource = searchKeywordsButtonSource;
-            NoEventFound1 = label5;
-            NoEventFound2 = label6;
-            LblCreateEvent = tapGestureRecognizer6;
+            NoEventFound1 = noEventFound1;
+            NoEventFound2 = noEventFound2;
+            LblCreateEvent = lblCreateEvent;
             ActivIndic = activityIndicator;
-            CollectionPublicEvents = listView;
-            CollectionPrivateEvents = listView2;
+            CollectionPublicEvents = collectionPublicEvents;
+            CollectionPrivateEvents = collectionPrivateEvents;
 
             this.Content = grid;
         }
