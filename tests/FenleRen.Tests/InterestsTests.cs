@@ -266,7 +266,7 @@ namespace FenleRen.Tests
                 var loop = UiLoop.Install();
                 loop.Run(() => outer.Login());
                 foreach (var type in new[] { "Sporting events", "Music" })
-                    loop.Run(() => PublicEvent(days: 0, type: type));
+                    loop.Run(() => PublicEvent(days: 1, type: type));
                 new App().SendStart();
                 loop.RunUntilIdle(TimeSpan.FromSeconds(10));
                 var page = (ContentPage)Shell.Current.CurrentPage;
