@@ -310,9 +310,9 @@ namespace FenleRen.Views
         {
             if (_itemdetailviewModel.ListIntUsers.ToList().Count() > 0)
             {
-                var newEGrid = new IntUsersGrid();
-                newEGrid.BindingContext = _itemdetailviewModel;
-                await Navigation.PushAsync(newEGrid);
+                var intUsersGrid = new IntUsersGrid();
+                intUsersGrid.BindingContext = _itemdetailviewModel;
+                await Navigation.PushAsync(intUsersGrid);
             }
         }
     }

@@ -249,12 +249,12 @@ namespace FenleRen.Views
 
         private async void StartCitySearch(object sender, EventArgs eventArgs)
         {
-            PopUpPageCitySearch popUpPageLogin = new PopUpPageCitySearch();
-            popUpPageLogin.Disappearing += (sender2, e2) =>
+            PopUpPageCitySearch popUpPageCitySearch = new PopUpPageCitySearch();
+            popUpPageCitySearch.Disappearing += (sender2, e2) =>
             {
                 FilterCity();
             };
-            await Navigation.PushPopupAsync(popUpPageLogin);
+            await Navigation.PushPopupAsync(popUpPageCitySearch);
         }
 
         private async void FilterCity()

@@ -434,12 +434,12 @@ namespace FenleRen.Views
                             ProgressBarTitle.Text = "Looking for a match";
                             await ProgressBarMatching.ProgressTo(0.85, 500, Easing.Linear);
 
-                            bool testUther = await APIService.CheckTestUser(userId.ToString());
+                            bool testUser = await APIService.CheckTestUser(userId.ToString());
 
                             PublicMatchingAPIres matchingres = await APIService.PublicMatching(
                                                                                                userId, 
                                                                                                eventId,
-                                                                                               testUther
+                                                                                               testUser
                                                                                               );
 
                             if (matchingres.APIres == "no match")
