@@ -32,7 +32,7 @@ namespace FenleRen.Views
                 CollectionPublicEvents.ItemsSource = null;
                 CollectionPrivateEvents.ItemsSource = null;
                 
-                _viewModel.lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"); ;
+                _viewModel.lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
                 _viewModel.lastId = Guid.Empty;
                 await _viewModel.ExecuteLoadPublicEventsCommand(false, "none", "none");  //Load public events from backend
                 

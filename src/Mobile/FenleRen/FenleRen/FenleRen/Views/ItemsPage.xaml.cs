@@ -505,10 +505,6 @@ namespace FenleRen.Views
                         }
                     }
 
-                    eventUsersId = eventUsersId.Distinct().ToList();
-
-                    List<EventUsersClass> eventUsersClasses = new List<EventUsersClass>();
-
                     foreach (var eventid in eventUsersId)
                     {
                         ratingUsersClasses.Add(new RatingUsersClass()
@@ -529,15 +525,12 @@ namespace FenleRen.Views
                                 UserRating = user.groupmemberRating,
                                 UserPicURL = user.groupmemberPic,
                                 UserPicSource = ImageSource.FromStream(() => new System.IO.MemoryStream(new System.Net.WebClient().DownloadData(user.groupmemberPic)))
-                            }); ;
+                            });
                         }
-
-                        eventUsersClasses.Clear();
                     }
 
                     if(ratingUsersClasses.Count > 0)
                     {
-                        ratingUsersClasses = ratingUsersClasses.Distinct().ToList();
                         await Navigation.PushPopupAsync(new PopUpPageRating(ratingUsersClasses), true);
                     }
                 }
