@@ -6,6 +6,7 @@ using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using Plugin.Settings;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -178,6 +179,34 @@ namespace FenleRen.Tests
                 browse.OnPrivateEventSelected(listed);
                 loop.RunUntilIdle(TimeSpan.FromSeconds(10));
                 Assert.IsType<Views.ItemDetailPage>(Shell.Current.CurrentPage);
+                Assert.Empty(loop.Errors);
+            }
+
+            // Logged out, private events ask to log in; after that popup is closed, public events don't ask again:
+            // a city without events says so, its spinner stopped.
+            [Fact]
+            public void Logged_out_after_private_events_asked_to_log_in_public_events_do_not_ask_again()
+            {
+                var loop = UiLoop.Install();
+                Preferences.Clear();
+                CrossSettings.Current.Clear();
+                Preferences.Set("user_City", "Nowhere" + Guid.NewGuid().ToString("N").Substring(0, 6));
+                Preferences.Set("user_State", "TX");
+                new App().SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var page = (ContentPage)Shell.Current.CurrentPage;
+                var privateEvents = page.FindByName<Switch>("PrivateEventsToggled");
+                privateEvents.IsToggled = true;
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.IsType<Views.PopUpPageLogin>(Assert.Single(PopupNavigation.Instance.PopupStack));
+                loop.Run(() => PopupNavigation.Instance.PopAsync());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+
+                privateEvents.IsToggled = false;
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Empty(PopupNavigation.Instance.PopupStack);
+                Assert.Equal("Oops! No public events found!", page.FindByName<Label>("NoEventFound1").Text);
+                Assert.False(page.FindByName<ActivityIndicator>("ActivIndic").IsRunning);
                 Assert.Empty(loop.Errors);
             }
         }

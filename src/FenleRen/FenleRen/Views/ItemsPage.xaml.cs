@@ -71,6 +71,7 @@ namespace FenleRen.Views
             NoEventFound1.Text = "";
             NoEventFound2.Text = "";
             RowNotFound.Height = new GridLength(0);
+            CrossSettings.Current.AddOrUpdateValue("ResponseCode", string.Empty);  //the login checks below answer this load only
             try
             {
                 userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
