@@ -132,6 +132,11 @@ namespace FenleRen.Views
                     await Navigation.PushPopupAsync(new PopUpPageLogin());
                 }
 
+                if (_itemdetailviewModel.Id == Guid.Empty)  //event not loaded: deleted by its host, or login needed
+                {
+                    return;
+                }
+
                 BindingContext = _itemdetailviewModel;
 
                 EventPic.Source = _itemdetailviewModel.EventPicSource;
@@ -305,9 +310,9 @@ namespace FenleRen.Views
         {
             if (_itemdetailviewModel.ListIntUsers.ToList().Count() > 0)
             {
-                var newEGrid = new IntUsersGrid();
-                newEGrid.BindingContext = _itemdetailviewModel;
-                await Navigation.PushAsync(newEGrid);
+                var intUsersGrid = new IntUsersGrid();
+                intUsersGrid.BindingContext = _itemdetailviewModel;
+                await Navigation.PushAsync(intUsersGrid);
             }
         }
     }

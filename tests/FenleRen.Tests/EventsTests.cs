@@ -6,7 +6,10 @@ using FenleRen.Models;
 using FenleRen.Services;
 using FenleRen.ViewModels;
 using Plugin.Settings;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
 using Xunit;
 
 namespace FenleRen.Tests
@@ -160,6 +163,64 @@ namespace FenleRen.Tests
             var detail = new ItemDetailViewModel();
             await detail.LoadPublicEventId();
             Assert.Equal(("Run 11", city), (detail.Name, detail.City));
+        }
+
+        // The browse pages go on working after their test: they run with the pages test, last.
+        [Collection("pages")]
+        public class Pages
+        {
+            readonly ServerFixture fixture;
+            public Pages(ServerFixture fixture) { this.fixture = fixture; }
+
+            // A private event that its host deleted after it was listed opens on its (empty) details page, with no error.
+            [Fact]
+            public void A_listed_private_event_deleted_since_opens_without_error()
+            {
+                var loop = UiLoop.Install();
+                var city = "Manor" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                var host = loop.Run(() => SignedIn(40, "Male"));
+                var created = loop.Run(() => Private(host, "Rooftop drinks", city, "[\"Female\"]", 25, 35));
+                loop.Run(() => SignedIn(30, "Female"));
+                new App().SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var browse = Browser(city);
+                var listed = Assert.Single(loop.Run(() => browse.ExecuteLoadPrivateEventsCommand(false)));
+                lock (fixture.Server.Store.Gate)
+                    fixture.Server.Store.PrivateEvents.Remove(created.id);
+
+                browse.OnPrivateEventSelected(listed);
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.IsType<Views.ItemDetailPage>(Shell.Current.CurrentPage);
+                Assert.Empty(loop.Errors);
+            }
+
+            // Logged out, private events ask to log in; after that popup is closed, public events don't ask again:
+            // a city without events says so, its spinner stopped.
+            [Fact]
+            public void Logged_out_after_private_events_asked_to_log_in_public_events_do_not_ask_again()
+            {
+                var loop = UiLoop.Install();
+                Preferences.Clear();
+                CrossSettings.Current.Clear();
+                Preferences.Set("user_City", "Nowhere" + Guid.NewGuid().ToString("N").Substring(0, 6));
+                Preferences.Set("user_State", "TX");
+                new App().SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var page = (ContentPage)Shell.Current.CurrentPage;
+                var privateEvents = page.FindByName<Switch>("PrivateEventsToggled");
+                privateEvents.IsToggled = true;
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.IsType<Views.PopUpPageLogin>(Assert.Single(PopupNavigation.Instance.PopupStack));
+                loop.Run(() => PopupNavigation.Instance.PopAsync());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+
+                privateEvents.IsToggled = false;
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Empty(PopupNavigation.Instance.PopupStack);
+                Assert.Equal("Oops! No public events found!", page.FindByName<Label>("NoEventFound1").Text);
+                Assert.False(page.FindByName<ActivityIndicator>("ActivIndic").IsRunning);
+                Assert.Empty(loop.Errors);
+            }
         }
     }
 }

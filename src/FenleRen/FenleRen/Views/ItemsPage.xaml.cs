@@ -32,7 +32,7 @@ namespace FenleRen.Views
                 CollectionPublicEvents.ItemsSource = null;
                 CollectionPrivateEvents.ItemsSource = null;
                 
-                _viewModel.lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt"); ;
+                _viewModel.lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
                 _viewModel.lastId = Guid.Empty;
                 await _viewModel.ExecuteLoadPublicEventsCommand(false, "none", "none");  //Load public events from backend
                 
@@ -71,6 +71,7 @@ namespace FenleRen.Views
             NoEventFound1.Text = "";
             NoEventFound2.Text = "";
             RowNotFound.Height = new GridLength(0);
+            CrossSettings.Current.AddOrUpdateValue("ResponseCode", string.Empty);  //the login checks below answer this load only
             try
             {
                 userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
@@ -249,12 +250,12 @@ namespace FenleRen.Views
 
         private async void StartCitySearch(object sender, EventArgs eventArgs)
         {
-            PopUpPageCitySearch popUpPageLogin = new PopUpPageCitySearch();
-            popUpPageLogin.Disappearing += (sender2, e2) =>
+            PopUpPageCitySearch popUpPageCitySearch = new PopUpPageCitySearch();
+            popUpPageCitySearch.Disappearing += (sender2, e2) =>
             {
                 FilterCity();
             };
-            await Navigation.PushPopupAsync(popUpPageLogin);
+            await Navigation.PushPopupAsync(popUpPageCitySearch);
         }
 
         private async void FilterCity()

@@ -56,7 +56,7 @@ namespace FenleRen.Views
 
             //Check form has been completed
             if (GroupSizeWarning.Text == "" & MinAgeWarning.Text == "" & MaxAgeWarning.Text == ""
-                & MinAgePicker.Text != null & MaxAgePicker.Text != null
+                & int.TryParse(MinAgePicker.Text, out int agemin) & int.TryParse(MaxAgePicker.Text, out int agemax)
                 & MaxSizePicker.SelectedIndex != -1 & MinSizePicker.SelectedIndex != -1
                 & gender != string.Empty)
             {
@@ -77,8 +77,6 @@ namespace FenleRen.Views
                 //Save interest to database
 
                 //Non gender specific preferences
-                int agemax = int.Parse(MaxAgePicker.Text);
-                int agemin = int.Parse(MinAgePicker.Text);
                 int sizemax = int.Parse(MaxSizePicker.ItemsSource[MaxSizePicker.SelectedIndex].ToString());
                 int sizemin = int.Parse(MinSizePicker.ItemsSource[MinSizePicker.SelectedIndex].ToString());
                 
@@ -436,12 +434,12 @@ namespace FenleRen.Views
                             ProgressBarTitle.Text = "Looking for a match";
                             await ProgressBarMatching.ProgressTo(0.85, 500, Easing.Linear);
 
-                            bool testUther = await APIService.CheckTestUser(userId.ToString());
+                            bool testUser = await APIService.CheckTestUser(userId.ToString());
 
                             PublicMatchingAPIres matchingres = await APIService.PublicMatching(
                                                                                                userId, 
                                                                                                eventId,
-                                                                                               testUther
+                                                                                               testUser
                                                                                               );
 
                             if (matchingres.APIres == "no match")
