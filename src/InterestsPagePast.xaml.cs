@@ -97,6 +97,8 @@ namespace FenleRen.Views
 
         InterestsViewModel _interestsviewModel;
 
+        bool itemAppearingHooked;
+
         protected override async void OnAppearing()
         {
             base.OnAppearing();
@@ -184,6 +186,10 @@ namespace FenleRen.Views
                     }
                 }
             }
+
+            if (itemAppearingHooked)
+                return;
+            itemAppearingHooked = true;
 
             CollectionPublicEvents.ItemAppearing += async (sender, e) =>
             {

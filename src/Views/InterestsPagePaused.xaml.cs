@@ -28,6 +28,7 @@ namespace FenleRen.Views
         public Command LoadPublicInterestsCommand;
         public Command EventTapped;
         InterestsViewModel _interestsviewModel;
+        bool itemAppearingHooked;
 
         public InterestsPagePaused()
         {
@@ -121,6 +122,12 @@ namespace FenleRen.Views
                     NoEventFound2.Text = $"Browse events here!";
                 }
             }
+
+            if (itemAppearingHooked)
+            {
+                return;
+            }
+            itemAppearingHooked = true;
 
             CollectionPublicEvents.ItemAppearing += async (sender, e) =>
             {

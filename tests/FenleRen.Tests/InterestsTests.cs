@@ -254,6 +254,43 @@ namespace FenleRen.Tests
                 Assert.Equal("Sporting events", Assert.Single(shown).EventType);
             }
 
+            // My Interests, paused and past: however often a tab has appeared, reaching the end of its list loads the next page once.
+            [Fact]
+            public void The_paused_and_past_tabs_load_their_next_page_once_however_often_they_appeared()
+            {
+                var loop = UiLoop.Install();
+                var ada = loop.Run(() => outer.Login());
+                for (int i = 0; i < 11; i++)
+                    loop.Run(async () =>
+                    {
+                        Assert.True(await APIService.PauseStartInterestPublic(Guid.Parse(await Interest(ada, await PublicEvent(days: 3 + i), 25, 45))));
+                        await Interest(ada, await PublicEvent(days: -3 - i), 25, 45);
+                    });
+                new App().SendStart();
+                loop.Run(() => Shell.Current.GoToAsync("//InterestsTab"));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var tabs = (TabbedPage)Shell.Current.CurrentPage;
+                foreach (var (tab, loaded) in new[] { ("Paused", "ReloadCvPausedPublic"), ("Past", "ReloadCvPastPublic") })
+                {
+                    var page = tabs.Children.Single(p => p.Title == tab);
+                    for (int i = 0; i < 2; i++)
+                    {
+                        tabs.CurrentPage = page;
+                        loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                        tabs.CurrentPage = tabs.Children[0];
+                    }
+                    tabs.CurrentPage = page;
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    int loads = 0;
+                    var counter = new object();
+                    MessagingCenter.Subscribe<string>(counter, loaded, _ => loads++);
+                    Assert.Equal(10, page.Descendants().OfType<ListView>().First().RealizeItems().Count);
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    MessagingCenter.Unsubscribe<string>(counter, loaded);
+                    Assert.Equal(1, loads);
+                }
+            }
+
             // The browse page: its first type list names the types as the events carry them, and the filter lists that type.
             [Fact]
             public void Browsing_filtered_by_type_from_the_first_type_list_shows_events_of_that_type()
