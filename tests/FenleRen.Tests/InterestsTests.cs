@@ -291,6 +291,42 @@ namespace FenleRen.Tests
                 }
             }
 
+            // Interest details, active or paused -> Invite friends: two friends chosen at once join the user's friend group, with the
+            // interest's genders.
+            [Fact]
+            public void Friends_invited_from_an_interest_join_its_friend_group_with_its_preferences()
+            {
+                var loop = UiLoop.Install();
+                var friends = new[] { loop.Run(() => outer.Login()), loop.Run(() => outer.Login()) };
+                var ada = loop.Run(() => outer.Login());
+                foreach (var friend in friends) loop.Run(() => Befriend(ada, friend));
+                var events = new[] { loop.Run(() => PublicEvent()), loop.Run(() => PublicEvent()) };
+                loop.Run(() => Interest(ada, events[0], 25, 45));
+                Assert.True(loop.Run(async () => await APIService.PauseStartInterestPublic(Guid.Parse(await Interest(ada, events[1], 25, 45)))));
+                new App().SendStart();
+                foreach (var (ev, load) in new (Guid, Func<InterestsViewModel, Task<System.Collections.Generic.List<CollectionPublicInt>>>)[]
+                    { (events[0], vm => vm.ExecuteLoadPublicInterestsCommand()), (events[1], vm => vm.ExecuteLoadPausedPublicInterestsCommand()) })
+                {
+                    var interests = new InterestsViewModel();
+                    interests.OnPublicInterestSelected(loop.Run(() => load(interests)).Single());
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    Shell.Current.CurrentPage.FindByName<Button>("InviteFriends").SendClicked();
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    var invite = (InterestInviteFriendsList)Shell.Current.CurrentPage;
+                    foreach (var i in new[] { 0, 1 }) invite.FindByName<CollectionView>("CVFriendsList").SendItemTapped(i);
+                    Screen.Answers.Enqueue("Confirm");
+                    invite.FindByName<Button>("btnGoBack").SendClicked();
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    lock (fixture.Server.Store.Gate)
+                    {
+                        var group = fixture.Server.Store.PublicInterests.Values.Where(i => i.public_event_id == ev).ToList();
+                        Assert.Equal(3, group.Count);
+                        Assert.Single(group.Select(i => i.FriendGroupId).Distinct());
+                        Assert.All(group, i => Assert.Equal(new[] { "Female" }, i.Genders));
+                    }
+                }
+            }
+
             // The browse page: its first type list names the types as the events carry them, and the filter lists that type.
             [Fact]
             public void Browsing_filtered_by_type_from_the_first_type_list_shows_events_of_that_type()

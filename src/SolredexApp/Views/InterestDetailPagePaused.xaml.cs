@@ -38,7 +38,7 @@ namespace FenleRen.Views
                         string gender = string.Empty;
                         if (_interestsdetailviewModel.genderlist[1].ToString() != "[")
                         {
-                            gender = "[" + _interestsdetailviewModel.genderlist.Replace("\n", ",") + "]";
+                            gender = "[\"" + _interestsdetailviewModel.genderlist.Replace("\n", "\",\"") + "\"]";
                         }
                         else
                         {

@@ -50,15 +50,12 @@ namespace FenleRen.Views
                         var intGenderList = string.Empty;
                         if (_interestsdetailviewModel.genderlist[1].ToString() != "[")
                         {
-                            intGenderList = "[" + _interestsdetailviewModel.genderlist.Replace("\n", ",") + "]";
+                            intGenderList = "[\"" + _interestsdetailviewModel.genderlist.Replace("\n", "\",\"") + "\"]";
                         }
                         else
                         {
                             intGenderList = _interestsdetailviewModel.genderlist.Replace("\n", ",");
                         }
-
-                        userType = _interestsdetailviewModel.user_type;
-                        groupId = _interestsdetailviewModel.group_id;
 
                         var PreMatched_Group_Id = _interestsdetailviewModel.PreMatched_Group_Id;
                         var PendingInvit_Received = _interestsdetailviewModel.PendingInvit_Received;
