@@ -18,17 +18,11 @@ namespace FenleRen.Views
 
         class PublicInterestTemplate
         {
-            internal object[] parentValues;
-            internal InterestsPage root;
-
             public object LoadDataTemplate() => CreatePublicEventCell();
         }
 
         class PrivateInterestTemplate
         {
-            internal object[] parentValues;
-            internal InterestsPage root;
-
             public object LoadDataTemplate() => CreatePrivateEventTemplate().CreateContent();
         }
     }

@@ -418,12 +418,7 @@ namespace FenleRen.Views
             var publicTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             publicTap.SetBinding(TapGestureRecognizer.CommandProperty, "PublicInterestTapped");
             CollectionPublicEvents.GestureRecognizers.Add(publicTap);
-            PublicInterestsTemplate publicTemplate = null;
-            var publicItemTemplate = new DataTemplate(() => publicTemplate.LoadDataTemplate());
-            publicTemplate = new PublicInterestsTemplate();
-            publicTemplate.parentValues = new object[] { publicItemTemplate, CollectionPublicEvents, mainStack, rootGrid, this };
-            publicTemplate.root = this;
-            CollectionPublicEvents.ItemTemplate = publicItemTemplate;
+            CollectionPublicEvents.ItemTemplate = new DataTemplate(new PublicInterestsTemplate().LoadDataTemplate);
             mainStack.Children.Add(CollectionPublicEvents);
 
             // Private events
@@ -444,12 +439,7 @@ namespace FenleRen.Views
             var privateTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             privateTap.SetBinding(TapGestureRecognizer.CommandProperty, "PrivateInterestTapped");
             CollectionPrivateEvents.GestureRecognizers.Add(privateTap);
-            PrivateInterestsTemplate privateTemplate = null;
-            var privateItemTemplate = new DataTemplate(() => privateTemplate.LoadDataTemplate());
-            privateTemplate = new PrivateInterestsTemplate();
-            privateTemplate.parentValues = new object[] { privateItemTemplate, CollectionPrivateEvents, mainStack, rootGrid, this };
-            privateTemplate.root = this;
-            CollectionPrivateEvents.ItemTemplate = privateItemTemplate;
+            CollectionPrivateEvents.ItemTemplate = new DataTemplate(new PrivateInterestsTemplate().LoadDataTemplate);
             mainStack.Children.Add(CollectionPrivateEvents);
 
             rootGrid.Children.Add(mainStack);

@@ -18,17 +18,11 @@ namespace FenleRen.Views
 
         class PublicInterestsTemplate
         {
-            internal object[] parentValues;
-            internal InterestsPagePast root;
-
             public object LoadDataTemplate() => CreatePublicEventCell();
         }
 
         class PrivateInterestsTemplate
         {
-            internal object[] parentValues;
-            internal InterestsPagePast root;
-
             public object LoadDataTemplate() => CreatePublicEventCell();
         }
     }

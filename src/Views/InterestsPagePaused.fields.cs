@@ -19,9 +19,6 @@ namespace FenleRen.Views
 
         class PublicInterestTemplate
         {
-            internal object[] parentValues;
-            internal InterestsPagePaused root;
-
             public object LoadDataTemplate()
             {
                 var layout = new Grid();

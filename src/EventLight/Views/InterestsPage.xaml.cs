@@ -416,7 +416,7 @@ namespace FenleRen.Views
             publicInterestTap.NumberOfTapsRequired = 2;
             CollectionPublicEvents.GestureRecognizers.Add(publicInterestTap);
 
-            CollectionPublicEvents.ItemTemplate = new DataTemplate(new PublicInterestTemplate { root = this }.LoadDataTemplate);
+            CollectionPublicEvents.ItemTemplate = new DataTemplate(new PublicInterestTemplate().LoadDataTemplate);
             contentStack.Children.Add(CollectionPublicEvents);
 
             // Private events
@@ -438,7 +438,7 @@ namespace FenleRen.Views
             privateInterestTap.NumberOfTapsRequired = 2;
             CollectionPrivateEvents.GestureRecognizers.Add(privateInterestTap);
 
-            CollectionPrivateEvents.ItemTemplate = new DataTemplate(new PrivateInterestTemplate { root = this }.LoadDataTemplate);
+            CollectionPrivateEvents.ItemTemplate = new DataTemplate(new PrivateInterestTemplate().LoadDataTemplate);
             contentStack.Children.Add(CollectionPrivateEvents);
 
             mainGrid.Children.Add(contentStack);

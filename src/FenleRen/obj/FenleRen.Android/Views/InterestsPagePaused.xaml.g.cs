@@ -352,13 +352,7 @@ namespace FenleRen.Views {
             publicInterestTap.NumberOfTapsRequired = 2;
             publicEvents.GestureRecognizers.Add(publicInterestTap);
 
-            var itemTemplate = new DataTemplate();
-            var templateLoader = new PublicInterestTemplate {
-                parentValues = new object[] { itemTemplate, publicEvents, content, layout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
-            publicEvents.ItemTemplate = itemTemplate;
+            publicEvents.ItemTemplate = new DataTemplate(new PublicInterestTemplate().LoadDataTemplate);
             content.Children.Add(publicEvents);
 
             layout.Children.Add(content);
