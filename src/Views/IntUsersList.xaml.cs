@@ -62,7 +62,6 @@ namespace FenleRen.Views
             {
                 userId = Guid.Empty;
             }       
-            var model = (InterestsDetailViewModel)BindingContext; 
             if (Device.Idiom == TargetIdiom.Tablet || Device.Idiom == TargetIdiom.Desktop || Device.Idiom == TargetIdiom.TV)
             {
                 CvMembers.HorizontalOptions = LayoutOptions.Center;

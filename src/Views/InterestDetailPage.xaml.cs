@@ -181,7 +181,6 @@ namespace FenleRen.Views
 
             //If a new user is added, the InviteFriendsConfirm is used to add the new users along with the friend
             var userid = Guid.Parse(Preferences.Get("user_id", string.Empty));
-            var username = Preferences.Get("user_FirstName", string.Empty);
 
             if (keepid.Count() > 0 & FriendsId3.Where(u => u != userid).Count()>0)
             {

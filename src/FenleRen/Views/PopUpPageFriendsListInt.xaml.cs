@@ -64,7 +64,6 @@ namespace FenleRen.Views
 
                     var finalKeyValuePair = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == element.Value.Friendid);
                     var finalKey = App._friendslistviewModel.AllFriends.IndexOf(finalKeyValuePair.FirstOrDefault());
-                    var finalValue = App._friendslistviewModel.AllFriends[finalKey];
                     SelectedFriend.Add(App._friendslistviewModel.AllFriends[finalKey]);
                 }
                   

@@ -141,7 +141,6 @@ namespace FenleRen.Views
             }
 
             var user_id = Guid.Parse(Preferences.Get("user_id", string.Empty));
-            var user_name = Preferences.Get("user_FirstName", string.Empty);
             if (keepid.Count() > 0 & FriendsId3.Where(u => u != user_id).Count() > 0)
             {
                 if (keepid.Count() == 1)

@@ -89,7 +89,6 @@ namespace FenleRen.Views
                     {
                         var singlefriend1 = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == element.Value.Friendid);
                         int positionofindex = App._friendslistviewModel.AllFriends.IndexOf(singlefriend1.FirstOrDefault());
-                        var custCat1 = App._friendslistviewModel.AllFriends[positionofindex];
                         SelectedFriend.Add((App._friendslistviewModel.AllFriends[positionofindex]));
                     }
                 }
@@ -123,7 +122,7 @@ namespace FenleRen.Views
             {
                 var selectedItem = e.CurrentSelection;
 
-                this.friend = (List<CollectionFriendsList>)selectedItem.Cast<CollectionFriendsList>().ToList();
+                this.friend = selectedItem.Cast<CollectionFriendsList>().ToList();
 
                 if (friend != null)
                 {
