@@ -101,12 +101,12 @@ namespace FenleRen.Views
                 {
                     return;
                 }
-                var m = e.CurrentSelection.Cast<ListIntUserGroupsImage>().FirstOrDefault();
+                var group = e.CurrentSelection.Cast<ListIntUserGroupsImage>().FirstOrDefault();
 
-                if (m != null)
+                if (group != null)
                 {
                     List<PublicGroupMembers> listIntGroupUsers = new List<PublicGroupMembers>();
-                    foreach (var element in m.groupMember)
+                    foreach (var element in group.groupMember)
                     {
 
                         listIntGroupUsers.Add(new PublicGroupMembers()
@@ -123,7 +123,7 @@ namespace FenleRen.Views
                             })
                         });
                     }
-                    var listIntGroupUsersPage = new IntUsersListDetail(listIntGroupUsers, m.entityId, m.UserType, m.AllowPreMatch);
+                    var listIntGroupUsersPage = new IntUsersListDetail(listIntGroupUsers, group.entityId, group.UserType, group.AllowPreMatch);
                     var model = (InterestsDetailViewModel)BindingContext;
                     listIntGroupUsersPage.BindingContext = model;
                     await Navigation.PushAsync(listIntGroupUsersPage);

@@ -62,9 +62,9 @@ namespace FenleRen.Views
                 foreach (var element in (Application.Current.Properties["FriendListDict"] as Dictionary<Guid, CollectionFriendsList>))
                 {
 
-                    var finalKeyValuePair = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == element.Value.Friendid);
-                    var finalKey = App._friendslistviewModel.AllFriends.IndexOf(finalKeyValuePair.FirstOrDefault());
-                    SelectedFriend.Add(App._friendslistviewModel.AllFriends[finalKey]);
+                    var storedFriend = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == element.Value.Friendid);
+                    var index = App._friendslistviewModel.AllFriends.IndexOf(storedFriend.FirstOrDefault());
+                    SelectedFriend.Add(App._friendslistviewModel.AllFriends[index]);
                 }
                   
                 CVFriendsList.SelectedItems = SelectedFriend.Cast<object>().ToList();
@@ -149,16 +149,16 @@ namespace FenleRen.Views
                         List<Guid> keepid = new List<Guid>(); // same as above but with id instead of names
                         foreach(var element in addDict.Where(u => u != userId))
                         {
-                            bool w = false;
+                            bool alreadyInterested = false;
                             if(CrossSettings.Current.GetValueOrDefault("PublicPrivate",string.Empty) == "Public")
                             {
-                                w = await APIService.CheckPublicInterest(element, eventId);
+                                alreadyInterested = await APIService.CheckPublicInterest(element, eventId);
                             }
                             else if(CrossSettings.Current.GetValueOrDefault("PublicPrivate", string.Empty) == "Private")
                             {
-                                w = await APIService.CheckPublicInterest(element, eventId);
+                                alreadyInterested = await APIService.CheckPublicInterest(element, eventId);
                             }
-                            if(w)
+                            if(alreadyInterested)
                             {
                                 removenames.Add(FriendDictComplete[element].Friendname);
                             }

@@ -68,8 +68,8 @@ namespace FenleRen.Views
                                 _interestsdetailviewModel.group_id = group_id;
                             }
                         }
-                        string group_id_c = string.Join(",", FriendsId3.Distinct());
-                        var response = await APIService.InterestPublic(invitee, eventId, group_size, group_id_c, group_id, user_type, gender, agemin, agemax, groupmin, groupmax, intdate, PreMatched_Group_Id, PendingInvit_Received, PendingInvit_Sent, PendingInvit_TempChat, AllowPreMatch);
+                        string friendlist = string.Join(",", FriendsId3.Distinct());
+                        var response = await APIService.InterestPublic(invitee, eventId, group_size, friendlist, group_id, user_type, gender, agemin, agemax, groupmin, groupmax, intdate, PreMatched_Group_Id, PendingInvit_Received, PendingInvit_Sent, PendingInvit_TempChat, AllowPreMatch);
 
                         if (response == "false")
                         {
@@ -107,8 +107,8 @@ namespace FenleRen.Views
                         }
                     }
 
-                    string group_id_c = string.Join(",", FriendsId3.Distinct());
-                    await APIService.UpdatePublicIntFriends(user_id, _interestsdetailviewModel.EventId, group_id_c, group_id, user_type, group_size);
+                    string friendlist = string.Join(",", FriendsId3.Distinct());
+                    await APIService.UpdatePublicIntFriends(user_id, _interestsdetailviewModel.EventId, friendlist, group_id, user_type, group_size);
                 }
 
 

@@ -98,17 +98,17 @@ namespace FenleRen.Views
                     return;
                 }
 
-                PublicGroupMembers m = e.CurrentSelection.Cast<PublicGroupMembers>().FirstOrDefault();
-                if (m != null)
+                PublicGroupMembers member = e.CurrentSelection.Cast<PublicGroupMembers>().FirstOrDefault();
+                if (member != null)
                 {
-                    Guid guestid = m.memberId;
-                    string guestpic = m.memberPic;
+                    Guid guestid = member.memberId;
+                    string guestpic = member.memberPic;
                     ListIntUsers = CvMembers.ItemsSource.Cast<PublicGroupMembers>().ToList();
 
                     if (await App._friendprofileviewModel.LoadUserProfile(guestid))
                     {
-                        ProfilePageUserGroup q = new ProfilePageUserGroup(guestpic, guestid, new List<PublicGroupMembers>(), Guid.Empty);
-                        await Navigation.PushAsync(q);
+                        ProfilePageUserGroup taggedprofile = new ProfilePageUserGroup(guestpic, guestid, new List<PublicGroupMembers>(), Guid.Empty);
+                        await Navigation.PushAsync(taggedprofile);
                     }
                 }
             }
@@ -121,13 +121,13 @@ namespace FenleRen.Views
         public async void FlagUser_Clicked(object s, EventArgs e)
         {
             ListIntUsers = CvMembers.ItemsSource.Cast<PublicGroupMembers>().ToList();
-            string m = await DisplayActionSheet("Select the user you want to flag:", "Cancel", null, ListIntUsers.Select(u => u.memberName).ToArray());
-            if (m == "Cancel")
+            string flaggedname = await DisplayActionSheet("Select the user you want to flag:", "Cancel", null, ListIntUsers.Select(u => u.memberName).ToArray());
+            if (flaggedname == "Cancel")
             {
                 return;
             }
 
-            await DisplayActionSheet("Are you sure you wish to flag " + m + "?", "Cancel", null, "Confirm");
+            await DisplayActionSheet("Are you sure you wish to flag " + flaggedname + "?", "Cancel", null, "Confirm");
         }
     }
 }
