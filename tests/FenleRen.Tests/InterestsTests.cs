@@ -259,6 +259,79 @@ namespace FenleRen.Tests
                 Assert.Equal("Sporting events", Assert.Single(shown).EventType);
             }
 
+            // My Interests, paused and past: however often a tab has appeared, reaching the end of its list loads the next page once.
+            [Fact]
+            public void The_paused_and_past_tabs_load_their_next_page_once_however_often_they_appeared()
+            {
+                var loop = UiLoop.Install();
+                var ada = loop.Run(() => outer.Login());
+                for (int i = 0; i < 11; i++)
+                    loop.Run(async () =>
+                    {
+                        Assert.True(await APIService.PauseStartInterestPublic(Guid.Parse(await Interest(ada, await PublicEvent(days: 3 + i), 25, 45))));
+                        await Interest(ada, await PublicEvent(days: -3 - i), 25, 45);
+                    });
+                new App().SendStart();
+                loop.Run(() => Shell.Current.GoToAsync("//InterestsTab"));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                var tabs = (TabbedPage)Shell.Current.CurrentPage;
+                foreach (var (tab, loaded) in new[] { ("Paused", "ReloadCvPausedPublic"), ("Past", "ReloadCvPastPublic") })
+                {
+                    var page = tabs.Children.Single(p => p.Title == tab);
+                    for (int i = 0; i < 2; i++)
+                    {
+                        tabs.CurrentPage = page;
+                        loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                        tabs.CurrentPage = tabs.Children[0];
+                    }
+                    tabs.CurrentPage = page;
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    int loads = 0;
+                    var counter = new object();
+                    MessagingCenter.Subscribe<string>(counter, loaded, _ => loads++);
+                    Assert.Equal(10, page.Descendants().OfType<ListView>().First().RealizeItems().Count);
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    MessagingCenter.Unsubscribe<string>(counter, loaded);
+                    Assert.Equal(1, loads);
+                }
+            }
+
+            // Interest details, active or paused -> Invite friends: two friends chosen at once join the user's friend group, with the
+            // interest's genders.
+            [Fact]
+            public void Friends_invited_from_an_interest_join_its_friend_group_with_its_preferences()
+            {
+                var loop = UiLoop.Install();
+                var friends = new[] { loop.Run(() => outer.Login()), loop.Run(() => outer.Login()) };
+                var ada = loop.Run(() => outer.Login());
+                foreach (var friend in friends) loop.Run(() => Befriend(ada, friend));
+                var events = new[] { loop.Run(() => PublicEvent()), loop.Run(() => PublicEvent()) };
+                loop.Run(() => Interest(ada, events[0], 25, 45));
+                Assert.True(loop.Run(async () => await APIService.PauseStartInterestPublic(Guid.Parse(await Interest(ada, events[1], 25, 45)))));
+                new App().SendStart();
+                foreach (var (ev, load) in new (Guid, Func<InterestsViewModel, Task<System.Collections.Generic.List<CollectionPublicInt>>>)[]
+                    { (events[0], vm => vm.ExecuteLoadPublicInterestsCommand()), (events[1], vm => vm.ExecuteLoadPausedPublicInterestsCommand()) })
+                {
+                    var interests = new InterestsViewModel();
+                    interests.OnPublicInterestSelected(loop.Run(() => load(interests)).Single());
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    Shell.Current.CurrentPage.FindByName<Button>("InviteFriends").SendClicked();
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    var invite = (InterestInviteFriendsList)Shell.Current.CurrentPage;
+                    foreach (var i in new[] { 0, 1 }) invite.FindByName<CollectionView>("CVFriendsList").SendItemTapped(i);
+                    Screen.Answers.Enqueue("Confirm");
+                    invite.FindByName<Button>("btnGoBack").SendClicked();
+                    loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                    lock (fixture.Server.Store.Gate)
+                    {
+                        var group = fixture.Server.Store.PublicInterests.Values.Where(i => i.public_event_id == ev).ToList();
+                        Assert.Equal(3, group.Count);
+                        Assert.Single(group.Select(i => i.FriendGroupId).Distinct());
+                        Assert.All(group, i => Assert.Equal(new[] { "Female" }, i.Genders));
+                    }
+                }
+            }
+
             // The browse page: its first type list names the types as the events carry them, and the filter lists that type.
             [Fact]
             public void Browsing_filtered_by_type_from_the_first_type_list_shows_events_of_that_type()
