@@ -104,6 +104,21 @@ namespace FenleRen.Tests
             Assert.Equal("Female\nNon-binary", detail.GenderList);
         }
 
+        // Browsing private events, loading more, then reloading the list (a friend blocked, a filter applied) starts from the first.
+        [Fact]
+        public async Task Private_events_reload_from_the_first_after_loading_more()
+        {
+            var city = "Manor" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var host = await SignedIn(40, "Male");
+            for (var i = 0; i < 12; i++) Assert.NotNull(await Private(host, "Party " + i, city, "[\"Female\"]", 25, 35));
+
+            await SignedIn(30, "Female");
+            var vm = Browser(city);
+            var first = (await vm.ExecuteLoadPrivateEventsCommand(false)).Select(e => e.id).ToList();
+            Assert.Equal(12, (await vm.ExecuteLoadMorePrivateEventsCommand(false, "none", "none")).Count);
+            Assert.Equal(first, (await vm.ExecuteLoadPrivateEventsCommand(false)).Select(e => e.id));
+        }
+
         [Fact]
         public async Task Creating_a_public_event_warns_of_a_similar_one_the_same_day()
         {

@@ -718,6 +718,9 @@ namespace FenleRen.ViewModels
                 }
                 finally
                 {
+                    lastDate = string.Empty;
+                    lastId = Guid.Empty;
+
                     IsBusy = false;
                     IsRefreshing = false;
                 }
@@ -872,6 +875,9 @@ namespace FenleRen.ViewModels
                 }
                 finally
                 {
+                    lastDate = string.Empty;
+                    lastId = Guid.Empty;
+
                     IsBusy = false;
                     IsRefreshing = false;
                 }
