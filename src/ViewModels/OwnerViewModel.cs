@@ -201,6 +201,8 @@ namespace FenleRen.ViewModels
             try
             {
                 OwnerEvents.Clear();
+                lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
+                lastId = Guid.Empty;
 
                 RootObjectOwnerEvents ownerevents = await APIService.GetAllOwnerEvents(Guid.Parse(Preferences.Get("user_id", string.Empty)), lastDate, lastId);
                 if (ownerevents != null && ownerevents.ownerevents.Count() != 0)
@@ -336,6 +338,8 @@ namespace FenleRen.ViewModels
             try
             {
                 PastOwnerEvents.Clear();
+                lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
+                lastId = Guid.Empty;
 
                 RootObjectOwnerEvents ownerevents = await APIService.GetPastOwnerEvents(Guid.Parse(Preferences.Get("user_id", string.Empty)), lastDate, lastId);
                 if (ownerevents != null && ownerevents.ownerevents.Count() != 0)

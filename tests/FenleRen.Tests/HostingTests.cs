@@ -137,6 +137,27 @@ namespace FenleRen.Tests
             Assert.Equal(("Board games", 2), (created.private_event_Name, created.private_event_sizemin));
         }
 
+        // Hosting lists of twelve events: after loading more, a reload (the host logged out and in again) starts from the first.
+        [Fact]
+        public async Task Hosted_events_reload_from_the_first_after_loading_more()
+        {
+            var (hostId, hostUid) = await AccountTests.RegisterUser("pw");
+            Assert.True(await APIService.Login(hostUid, "pw"));
+            for (var i = 1; i <= 12; i++)
+            {
+                await HostPrivateEvent(hostId, "Upcoming " + i, i);
+                await HostPrivateEvent(hostId, "Past " + i, -i);
+            }
+
+            var owner = new OwnerViewModel();
+            var first = (await owner.ExecuteLoadOwnerEventsCommand()).Select(e => e.id).ToList();
+            Assert.Equal(12, (await owner.ExecuteLoadMoreOwnerEventsCommand()).Count);
+            Assert.Equal(first, (await owner.ExecuteLoadOwnerEventsCommand()).Select(e => e.id));
+            var past = (await owner.ExecuteLoadPastOwnerEventsCommand()).Select(e => e.id).ToList();
+            Assert.Equal(12, (await owner.ExecuteLoadMorePastOwnerEventsCommand()).Count);
+            Assert.Equal(past, (await owner.ExecuteLoadPastOwnerEventsCommand()).Select(e => e.id));
+        }
+
         [Fact]
         public async Task Only_the_host_edits_hands_over_or_deletes_an_event()
         {
