@@ -141,11 +141,15 @@ namespace FenleRen.ViewModels
 
             MessagingCenter.Subscribe<string>(this, "ReloadPublicInt", async (value) =>
             {
+                lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
+                lastId = Guid.Empty;
                 await ExecuteLoadPublicInterestsCommand();
                 MessagingCenter.Send<string>("true", "ReloadCvPrivate");
             });
             MessagingCenter.Subscribe<string>(this, "ReloadPrivateInt", async (value) =>
             {
+                lastDate = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
+                lastId = Guid.Empty;
                 await ExecuteLoadPrivateInterestsCommand();
                 MessagingCenter.Send<string>("true", "ReloadCvPrivate");
             });

@@ -123,6 +123,21 @@ namespace FenleRen.Tests
             Assert.False(await APIService.CheckPublicInterest(ada, ev));
         }
 
+        // My Interests: after more interests were loaded, blocking a friend reloads the list from the first interest.
+        [Fact]
+        public void My_interests_reload_from_the_first_after_loading_more()
+        {
+            var loop = UiLoop.Install();
+            var ada = loop.Run(() => Login());
+            for (var days = 1; days <= 12; days++) loop.Run(async () => await Interest(ada, await PublicEvent(days), 25, 45));
+            var interests = new InterestsViewModel();
+            var first = loop.Run(() => interests.ExecuteLoadPublicInterestsCommand()).Select(i => i.Eventid).ToList();
+            Assert.Equal(12, loop.Run(() => interests.ExecuteLoadMorePublicInterestsCommand()).Count);
+            loop.Post(() => MessagingCenter.Send(Guid.NewGuid().ToString(), "ReloadPublicInt"));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal(first, interests.PublicInterests.Select(i => i.Eventid));
+        }
+
         // PopUpPagePublicPref refuses with its own text when Max age is left empty.
         [Fact]
         public void Saying_interested_without_a_max_age_is_refused_by_the_page()
