@@ -196,6 +196,7 @@ namespace FenleRen.ViewModels
             try
             {
                 PublicGroups.Clear();
+                lastPublicId = Guid.Empty;
 
 
 
@@ -377,6 +378,7 @@ namespace FenleRen.ViewModels
             try
             {
                 PrivateGroups.Clear();
+                lastPrivateId = Guid.Empty;
 
 
 

@@ -160,6 +160,7 @@ namespace FenleRen.ViewModels
             try
             {
                 OwnerGroups.Clear();
+                lastId = Guid.Empty;
                 var owner_groups = await APIService.GetAllOwnerGroupsChunks(Guid.Parse(Preferences.Get("user_id", string.Empty)), lastId);
 
                 if (owner_groups != null && owner_groups.selectedevent.Count != 0)
