@@ -138,6 +138,25 @@ namespace FenleRen.Tests
             Assert.Equal(first, interests.PublicInterests.Select(i => i.Eventid));
         }
 
+        // The interested users page: with six other people interested, scrolling down shows the sixth after the first five.
+        [Fact]
+        public async Task The_interested_users_page_loads_more_after_the_first_five()
+        {
+            var ada = await Login();
+            var ev = await PublicEvent();
+            for (var i = 0; i < 6; i++) await Interest(await Login(), ev, 25, 45);
+            await As(ada);
+            var id = await Interest(ada, ev, 25, 45);
+            CrossSettings.Current.AddOrUpdateValue("BrowseToInterest", id);
+            var detail = new InterestsDetailViewModel();
+            detail.OnAppearing();
+            await detail.LoadPublicInterestId();
+            await detail.ExecuteLoadIntUsersListCommand();
+            Assert.Equal(5, detail.ListIntUserGroupsImage.Count);
+            await detail.ExecuteLoadMoreIntUsersListCommand();
+            Assert.Equal(6, detail.ListIntUserGroupsImage.Count);
+        }
+
         // PopUpPagePublicPref refuses with its own text when Max age is left empty.
         [Fact]
         public void Saying_interested_without_a_max_age_is_refused_by_the_page()

@@ -885,7 +885,7 @@ namespace FenleRen.ViewModels
 
         public async Task<List<ListIntUserGroupsImage>> ExecuteLoadMoreIntUsersListCommand()
         {
-            if (useritemcount == ListIntUsers.Count)
+            if (useritemcount == ListIntUserGroupsImage.Count)
             {
                 return null;
             }
