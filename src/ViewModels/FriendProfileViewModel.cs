@@ -122,10 +122,7 @@ namespace FenleRen.ViewModels
             {
                 if (result.friendfound.Count > 0)
                 {
-                    if (result.frienship1 != Guid.Empty)
-                    {
-                        friendshipId = result.frienship1;
-                    }
+                    friendshipId = result.frienship1;
                     if (result.frienship2 != Guid.Empty & friendshipId == Guid.Empty)
                     {
                         friendshipId = result.frienship2;

@@ -71,6 +71,24 @@ namespace FenleRen.Tests
             Assert.Empty((await APIService.LoadBlockedUsers(a)).HasBlocked);
         }
 
+        // Search by unique id: a person found after a friend is shown without the friend's friendship (and chat room).
+        [Fact]
+        public async Task A_stranger_found_after_a_friend_is_not_shown_as_a_friend()
+        {
+            var (a, aUid, b, bUid) = await TwoUsers();
+            var (c, cUid) = await AccountTests.RegisterUser("pw");
+            var request = await APIService.AddFriendList(a, b);
+            Assert.True(await APIService.Login(bUid, "pw"));
+            Assert.NotNull(await APIService.ConfirmFriendRequest(b, a));
+            Assert.True(await APIService.Login(aUid, "pw"));
+
+            var search = new FriendProfileViewModel();
+            Assert.True(await search.FindFriendApi(a, bUid));
+            Assert.Equal(request.FriendshipId, search.friendshipId);
+            Assert.True(await search.FindFriendApi(a, cUid));
+            Assert.Equal((c, Guid.Empty), (search.FriendId, search.friendshipId));
+        }
+
         // Create event -> Invite friends lists the friends as soon as the app starts (it loads them at start and login); reopened
         // with a friend chosen before, a tap takes them off; once My Friends has been opened (it clears its selection), a tap chooses one.
         [Fact]
