@@ -32,7 +32,7 @@ namespace FenleRen.ViewModels
             AllFriendsGuid = new List<Guid>();
             _selectedFriendList = new List<CollectionFriendsList>();
             LoadFriendsListCommand = new Command(async () => await ExecuteLoadFriendsListCommand());
-            LoadMoreFriendsCommand = new Command(LoadMore);
+            LoadMoreFriendsCommand = new Command(async () => await ExecuteLoadMoreFriendsListCommand());
             SearchFriendsCommand = new Command<string>(SearchFriends);
             IsBusy = false;
             FriendTapped = new Command<CollectionFriendsList>(OnFriendSelected);

@@ -150,6 +150,30 @@ namespace FenleRen.Tests
             Assert.Equal("You have blocked this person.", await APIService.BlockHandler(b, a));
         }
 
+        // The Requests tab: scrolling down its list of twelve requests shows the two after the first ten.
+        [Fact]
+        public void The_requests_list_shows_more_when_scrolled_down()
+        {
+            var loop = UiLoop.Install();
+            var (a, aUid, _, _) = loop.Run(() => TwoUsers());
+            for (int i = 0; i < 12; i++)
+                loop.Run(async () =>
+                {
+                    var (f, fUid) = await AccountTests.RegisterUser("pw");
+                    Assert.True(await APIService.Login(fUid, "pw"));
+                    await APIService.friendrequest(f, a);
+                });
+            Assert.True(loop.Run(() => APIService.Login(aUid, "pw")));
+            new App();
+            var page = new FriendsListPendingNav();
+            loop.Run(() => page._friendslistPendingVM.ExecuteLoadFriendsListCommand());
+            var list = page.FindByName<CollectionView>("CVFriendsList");
+            list.ItemsSource = page._friendslistPendingVM.AllFriends;
+            list.SendRemainingItemsThresholdReached();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal(12, list.ItemsSource.Cast<CollectionFriendsList>().Count());
+        }
+
         [Fact]
         public async Task Friends_list_comes_in_pages_of_ten()
         {
