@@ -355,11 +355,11 @@ namespace FenleRen.ViewModels
                 userId = Guid.Empty;
             }
 
-            Guid m = Guid.Empty;
+            Guid browsedInterestId = Guid.Empty;
 
             try
             {
-                m = Guid.Parse(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("BrowseToInterest", string.Empty));
+                browsedInterestId = Guid.Parse(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("BrowseToInterest", string.Empty));
             }
             catch
             {
@@ -368,8 +368,8 @@ namespace FenleRen.ViewModels
 
             try
             {
-                InterestId = m;
-                RootObjectPublicIntDetail p = await APIService.GetPublicInterestDetail(userId, m);
+                InterestId = browsedInterestId;
+                RootObjectPublicIntDetail p = await APIService.GetPublicInterestDetail(userId, browsedInterestId);
 
                 if (p != null)
                 {
@@ -1004,11 +1004,11 @@ namespace FenleRen.ViewModels
                             #endregion this is for other option to add new itesm
                         }
 
-                        bool xo = useritemcount == ListIntUserGroupsImage.Count;
+                        bool allGroupsLoaded = useritemcount == ListIntUserGroupsImage.Count;
 
                         MessagingCenter.Send<string>("ReloadUsersGroups", "ReloadIntUsersGroups");
 
-                        if (xo)
+                        if (allGroupsLoaded)
                         {
                             MessagingCenter.Send("StopLoading", "StopLoadingIntUsers");
                         }
