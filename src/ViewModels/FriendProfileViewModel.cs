@@ -3,22 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-
-
 using System.Net.Http;
 using Xamarin.Forms;
 using FenleRen.Models;
 using FenleRen.Services;
-using System.Threading.Tasks;
-using System;
-using System.Collections.Generic;
-
-using Xamarin.Forms;
-using FenleRen.Models;
-using FenleRen.Services;
-using FenleRen.ViewModels;
 using Rg.Plugins.Popup.Services;
-using System.Linq;
 using FenleRen.Views;
 using Plugin.Settings;
 using System.Net;

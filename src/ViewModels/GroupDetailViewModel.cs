@@ -215,9 +215,7 @@ namespace FenleRen.ViewModels
 
             try
             {
-                var result = await APIService.GetPublicEventDetail(userId, eventId);
-
-                var response = result;
+                var response = await APIService.GetPublicEventDetail(userId, eventId);
                 if (response.selectedevent != null)
                 {
                     PicURL = response.selectedevent.public_event_picURL;
@@ -247,9 +245,7 @@ namespace FenleRen.ViewModels
 
             try
             {
-                var result = await APIService.GetPrivateEventDetail(userId, eventId);
-
-                var response = result;
+                var response = await APIService.GetPrivateEventDetail(userId, eventId);
                 if (response.selectedevent != null)
                 {
                     PicURL = response.selectedevent.private_event_picURL;

@@ -329,9 +329,7 @@ namespace FenleRen.ViewModels
 
                     if (item.invitedFriends.Count != 0)
                     {
-                        int count2 = item.invitedFriends.Count;
-
-                        foreach (var element in item.invitedFriends.GetRange(0, count2))
+                        foreach (var element in item.invitedFriends)
                         {
 
                             ListFriends.Add(new FriendInfoClass()

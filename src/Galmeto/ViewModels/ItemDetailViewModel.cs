@@ -54,10 +54,8 @@ namespace FenleRen.ViewModels
 
         public ItemDetailViewModel()
         {
-            ObservableCollection<FriendInfoClass> temp1 = new ObservableCollection<FriendInfoClass>();
-            ListFriends = temp1;
-            List<PublicGroupMembers> temp2 = new List<PublicGroupMembers>();
-            ListIntUsers = temp2;
+            ListFriends = new ObservableCollection<FriendInfoClass>();
+            ListIntUsers = new List<PublicGroupMembers>();
             LoadMoreIntUsersCommand = new Command(async () => await ExecuteLoadMoreIntUsersCommand());
         }
 
@@ -308,10 +306,6 @@ namespace FenleRen.ViewModels
 
                         if (newlist != null && newlist.Count > 0)
                         {
-                            int friendcount = response.FriendInfo.Count;
-
-
-
                             foreach (var item in newlist)
                             {
                                 ListFriends.Add(new FriendInfoClass

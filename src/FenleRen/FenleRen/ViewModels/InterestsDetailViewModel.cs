@@ -425,11 +425,7 @@ namespace FenleRen.ViewModels
 
                     Description = p.SelectedPublicEvent.public_event_Description;
 
-                    string vs = "$";
-
-                    int i = p.SelectedPublicEvent.public_event_startprice;
-
-                    Price = vs + i.ToString();
+                    Price = "$" + p.SelectedPublicEvent.public_event_startprice.ToString();
 
                     PublicPrivate = p.SelectedPublicEvent.PublicPrivate;
 
@@ -974,9 +970,7 @@ namespace FenleRen.ViewModels
                             #endregion groupage and different visibility options
 
                             #region this is for other option to add new itesm
-                            int ic = ListIntUserGroupsImage.Count;
-
-                            ListIntUserGroupsImage.Insert(ic, new ListIntUserGroupsImage
+                            ListIntUserGroupsImage.Add(new ListIntUserGroupsImage
                             {
                                 entityId = element.entityId,
 
