@@ -3,22 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-
-
 using System.Net.Http;
 using Xamarin.Forms;
 using FenleRen.Models;
 using FenleRen.Services;
-using System.Threading.Tasks;
-using System;
-using System.Collections.Generic;
-
-using Xamarin.Forms;
-using FenleRen.Models;
-using FenleRen.Services;
-using FenleRen.ViewModels;
 using Rg.Plugins.Popup.Services;
-using System.Linq;
 using FenleRen.Views;
 using Plugin.Settings;
 using System.Net;
@@ -122,10 +111,7 @@ namespace FenleRen.ViewModels
             {
                 if (result.friendfound.Count > 0)
                 {
-                    if (result.frienship1 != Guid.Empty)
-                    {
-                        friendshipId = result.frienship1;
-                    }
+                    friendshipId = result.frienship1;
                     if (result.frienship2 != Guid.Empty & friendshipId == Guid.Empty)
                     {
                         friendshipId = result.frienship2;

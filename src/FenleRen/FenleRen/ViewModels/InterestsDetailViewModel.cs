@@ -355,11 +355,11 @@ namespace FenleRen.ViewModels
                 userId = Guid.Empty;
             }
 
-            Guid m = Guid.Empty;
+            Guid browsedInterestId = Guid.Empty;
 
             try
             {
-                m = Guid.Parse(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("BrowseToInterest", string.Empty));
+                browsedInterestId = Guid.Parse(Plugin.Settings.CrossSettings.Current.GetValueOrDefault("BrowseToInterest", string.Empty));
             }
             catch
             {
@@ -368,8 +368,8 @@ namespace FenleRen.ViewModels
 
             try
             {
-                InterestId = m;
-                RootObjectPublicIntDetail p = await APIService.GetPublicInterestDetail(userId, m);
+                InterestId = browsedInterestId;
+                RootObjectPublicIntDetail p = await APIService.GetPublicInterestDetail(userId, browsedInterestId);
 
                 if (p != null)
                 {
@@ -425,11 +425,7 @@ namespace FenleRen.ViewModels
 
                     Description = p.SelectedPublicEvent.public_event_Description;
 
-                    string vs = "$";
-
-                    int i = p.SelectedPublicEvent.public_event_startprice;
-
-                    Price = vs + i.ToString();
+                    Price = "$" + p.SelectedPublicEvent.public_event_startprice.ToString();
 
                     PublicPrivate = p.SelectedPublicEvent.PublicPrivate;
 
@@ -885,7 +881,7 @@ namespace FenleRen.ViewModels
 
         public async Task<List<ListIntUserGroupsImage>> ExecuteLoadMoreIntUsersListCommand()
         {
-            if (useritemcount == ListIntUsers.Count)
+            if (useritemcount == ListIntUserGroupsImage.Count)
             {
                 return null;
             }
@@ -974,9 +970,7 @@ namespace FenleRen.ViewModels
                             #endregion groupage and different visibility options
 
                             #region this is for other option to add new itesm
-                            int ic = ListIntUserGroupsImage.Count;
-
-                            ListIntUserGroupsImage.Insert(ic, new ListIntUserGroupsImage
+                            ListIntUserGroupsImage.Add(new ListIntUserGroupsImage
                             {
                                 entityId = element.entityId,
 
@@ -1004,11 +998,11 @@ namespace FenleRen.ViewModels
                             #endregion this is for other option to add new itesm
                         }
 
-                        bool xo = useritemcount == ListIntUserGroupsImage.Count;
+                        bool allGroupsLoaded = useritemcount == ListIntUserGroupsImage.Count;
 
                         MessagingCenter.Send<string>("ReloadUsersGroups", "ReloadIntUsersGroups");
 
-                        if (xo)
+                        if (allGroupsLoaded)
                         {
                             MessagingCenter.Send("StopLoading", "StopLoadingIntUsers");
                         }
