@@ -174,6 +174,47 @@ namespace FenleRen.Tests
             Assert.Equal(u[0].id.ToString(), members.Single(m => m.memberId == u[1].id).memberFlagged);
         }
 
+        // A member removes another from the member list, through their profile (the second flag removes them); the list and
+        // the group's size follow, and the member can then leave the group.
+        [Fact]
+        public void A_member_removed_from_the_list_and_then_leaving_the_group()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(4));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => PublicEvent("Pottery class", 5));
+            var groupId = PublicGroup(eventId, u);
+            loop.Run(() => UserBlobStorageService.UploadUserBlob(new System.IO.MemoryStream(new byte[] { 1 }), ".png", u[1].id, null, "profilepic"));   // a profile opens with its picture
+            Assert.True(loop.Run(() => APIService.Login(u[2].uid, "pw")));
+            Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[2].id, groupId, u[1].id)));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(5) };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var list = page.FindByName<CollectionView>("CvMembers");
+            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[1].id);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
+            var groupSize = 0;   // what the groups list is told
+            MessagingCenter.Subscribe<Models.Public_Group>(this, "EditGroupMembers", g => groupSize = g.group_size);
+            Screen.Answers.Enqueue("Confirm");
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => profile.FlagUser_Clicked(profile, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Same(page, Screen.TopPage());
+            Assert.Equal(new[] { u[2].id, u[3].id }.OrderBy(x => x), list.Items.Cast<Models.PublicGroupMembers>().Select(m => m.memberId).OrderBy(x => x));
+            Assert.Equal(3, groupSize);
+            MessagingCenter.Unsubscribe<Models.Public_Group>(this, "EditGroupMembers");
+
+            Screen.Answers.Enqueue("Leave this group but keep my interest to this event active");
+            loop.Post(() => page.FindByName<ImageButton>("LeaveGroupBtn").SendClicked());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(loop.Errors);
+            Assert.Empty(loop.Run(() => APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
+        }
+
         // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
         // the event; blocking a guest who is not a friend, from their profile, gives no error.
         [Fact]

@@ -215,8 +215,8 @@ namespace FenleRen.Views
                     {
                         GroupMembers = GroupMembers.Except(userprofile.DeleteMembers).ToList();
                         CvMembers.ItemsSource = GroupMembers.ToList();
-                        groupDetailVM.PublicGroupMembers = GroupMembers.Where(u => u.memberId != userId).ToList();
-                        groupDetailVM.GroupSize = GroupMembers.Count;
+                        groupDetailVM.PublicGroupMembers = groupDetailVM.PublicGroupMembers.Except(userprofile.DeleteMembers).ToList();
+                        groupDetailVM.GroupSize = groupDetailVM.PublicGroupMembers.Count;
                         MessagingCenter.Send<Public_Group>(new Public_Group() { public_event_id = groupDetailVM.eventId, group_size = groupDetailVM.GroupSize }, "EditGroupMembers");
                     }
                 };
