@@ -65,6 +65,8 @@ namespace FenleRen.Views
                 {
                     var sameFriendFromBackend = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == entry.Value.Friendid);
                     var index = App._friendslistviewModel.AllFriends.IndexOf(sameFriendFromBackend.FirstOrDefault());
+                    if (index < 0)
+                        continue;
                     var obj = App._friendslistviewModel.AllFriends[index];
                     SelectedFriend.Add(App._friendslistviewModel.AllFriends[index]);
                 }

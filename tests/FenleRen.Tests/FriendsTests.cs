@@ -72,12 +72,13 @@ namespace FenleRen.Tests
         }
 
         // Create event -> Invite friends lists the friends as soon as the app starts (it loads them at start and login); reopened
-        // with a friend chosen before, a tap takes them off; once My Friends has been opened (it clears its selection), a tap chooses one.
+        // with a friend chosen before, a tap takes them off; once My Friends has been opened (it clears its selection), a tap chooses one;
+        // a friend chosen before and removed since is left out.
         [Fact]
         public void Invite_friends_lists_the_friends_from_the_start_and_a_tap_chooses_one()
         {
             var loop = UiLoop.Install();
-            ChatTests.Friends(loop, out _, out _, out var b, out _);
+            ChatTests.Friends(loop, out var a, out _, out var b, out _);
             new App().SendStart();
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             var friend = (CollectionFriendsList)new PopUpPageFriendsList2().FindByName<CollectionView>("CVFriendsList").Items.Single();
@@ -96,6 +97,12 @@ namespace FenleRen.Tests
             popup.FindByName<CollectionView>("CVFriendsList").SendItemTapped(0);
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));
             Assert.Equal(b.ToString(), popup.listfriendsidstr);
+
+            Assert.True(loop.Run(() => APIService.RemoveFriend(a, b)));
+            loop.Run(() => App._friendslistviewModel.ExecuteLoadFriendsListCommand());
+            Application.Current.Properties["FriendListDict"] = new System.Collections.Generic.Dictionary<Guid, CollectionFriendsList> { [b] = friend };
+            Assert.Empty(new PopUpPageFriendsList2().FindByName<CollectionView>("CVFriendsList").SelectedItems);
+            Application.Current.Properties.Remove("FriendListDict");
         }
 
         [Fact]
