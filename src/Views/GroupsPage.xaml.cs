@@ -91,6 +91,30 @@ namespace FenleRen.Views
 
             });
 
+            CollectionPublicGroups.ItemAppearing += async (sender, e) =>
+            {
+                if (vmGroups.PublicGroups.Count == 0)
+                    return;
+                    if (vmGroups.PublicGroups.Count >= 5 && (e.Item as CollectionPublicGroups) == vmGroups.PublicGroups[vmGroups.PublicGroups.Count - 5])
+                    {
+                        
+                        await vmGroups.ExecuteLoadMorePublicGroupsCommand();
+                        
+                }
+            };
+
+            CollectionPrivateGroups.ItemAppearing += async (sender, e) =>
+            {
+                if (vmGroups.PrivateGroups.Count == 0)
+                    return;
+                if (vmGroups.PrivateGroups.Count >= 5 && (e.Item as CollectionPrivateGroups) == vmGroups.PrivateGroups[vmGroups.PrivateGroups.Count - 5])
+                {
+                    
+                    await vmGroups.ExecuteLoadMorePrivateGroupsCommand();
+                    
+                }
+            };
+
         }
 
         protected override async void OnAppearing()
@@ -170,31 +194,6 @@ namespace FenleRen.Views
                     }
                 }
             }
-
-            CollectionPublicGroups.ItemAppearing += async (sender, e) =>
-            {
-                if (vmGroups.PublicGroups.Count == 0)
-                    return;
-                    if (vmGroups.PublicGroups.Count >= 5 && (e.Item as CollectionPublicGroups) == vmGroups.PublicGroups[vmGroups.PublicGroups.Count - 5])
-                    {
-                        
-                        await vmGroups.ExecuteLoadMorePublicGroupsCommand();
-                        
-                }
-            };
-
-            CollectionPrivateGroups.ItemAppearing += async (sender, e) =>
-            {
-                if (vmGroups.PrivateGroups.Count == 0)
-                    return;
-                if (vmGroups.PrivateGroups.Count >= 5 && (e.Item as CollectionPrivateGroups) == vmGroups.PrivateGroups[vmGroups.PrivateGroups.Count - 5])
-                {
-                    
-                    await vmGroups.ExecuteLoadMorePrivateGroupsCommand();
-                    
-                }
-            };
-
         }
 
         public async void GetEvents(object sender, EventArgs e)

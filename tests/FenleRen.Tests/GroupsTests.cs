@@ -174,6 +174,32 @@ namespace FenleRen.Tests
             Assert.Equal(u[0].id.ToString(), members.Single(m => m.memberId == u[1].id).memberFlagged);
         }
 
+        // My Groups lists a member's twelve groups in pages: opened a second time, it still asks for the next page once (the
+        // groups list is reloaded once per page that came).
+        [Fact]
+        public void My_groups_asks_for_the_next_page_once_however_often_it_was_opened()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(2));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            for (var i = 0; i < 12; i++)
+                PublicGroup(loop.Run(() => PublicEvent("Quiz night " + i, 3 + i)), u);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            foreach (var route in new[] { "//GroupsTab", "//FriendsListTab", "//GroupsTab" })
+            {
+                loop.Run(() => Shell.Current.GoToAsync(route));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            var page = Assert.IsType<GroupsPage>(Screen.TopPage());
+            var pages = 0;
+            MessagingCenter.Subscribe<string>(this, "ReloadCvPublic", _ => pages++);
+            page.Descendants().OfType<ListView>().First().RealizeItems();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            MessagingCenter.Unsubscribe<string>(this, "ReloadCvPublic");
+            Assert.Equal(1, pages);
+        }
+
         // A member removes another from the member list, through their profile (the second flag removes them); the list and
         // the group's size follow, and the member can then leave the group.
         [Fact]
