@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FenleRen.Services;
@@ -175,9 +176,9 @@ namespace FenleRen.Tests
         }
 
         // My Groups lists a member's twelve groups in pages: opened a second time, it still asks for the next page once (the
-        // groups list is reloaded once per page that came).
+        // groups list is reloaded once per page that came); its date filter shows the group of the day picked.
         [Fact]
-        public void My_groups_asks_for_the_next_page_once_however_often_it_was_opened()
+        public void My_groups_filters_by_day_and_asks_for_the_next_page_once_however_often_it_was_opened()
         {
             var loop = UiLoop.Install();
             var u = loop.Run(() => Users(2));
@@ -192,6 +193,19 @@ namespace FenleRen.Tests
                 loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             }
             var page = Assert.IsType<GroupsPage>(Screen.TopPage());
+
+            // On a phone set to German dates, a date picked shows the group of that day.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                page.Descendants().OfType<DatePicker>().Single().Date = DateTime.Today.AddDays(4);
+                Assert.Equal("Quiz night 1", ((Models.CollectionPublicGroups)Assert.Single(page.Descendants().OfType<ListView>().First().Items)).Eventname);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+            var clearFilters = page.Descendants().OfType<Frame>().Single(f => (f.Content as Label)?.Text == "Clear filters");
+            clearFilters.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(clearFilters);
+
             var pages = 0;
             MessagingCenter.Subscribe<string>(this, "ReloadCvPublic", _ => pages++);
             page.Descendants().OfType<ListView>().First().RealizeItems();
@@ -201,7 +215,7 @@ namespace FenleRen.Tests
         }
 
         // A member removes another from the member list, through their profile (the second flag removes them); the list and
-        // the group's size follow, and the member can then leave the group.
+        // the group's size follow; Keep Matching reads the day; and the member can then leave the group.
         [Fact]
         public void A_member_removed_from_the_list_and_then_leaving_the_group()
         {
@@ -233,6 +247,19 @@ namespace FenleRen.Tests
             Assert.Equal(new[] { u[2].id, u[3].id }.OrderBy(x => x), list.Items.Cast<Models.PublicGroupMembers>().Select(m => m.memberId).OrderBy(x => x));
             Assert.Equal(3, groupSize);
             MessagingCenter.Unsubscribe<Models.Public_Group>(this, "EditGroupMembers");
+
+            // On a phone set to German dates, Keep Matching looks for new members (nobody else is interested).
+            var (culture, screen) = (CultureInfo.CurrentCulture, Screen.Out);
+            var shown = new System.IO.StringWriter();
+            (CultureInfo.CurrentCulture, Screen.Out) = (new CultureInfo("de-DE"), shown);
+            try
+            {
+                loop.Post(() => page.FindByName<ImageButton>("MatchBtn").SendClicked());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            finally { (CultureInfo.CurrentCulture, Screen.Out) = (culture, screen); }
+            Assert.Empty(loop.Errors);
+            Assert.Contains("No new match found", shown.ToString());
 
             Screen.Answers.Enqueue("Leave this group but keep my interest to this event active");
             loop.Post(() => page.FindByName<ImageButton>("LeaveGroupBtn").SendClicked());
@@ -268,6 +295,22 @@ namespace FenleRen.Tests
             Assert.Equal(("Wine tasting", "1 Main St", "An evening of board games with new people."),
                 (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
             Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
+
+            // On a phone set to German dates, Match on the Group tab looks for guests (nobody else is interested yet).
+            var membersTab = ((TabbedPage)tab.Parent).Children.OfType<PrivateGroupMembersView>().Single();
+            ((TabbedPage)tab.Parent).CurrentPage = membersTab;
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            var (culture, screen) = (CultureInfo.CurrentCulture, Screen.Out);
+            var shown = new System.IO.StringWriter();
+            (CultureInfo.CurrentCulture, Screen.Out) = (new CultureInfo("de-DE"), shown);
+            try
+            {
+                loop.Post(() => membersTab.MatchClicked(membersTab, EventArgs.Empty));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            finally { (CultureInfo.CurrentCulture, Screen.Out) = (culture, screen); }
+            Assert.Empty(loop.Errors);
+            Assert.Contains("No match found yet", shown.ToString());
 
             var members = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = u[0].id }.LoadPrivateGroupDetails());
             var profile = new ProfilePageUserGroupPrivate(AppSettings.DefaultProfilePicURL, u[2].id, members, groupId, u[0].id);

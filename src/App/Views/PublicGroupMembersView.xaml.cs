@@ -313,8 +313,8 @@ namespace FenleRen.Views
         private async void MatchClicked(object sender, System.EventArgs e)
         {
             this.Content.IsEnabled = false;
-            var timestamp = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
             CultureInfo provider = new CultureInfo("en-US");
+            var timestamp = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", provider);
             if (DateTime.ParseExact(groupDetailVM.EventDay, "MM/dd/yyyy hh:mm:ss tt", provider) >= DateTime.ParseExact(timestamp, "MM/dd/yyyy hh:mm:ss tt", provider))
             {
                 //already matching

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -212,7 +213,7 @@ namespace FenleRen.Views
             {
                 try 
                 {
-                    CollectionPublicGroups.ItemsSource = vmGroups.PublicGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt").Split(' ')[0]);
+                    CollectionPublicGroups.ItemsSource = vmGroups.PublicGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Split(' ')[0]);
                 }
 
                 catch 
@@ -232,7 +233,7 @@ namespace FenleRen.Views
             {
                 try 
                 {
-                    CollectionPrivateGroups.ItemsSource = vmGroups.PrivateGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt").Split(' ')[0]);
+                    CollectionPrivateGroups.ItemsSource = vmGroups.PrivateGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture).Split(' ')[0]);
                 }
 
                 catch 

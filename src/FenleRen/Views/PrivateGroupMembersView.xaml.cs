@@ -22,9 +22,9 @@ namespace FenleRen.Views
             await APIService.CheckLastMatchDateOwner(userId, EventId);
             var _vm = BindingContext as GroupDetailViewModel;
             EventId = _vm.EventId;
-            var timenow = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
-
             var EnUS = new CultureInfo("en-US");
+            var timenow = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", EnUS);
+
             var Eday = DateTime.ParseExact(EventDay, "MM/dd/yyyy hh:mm:ss tt", EnUS);
             var Today = DateTime.ParseExact(timenow, "MM/dd/yyyy hh:mm:ss tt", EnUS);
             if (Eday >= Today)
