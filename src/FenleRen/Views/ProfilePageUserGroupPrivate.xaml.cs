@@ -427,7 +427,7 @@ namespace FenleRen.Views
             {
                 string removefriendaccept = await DisplayActionSheet("NOTICE: Removing a friend from your list is permanent and irreversible. If you wish to remove this friend click 'Remove friend'?", "Cancel", null, new string[] { "Remove friend" });
 
-                if (removefriendaccept != "Cancel")
+                if (removefriendaccept == "Remove friend")
                 {
                     string result = await APIService.friendremoval(MobileData.SQLiteDb.Get_UserId(), friendid);
 
@@ -526,7 +526,7 @@ namespace FenleRen.Views
             Guid userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
             var dohost = await DisplayActionSheet("Are you sure you wish to flag " + LabelFriendName.Text + "?", "Cancel", null, "Confirm");
 
-            if (dohost == "Cancel")
+            if (dohost != "Confirm")
             {
 
             }

@@ -23,7 +23,7 @@ namespace FenleRen.Views
 
             var RemoveMyGroupUser = await DisplayActionSheet("Are you sure you wish to remove " + LabelFriendName.Text + " from the group?", "Cancel", null, "Confirm");
 
-            if (RemoveMyGroupUser == "Cancel")
+            if (RemoveMyGroupUser != "Confirm")
                 return;
 
             var FriendGroupId = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFriendGroupId;
@@ -55,7 +55,7 @@ namespace FenleRen.Views
                 var FriendGroupMembers = string.Join(", ", GroupMembers.Where(u => u.memberFriendGroupId == FriendGroupId).Select(u => u.memberName).ToList());
                 var removeFriendGroup = await DisplayActionSheet("This friend group will be removed:\n" + FriendGroupMembers, "Cancel", null, "Confirm");
 
-                if (removeFriendGroup == "Cancel")
+                if (removeFriendGroup != "Confirm")
                     return;
 
                 var FriendGroupMemberIDs = GroupMembers.Where(u => u.memberFriendGroupId == FriendGroupId).Select(u => u.memberId).ToList();

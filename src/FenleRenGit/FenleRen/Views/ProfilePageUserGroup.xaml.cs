@@ -228,7 +228,7 @@ namespace FenleRen.Views
 				try
 				{
 					string confirm_var = await DisplayActionSheet("Are you sure you wish to block " + LabelFriendName.Text, "Cancel", null, "Confirm");
-					if (confirm_var != "Cancel")
+					if (confirm_var == "Confirm")
 					{
 						this.Opacity = 0.1;
 						var resp_code = await APIService.PostBlockUser(friendid, userId);
@@ -403,7 +403,7 @@ namespace FenleRen.Views
 				try
 				{
 					string confirm_var = await DisplayActionSheet("Are you sure you wish to remove " + LabelFriendName.Text + " from your friend list?", "Cancel", null, "Confirm");
-					if (confirm_var != "Cancel")
+					if (confirm_var == "Confirm")
 					{
 						this.Opacity = 0.1;
 						var resp_code = await APIService.PostUpdateRemoveFriend(friendid, userId);
@@ -436,7 +436,7 @@ namespace FenleRen.Views
 			if (userId != Guid.Empty)
 			{
 				string confirm_var = await DisplayActionSheet("Are you sure you wish to flag " + LabelFriendName.Text + "?", "Cancel", null, "Confirm");
-				if (confirm_var != "Cancel")
+				if (confirm_var == "Confirm")
 				{
 					if (groupid != Guid.Empty)
 					{
@@ -449,7 +449,7 @@ namespace FenleRen.Views
 							if (numberflags + 1 > members_in_group / 2)
 							{
 								string confirm_var2 = await DisplayActionSheet(LabelFriendName.Text + " has been flagged too many times and will be removed from the group", "Cancel", null, "Confirm");
-								if (confirm_var2 == "Cancel")
+								if (confirm_var2 != "Confirm")
 								{
 									return;
 								}
@@ -498,7 +498,7 @@ namespace FenleRen.Views
 								Guid friendgroupid = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFriendGroupId;
 								var friendsnames = string.Join(", ", GroupMembers.Where(u => u.memberFriendGroupId == friendgroupid).Select(u => u.memberName).ToList());
 								string confirm_var2 = await DisplayActionSheet(LabelFriendName.Text + " has been flagged too many times and will be removed from the group along with their friends:\n" + friendsnames, "Cancel", null, "Confirm");
-								if (confirm_var2 == "Cancel")
+								if (confirm_var2 != "Confirm")
 								{
 									return;
 								}
