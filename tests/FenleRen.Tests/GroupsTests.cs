@@ -269,7 +269,8 @@ namespace FenleRen.Tests
         }
 
         // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
-        // the event; blocking a guest who is not a friend, from their profile, gives no error.
+        // the event and Match on its Group tab looks for guests; from a guest's profile, a friend request sent can be cancelled, and
+        // blocking a guest who is not a friend gives no error.
         [Fact]
         public void The_host_sees_the_matched_event_and_blocks_a_guest_who_is_not_a_friend()
         {
@@ -315,6 +316,19 @@ namespace FenleRen.Tests
             var members = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = u[0].id }.LoadPrivateGroupDetails());
             var profile = new ProfilePageUserGroupPrivate(AppSettings.DefaultProfilePicURL, u[2].id, members, groupId, u[0].id);
             loop.Run(() => Shell.Current.Navigation.PushAsync(profile));
+
+            var friendLabel = profile.Descendants().OfType<Label>().Single(l => l.Text == "Add friend");
+            var friendButton = ((View)friendLabel.Parent).GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+            Screen.Answers.Enqueue("Send Friend Request");
+            loop.Post(() => friendButton.SendTapped((View)friendLabel.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("Cancel\nFriend Request", friendLabel.Text);
+            Screen.Answers.Enqueue("Cancel friend Request");
+            loop.Post(() => friendButton.SendTapped((View)friendLabel.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("Add friend", friendLabel.Text);
+            Assert.Empty(loop.Run(() => APIService.LoadPendingFriendReq(u[0].id)).reqsent);
+
             Screen.Answers.Enqueue("Block");
             loop.Post(() => profile.ToolbarItems.Single().Activate());
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));

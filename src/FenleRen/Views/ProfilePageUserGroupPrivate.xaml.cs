@@ -479,7 +479,7 @@ namespace FenleRen.Views
                 }
             }
 
-            else if (RemoveAddFriendLabel.Text == "Friend Request\nSent")
+            else if (RemoveAddFriendLabel.Text == "Friend Request\nSent" || RemoveAddFriendLabel.Text == "Cancel\nFriend Request")
             {
                 string cancelfriendreq = await DisplayActionSheet("", "No", null, new string[] { "Cancel friend Request" });
 
