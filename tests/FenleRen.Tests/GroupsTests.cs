@@ -270,7 +270,7 @@ namespace FenleRen.Tests
 
         // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
         // the event and Match on its Group tab looks for guests; from a guest's profile, a friend request sent can be cancelled, and
-        // blocking a guest who is not a friend gives no error.
+        // blocking a guest who is not a friend gives no error, and unblocking them offers to block again.
         [Fact]
         public void The_host_sees_the_matched_event_and_blocks_a_guest_who_is_not_a_friend()
         {
@@ -334,6 +334,12 @@ namespace FenleRen.Tests
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));
             Assert.Empty(loop.Errors);
             Assert.Contains(u[2].id, App.HasBlocked);
+            Assert.Equal("Unblock/Report", profile.ToolbarItems.Single().Text);
+            Screen.Answers.Enqueue("Unblock");
+            loop.Post(() => profile.ToolbarItems.Single().Activate());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.DoesNotContain(u[2].id, App.HasBlocked);
+            Assert.Equal("Block/Report", profile.ToolbarItems.Single().Text);
         }
     }
 }

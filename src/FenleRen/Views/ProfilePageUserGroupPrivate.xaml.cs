@@ -407,7 +407,7 @@ namespace FenleRen.Views
                 if (result == "You have unblocked this person.")
                 {
                     App.HasBlocked.Remove(friendid);
-                    Block_Report_Item.Text = "Unblock/Report";
+                    Block_Report_Item.Text = "Block/Report";
                     StackRemoveAddFriend.IsEnabled = true;
                     StackRemoveAddFriend.IsVisible = true;
                 }
