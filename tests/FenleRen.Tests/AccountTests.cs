@@ -21,11 +21,11 @@ namespace FenleRen.Tests
             this.fixture = fixture;
         }
 
-        internal static async Task<(Guid id, string uniqueId)> RegisterUser(string password)
+        internal static async Task<(Guid id, string uniqueId)> RegisterUser(string password, string firstName = "Ada")
         {
             var id = Guid.NewGuid();
             var uniqueId = "user" + id.ToString("N").Substring(0, 8);
-            Assert.True(await APIService.Register(id, "Ada", uniqueId, "ada@example.org", password, "user", 30, "Female", "Austin", "placeholder", "TX",
+            Assert.True(await APIService.Register(id, firstName, uniqueId, "ada@example.org", password, "user", 30, "Female", "Austin", "placeholder", "TX",
                 "I like long walks, board games and going to concerts with new people around town.",
                 "[\"Comedy\"]", "[\"Drama\"]", "[\"Fiction\"]", "[\"Jazz\"]", "[\"Tennis\"]", "[\"Engineer\"]", "[\"Chess\"]",
                 "[\"Hiking\"]", "[\"Calm\"]", "[\"Single\"]", "[\"Deep\"]", "", "Your first pet?", "Rex", "Your first city?", "Paris", 1, DateTime.Now.ToString()));

@@ -268,6 +268,35 @@ namespace FenleRen.Tests
             Assert.Empty(loop.Run(() => APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
         }
 
+        // A member reports someone they blocked, from their profile: the report mail carries the whole name, '&' and all.
+        [Fact]
+        public void Reporting_a_blocked_member_mails_their_whole_name()
+        {
+            var loop = UiLoop.Install();
+            var (tom, _) = loop.Run(() => AccountTests.RegisterUser("pw", "Tom & Jerry"));
+            var (me, myUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(myUid, "pw")));
+            Assert.Equal(1, loop.Run(() => APIService.PostBlockUser(tom, me)));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            loop.Run(() => App._friendprofileviewModel.LoadUserProfile(tom));
+            var page = new ProfilePageUserGroup(AppSettings.DefaultProfilePicURL, tom, new System.Collections.Generic.List<Models.PublicGroupMembers>(), Guid.Empty);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            var console = Console.Out;
+            var shown = new System.IO.StringWriter();
+            Console.SetOut(shown);
+            try
+            {
+                Screen.Answers.Enqueue("Report");
+                Screen.Answers.Enqueue("Harassment");
+                loop.Post(() => page.ToolbarItems.Single().Activate());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            }
+            finally { Console.SetOut(console); }
+            var mail = new Uri(shown.ToString().Split('\n').Single(l => l.StartsWith("[browser] ")).Substring(10).Trim());
+            Assert.Contains("reported Tom & Jerry for Harassment", System.Web.HttpUtility.ParseQueryString(mail.Query)["body"]);
+        }
+
         // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
         // the event and Match on its Group tab looks for guests; from a guest's profile, a friend request sent can be cancelled, and
         // blocking a guest who is not a friend gives no error, and unblocking them offers to block again.

@@ -283,7 +283,7 @@ namespace FenleRen.Views
 						if (action != "Cancel" && action != null)
 						{
 							var Emailbody = "Hello. Please be advised that I have reported " + LabelFriendName.Text + " for " + action + " when using Galmeto. The reference number for their account is " + friendid + ".";
-							await Browser.OpenAsync("mailto:support@app.example?body=" + Emailbody, BrowserLaunchMode.SystemPreferred);
+							await Browser.OpenAsync("mailto:support@app.example?body=" + Uri.EscapeDataString(Emailbody), BrowserLaunchMode.SystemPreferred);
 						}
 					}
 				}
