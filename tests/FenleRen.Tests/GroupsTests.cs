@@ -268,6 +268,27 @@ namespace FenleRen.Tests
             Assert.Empty(loop.Run(() => APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
         }
 
+        // A member removes a friend from the friend's profile in their group: My Friends no longer lists them.
+        [Fact]
+        public void A_friend_removed_from_their_group_profile_leaves_my_friends()
+        {
+            var loop = UiLoop.Install();
+            ChatTests.Friends(loop, out _, out _, out var b, out _);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Contains(App._friendslistviewModel.AllFriends, f => f.Friendid == b);
+            loop.Run(() => App._friendprofileviewModel.LoadUserProfile(b));
+            var page = new ProfilePageUserGroup(AppSettings.DefaultProfilePicURL, b, new System.Collections.Generic.List<Models.PublicGroupMembers>(), Guid.Empty);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            var label = page.FindByName<Label>("RemoveAddFriendLabel");
+            Assert.Equal("Remove friend", label.Text);
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => ((View)label.Parent).GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped((View)label.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Empty(loop.Errors);
+            Assert.DoesNotContain(App._friendslistviewModel.AllFriends, f => f.Friendid == b);
+        }
+
         // A member reports someone they blocked, from their profile: the report mail carries the whole name, '&' and all.
         [Fact]
         public void Reporting_a_blocked_member_mails_their_whole_name()

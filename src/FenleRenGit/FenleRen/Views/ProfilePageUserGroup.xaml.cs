@@ -411,7 +411,7 @@ namespace FenleRen.Views
 						if (resp_code == 1)
 						{
 							App.list_friendsid = App.list_friendsid.Where(val => val != friendid).ToList();
-							App.AllFriends.Remove(App.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
+							App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
 							App.chatviewModel.AllFriendConvs.Remove(App.chatviewModel.AllFriendConvs.Where(u => u.Friendid == friendid).FirstOrDefault());
 							Preferences.Set("FriendRemoved", resp_code);
 							await DisplayAlert("Success!", LabelFriendName.Text + " removed from friend list.", "Continue");
