@@ -268,6 +268,37 @@ namespace FenleRen.Tests
             Assert.Empty(loop.Run(() => APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
         }
 
+        // Two members came as friends; one was flagged before. The flag that removes the other removes both from the member list.
+        [Fact]
+        public void Members_flagged_out_with_their_friend_leave_the_list_together()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(4));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => PublicEvent("Karaoke", 6));
+            var groupId = PublicGroup(eventId, u);
+            var friendGroup = Guid.NewGuid();
+            lock (fixture.Server.Store.Gate)
+                foreach (var m in u.Skip(2)) fixture.Server.Store.PublicGroups[groupId].Member(m.id).FriendGroupId = friendGroup;
+            loop.Run(() => UserBlobStorageService.UploadUserBlob(new System.IO.MemoryStream(new byte[] { 1 }), ".png", u[3].id, null, "profilepic"));   // a profile opens with its picture
+            Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[0].id, groupId, u[2].id)));
+            Assert.True(loop.Run(() => APIService.Login(u[1].uid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(6) };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var list = page.FindByName<CollectionView>("CvMembers");
+            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[3].id);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => profile.FlagUser_Clicked(profile, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Same(page, Screen.TopPage());
+            Assert.Equal(u[0].id, Assert.Single(list.Items.Cast<Models.PublicGroupMembers>()).memberId);
+        }
+
         // A member removes a friend from the friend's profile in their group: My Friends no longer lists them.
         [Fact]
         public void A_friend_removed_from_their_group_profile_leaves_my_friends()

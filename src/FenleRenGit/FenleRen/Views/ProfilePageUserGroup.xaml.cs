@@ -520,6 +520,7 @@ namespace FenleRen.Views
 								}
 								else if (resp == "flagged and deleted")
 								{
+									DeleteMembers.AddRange(GroupMembers.Where(u => u.memberFriendGroupId == GroupMembers.Where(x => x.memberId == friendid).FirstOrDefault().memberFriendGroupId));
 									await DisplayAlert("Success!", "This user was removed from your group", "Continue");
 									await Navigation.PopAsync();
 								}
