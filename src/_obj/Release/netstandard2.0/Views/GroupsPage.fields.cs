@@ -26,13 +26,13 @@ namespace FenleRen.Views
         Frame ButtonClearFilters;
         Switch PrivateEventsToggled;
 
-        private sealed partial class bf
+        private sealed partial class PublicGroupTemplate
         {
             internal object[] parentValues;
             internal GroupsPage root;
         }
 
-        private sealed class bg {
+        private sealed class PrivateGroupTemplate {
             
             private static readonly Color AccentColor = new Color(1d, 0.2549019753932953, 0.42352941632270813, 1d);
             

@@ -8,7 +8,7 @@ namespace FenleRen.Views
 {
     public partial class GroupsPage : ContentPage
     {
-        private sealed partial class bf
+        private sealed partial class PublicGroupTemplate
         {
             private static readonly Color IconColor = new Color(1d, 0.2549019753932953, 0.42352941632270813, 1d);
 

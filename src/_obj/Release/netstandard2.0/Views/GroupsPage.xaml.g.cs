@@ -416,7 +416,7 @@ namespace FenleRen.Views
             publicGroupTap.SetBinding(TapGestureRecognizer.CommandProperty, "PublicGroupTapped");
             publicGroupTap.NumberOfTapsRequired = 2;
             CollectionPublicGroups.GestureRecognizers.Add(publicGroupTap);
-            var publicGroupTemplateLoader = new bf { root = this };
+            var publicGroupTemplateLoader = new PublicGroupTemplate { root = this };
             var publicGroupTemplate = new DataTemplate(publicGroupTemplateLoader.LoadDataTemplate);
             publicGroupTemplateLoader.parentValues = new object[] { publicGroupTemplate, CollectionPublicGroups, mainStack, rootGrid, this };
             CollectionPublicGroups.ItemTemplate = publicGroupTemplate;
@@ -441,7 +441,7 @@ namespace FenleRen.Views
             privateGroupTap.SetBinding(TapGestureRecognizer.CommandProperty, "PrivateGroupTapped");
             privateGroupTap.NumberOfTapsRequired = 2;
             CollectionPrivateGroups.GestureRecognizers.Add(privateGroupTap);
-            var privateGroupTemplateLoader = new bg { root = this };
+            var privateGroupTemplateLoader = new PrivateGroupTemplate { root = this };
             var privateGroupTemplate = new DataTemplate(privateGroupTemplateLoader.LoadDataTemplate);
             privateGroupTemplateLoader.parentValues = new object[] { privateGroupTemplate, CollectionPrivateGroups, mainStack, rootGrid, this };
             CollectionPrivateGroups.ItemTemplate = privateGroupTemplate;
