@@ -67,7 +67,6 @@ namespace FenleRen.Views
                     var index = App._friendslistviewModel.AllFriends.IndexOf(sameFriendFromBackend.FirstOrDefault());
                     if (index < 0)
                         continue;
-                    var obj = App._friendslistviewModel.AllFriends[index];
                     SelectedFriend.Add(App._friendslistviewModel.AllFriends[index]);
                 }
                 CVFriendsList.SelectedItems = SelectedFriend.Cast<object>().ToList();

@@ -303,7 +303,7 @@ namespace FenleRen.Views
             PopupReportBlock recriteriamsg = new PopupReportBlock();
             recriteriamsg.closing += async (s, chosen) =>
             {
-                if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Report")
+                if (CrossSettings.Current.Get<string>("ResponseCode") == "Report")
                 {
 
                     var Token = Preferences.Get("id_token", string.Empty);
@@ -346,9 +346,9 @@ namespace FenleRen.Views
                     }
 
                 }
-                if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Block")
+                if (CrossSettings.Current.Get<string>("ResponseCode") == "Block")
                 {
-                    if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Block")
+                    if (CrossSettings.Current.Get<string>("ResponseCode") == "Block")
                     {
 
                         var Token = Preferences.Get("id_token", string.Empty);
@@ -404,7 +404,7 @@ namespace FenleRen.Views
                 PopupFriendRequest recriteriamsg = new PopupFriendRequest();
                 recriteriamsg.closing += async (s, chosen) =>
                 {
-                    if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Accept")
+                    if (CrossSettings.Current.Get<string>("ResponseCode") == "Accept")
                     {
                         StackRemoveAddFriend.IsEnabled = false;
                         AddingFriendIndic.IsVisible = true;
@@ -527,7 +527,7 @@ namespace FenleRen.Views
                         }
 
                     }
-                    else if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Refuse")
+                    else if (CrossSettings.Current.Get<string>("ResponseCode") == "Refuse")
                     {
                         var Token = Preferences.Get("id_token", string.Empty);
                         var UserId = Preferences.Get("user_id", string.Empty);
@@ -591,7 +591,7 @@ namespace FenleRen.Views
                 PopupRemoveFriend recriteriamsg = new PopupRemoveFriend();
                 recriteriamsg.closing += async (s, chosen) =>
                 {
-                    if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Remove")
+                    if (CrossSettings.Current.Get<string>("ResponseCode") == "Remove")
                     {
                         StackRemoveAddFriend.IsEnabled = false;
                         AddingFriendIndic.IsVisible = true;
@@ -653,7 +653,7 @@ namespace FenleRen.Views
                 PopupAddFriend recriteriamsg = new PopupAddFriend();
                 recriteriamsg.closing += async (s, chosen) =>
                 {
-                    if ((string)CrossSettings.Current.Get<string>("ResponseCode") == "Add Friend")
+                    if (CrossSettings.Current.Get<string>("ResponseCode") == "Add Friend")
                     {
                         StackRemoveAddFriend.IsEnabled = false;
                         AddingFriendIndic.IsVisible = true;
@@ -717,7 +717,7 @@ namespace FenleRen.Views
                                         username = UserName,
                                         friendname = App._friendprofileviewModel.UserName,
                                         deviceToken = Preferences.Get("device_token",string.Empty),
-                                        friendDeviceToken = (string)App._friendprofileviewModel.usertoken
+                                        friendDeviceToken = App._friendprofileviewModel.usertoken
                                     };
 
                                     var JSONserialized2 = JsonConvert.SerializeObject(usercontent2);

@@ -41,8 +41,6 @@ namespace FenleRen.Views
                 CvMembers.Margin = new Thickness(100, 50, 100, 50);
             }
 
-            var listIds = guestlist.Select(u => u.memberFriendGroupId).ToList().Distinct();
-
             listcolors.Add("#ffa72f"); //Темно Желтый
             listcolors.Add("#2f87ff"); //Синий
             listcolors.Add("#ff2f87"); //Розовый
