@@ -65,7 +65,8 @@ namespace FenleRen.Views
                 {
                     var sameFriendFromBackend = App._friendslistviewModel.AllFriends.Where(u => u.Friendid == entry.Value.Friendid);
                     var index = App._friendslistviewModel.AllFriends.IndexOf(sameFriendFromBackend.FirstOrDefault());
-                    var obj = App._friendslistviewModel.AllFriends[index];
+                    if (index < 0)
+                        continue;
                     SelectedFriend.Add(App._friendslistviewModel.AllFriends[index]);
                 }
                 CVFriendsList.SelectedItems = SelectedFriend.Cast<object>().ToList();

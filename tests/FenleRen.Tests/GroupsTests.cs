@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using FenleRen.Services;
@@ -174,8 +175,183 @@ namespace FenleRen.Tests
             Assert.Equal(u[0].id.ToString(), members.Single(m => m.memberId == u[1].id).memberFlagged);
         }
 
+        // My Groups lists a member's twelve groups in pages: opened a second time, it still asks for the next page once (the
+        // groups list is reloaded once per page that came); its date filter shows the group of the day picked.
+        [Fact]
+        public void My_groups_filters_by_day_and_asks_for_the_next_page_once_however_often_it_was_opened()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(2));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            for (var i = 0; i < 12; i++)
+                PublicGroup(loop.Run(() => PublicEvent("Quiz night " + i, 3 + i)), u);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            foreach (var route in new[] { "//GroupsTab", "//FriendsListTab", "//GroupsTab" })
+            {
+                loop.Run(() => Shell.Current.GoToAsync(route));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            var page = Assert.IsType<GroupsPage>(Screen.TopPage());
+
+            // On a phone set to German dates, a date picked shows the group of that day.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                page.Descendants().OfType<DatePicker>().Single().Date = DateTime.Today.AddDays(4);
+                Assert.Equal("Quiz night 1", ((Models.CollectionPublicGroups)Assert.Single(page.Descendants().OfType<ListView>().First().Items)).Eventname);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+            var clearFilters = page.Descendants().OfType<Frame>().Single(f => (f.Content as Label)?.Text == "Clear filters");
+            clearFilters.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(clearFilters);
+
+            var pages = 0;
+            MessagingCenter.Subscribe<string>(this, "ReloadCvPublic", _ => pages++);
+            page.Descendants().OfType<ListView>().First().RealizeItems();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            MessagingCenter.Unsubscribe<string>(this, "ReloadCvPublic");
+            Assert.Equal(1, pages);
+        }
+
+        // A member removes another from the member list, through their profile (the second flag removes them); the list and
+        // the group's size follow; Keep Matching reads the day; and the member can then leave the group.
+        [Fact]
+        public void A_member_removed_from_the_list_and_then_leaving_the_group()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(4));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => PublicEvent("Pottery class", 5));
+            var groupId = PublicGroup(eventId, u);
+            loop.Run(() => UserBlobStorageService.UploadUserBlob(new System.IO.MemoryStream(new byte[] { 1 }), ".png", u[1].id, null, "profilepic"));   // a profile opens with its picture
+            Assert.True(loop.Run(() => APIService.Login(u[2].uid, "pw")));
+            Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[2].id, groupId, u[1].id)));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(5) };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var list = page.FindByName<CollectionView>("CvMembers");
+            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[1].id);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
+            var groupSize = 0;   // what the groups list is told
+            MessagingCenter.Subscribe<Models.Public_Group>(this, "EditGroupMembers", g => groupSize = g.group_size);
+            Screen.Answers.Enqueue("Confirm");
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => profile.FlagUser_Clicked(profile, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Same(page, Screen.TopPage());
+            Assert.Equal(new[] { u[2].id, u[3].id }.OrderBy(x => x), list.Items.Cast<Models.PublicGroupMembers>().Select(m => m.memberId).OrderBy(x => x));
+            Assert.Equal(3, groupSize);
+            MessagingCenter.Unsubscribe<Models.Public_Group>(this, "EditGroupMembers");
+
+            // On a phone set to German dates, Keep Matching looks for new members (nobody else is interested).
+            var (culture, screen) = (CultureInfo.CurrentCulture, Screen.Out);
+            var shown = new System.IO.StringWriter();
+            (CultureInfo.CurrentCulture, Screen.Out) = (new CultureInfo("de-DE"), shown);
+            try
+            {
+                loop.Post(() => page.FindByName<ImageButton>("MatchBtn").SendClicked());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            finally { (CultureInfo.CurrentCulture, Screen.Out) = (culture, screen); }
+            Assert.Empty(loop.Errors);
+            Assert.Contains("No new match found", shown.ToString());
+
+            Screen.Answers.Enqueue("Leave this group but keep my interest to this event active");
+            loop.Post(() => page.FindByName<ImageButton>("LeaveGroupBtn").SendClicked());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(loop.Errors);
+            Assert.Empty(loop.Run(() => APIService.GetAllPublicGroupsChunks(u[0].id, Guid.Empty)).selectedevent);
+        }
+
+        // Two members came as friends; one was flagged before. The flag that removes the other removes both from the member list.
+        [Fact]
+        public void Members_flagged_out_with_their_friend_leave_the_list_together()
+        {
+            var loop = UiLoop.Install();
+            var u = loop.Run(() => Users(4));
+            Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
+            var eventId = loop.Run(() => PublicEvent("Karaoke", 6));
+            var groupId = PublicGroup(eventId, u);
+            var friendGroup = Guid.NewGuid();
+            lock (fixture.Server.Store.Gate)
+                foreach (var m in u.Skip(2)) fixture.Server.Store.PublicGroups[groupId].Member(m.id).FriendGroupId = friendGroup;
+            loop.Run(() => UserBlobStorageService.UploadUserBlob(new System.IO.MemoryStream(new byte[] { 1 }), ".png", u[3].id, null, "profilepic"));   // a profile opens with its picture
+            Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[0].id, groupId, u[2].id)));
+            Assert.True(loop.Run(() => APIService.Login(u[1].uid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(6) };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var list = page.FindByName<CollectionView>("CvMembers");
+            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[3].id);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => profile.FlagUser_Clicked(profile, EventArgs.Empty));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Same(page, Screen.TopPage());
+            Assert.Equal(u[0].id, Assert.Single(list.Items.Cast<Models.PublicGroupMembers>()).memberId);
+        }
+
+        // A member removes a friend from the friend's profile in their group: My Friends no longer lists them.
+        [Fact]
+        public void A_friend_removed_from_their_group_profile_leaves_my_friends()
+        {
+            var loop = UiLoop.Install();
+            ChatTests.Friends(loop, out _, out _, out var b, out _);
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Contains(App._friendslistviewModel.AllFriends, f => f.Friendid == b);
+            loop.Run(() => App._friendprofileviewModel.LoadUserProfile(b));
+            var page = new ProfilePageUserGroup(AppSettings.DefaultProfilePicURL, b, new System.Collections.Generic.List<Models.PublicGroupMembers>(), Guid.Empty);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            var label = page.FindByName<Label>("RemoveAddFriendLabel");
+            Assert.Equal("Remove friend", label.Text);
+            Screen.Answers.Enqueue("Confirm");
+            loop.Post(() => ((View)label.Parent).GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped((View)label.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Empty(loop.Errors);
+            Assert.DoesNotContain(App._friendslistviewModel.AllFriends, f => f.Friendid == b);
+        }
+
+        // A member reports someone they blocked, from their profile: the report mail carries the whole name, '&' and all.
+        [Fact]
+        public void Reporting_a_blocked_member_mails_their_whole_name()
+        {
+            var loop = UiLoop.Install();
+            var (tom, _) = loop.Run(() => AccountTests.RegisterUser("pw", "Tom & Jerry"));
+            var (me, myUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(myUid, "pw")));
+            Assert.Equal(1, loop.Run(() => APIService.PostBlockUser(tom, me)));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            loop.Run(() => App._friendprofileviewModel.LoadUserProfile(tom));
+            var page = new ProfilePageUserGroup(AppSettings.DefaultProfilePicURL, tom, new System.Collections.Generic.List<Models.PublicGroupMembers>(), Guid.Empty);
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            var console = Console.Out;
+            var shown = new System.IO.StringWriter();
+            Console.SetOut(shown);
+            try
+            {
+                Screen.Answers.Enqueue("Report");
+                Screen.Answers.Enqueue("Harassment");
+                loop.Post(() => page.ToolbarItems.Single().Activate());
+                loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            }
+            finally { Console.SetOut(console); }
+            var mail = new Uri(shown.ToString().Split('\n').Single(l => l.StartsWith("[browser] ")).Substring(10).Trim());
+            Assert.Contains("reported Tom & Jerry for Harassment", System.Web.HttpUtility.ParseQueryString(mail.Query)["body"]);
+        }
+
         // The host opens a matched private group from the hosted groups (OwnerGroupsDetailTab): its Event tab shows
-        // the event; blocking a guest who is not a friend, from their profile, gives no error.
+        // the event and Match on its Group tab looks for guests; from a guest's profile, a friend request sent can be cancelled, and
+        // blocking a guest who is not a friend gives no error, and unblocking them offers to block again.
         [Fact]
         public void The_host_sees_the_matched_event_and_blocks_a_guest_who_is_not_a_friend()
         {
@@ -202,14 +378,49 @@ namespace FenleRen.Tests
                 (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
             Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
 
+            // On a phone set to German dates, Match on the Group tab looks for guests (nobody else is interested yet).
+            var membersTab = ((TabbedPage)tab.Parent).Children.OfType<PrivateGroupMembersView>().Single();
+            ((TabbedPage)tab.Parent).CurrentPage = membersTab;
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            var (culture, screen) = (CultureInfo.CurrentCulture, Screen.Out);
+            var shown = new System.IO.StringWriter();
+            (CultureInfo.CurrentCulture, Screen.Out) = (new CultureInfo("de-DE"), shown);
+            try
+            {
+                loop.Post(() => membersTab.MatchClicked(membersTab, EventArgs.Empty));
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            }
+            finally { (CultureInfo.CurrentCulture, Screen.Out) = (culture, screen); }
+            Assert.Empty(loop.Errors);
+            Assert.Contains("No match found yet", shown.ToString());
+
             var members = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = u[0].id }.LoadPrivateGroupDetails());
             var profile = new ProfilePageUserGroupPrivate(AppSettings.DefaultProfilePicURL, u[2].id, members, groupId, u[0].id);
             loop.Run(() => Shell.Current.Navigation.PushAsync(profile));
+
+            var friendLabel = profile.Descendants().OfType<Label>().Single(l => l.Text == "Add friend");
+            var friendButton = ((View)friendLabel.Parent).GestureRecognizers.OfType<TapGestureRecognizer>().Single();
+            Screen.Answers.Enqueue("Send Friend Request");
+            loop.Post(() => friendButton.SendTapped((View)friendLabel.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("Cancel\nFriend Request", friendLabel.Text);
+            Screen.Answers.Enqueue("Cancel friend Request");
+            loop.Post(() => friendButton.SendTapped((View)friendLabel.Parent));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.Equal("Add friend", friendLabel.Text);
+            Assert.Empty(loop.Run(() => APIService.LoadPendingFriendReq(u[0].id)).reqsent);
+
             Screen.Answers.Enqueue("Block");
             loop.Post(() => profile.ToolbarItems.Single().Activate());
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));
             Assert.Empty(loop.Errors);
             Assert.Contains(u[2].id, App.HasBlocked);
+            Assert.Equal("Unblock/Report", profile.ToolbarItems.Single().Text);
+            Screen.Answers.Enqueue("Unblock");
+            loop.Post(() => profile.ToolbarItems.Single().Activate());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(5));
+            Assert.DoesNotContain(u[2].id, App.HasBlocked);
+            Assert.Equal("Block/Report", profile.ToolbarItems.Single().Text);
         }
     }
 }

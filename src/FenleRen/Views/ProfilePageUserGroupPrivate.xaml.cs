@@ -407,7 +407,7 @@ namespace FenleRen.Views
                 if (result == "You have unblocked this person.")
                 {
                     App.HasBlocked.Remove(friendid);
-                    Block_Report_Item.Text = "Unblock/Report";
+                    Block_Report_Item.Text = "Block/Report";
                     StackRemoveAddFriend.IsEnabled = true;
                     StackRemoveAddFriend.IsVisible = true;
                 }
@@ -427,7 +427,7 @@ namespace FenleRen.Views
             {
                 string removefriendaccept = await DisplayActionSheet("NOTICE: Removing a friend from your list is permanent and irreversible. If you wish to remove this friend click 'Remove friend'?", "Cancel", null, new string[] { "Remove friend" });
 
-                if (removefriendaccept != "Cancel")
+                if (removefriendaccept == "Remove friend")
                 {
                     string result = await APIService.friendremoval(MobileData.SQLiteDb.Get_UserId(), friendid);
 
@@ -479,7 +479,7 @@ namespace FenleRen.Views
                 }
             }
 
-            else if (RemoveAddFriendLabel.Text == "Friend Request\nSent")
+            else if (RemoveAddFriendLabel.Text == "Friend Request\nSent" || RemoveAddFriendLabel.Text == "Cancel\nFriend Request")
             {
                 string cancelfriendreq = await DisplayActionSheet("", "No", null, new string[] { "Cancel friend Request" });
 
@@ -526,7 +526,7 @@ namespace FenleRen.Views
             Guid userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
             var dohost = await DisplayActionSheet("Are you sure you wish to flag " + LabelFriendName.Text + "?", "Cancel", null, "Confirm");
 
-            if (dohost == "Cancel")
+            if (dohost != "Confirm")
             {
 
             }

@@ -228,7 +228,7 @@ namespace FenleRen.Views
 				try
 				{
 					string confirm_var = await DisplayActionSheet("Are you sure you wish to block " + LabelFriendName.Text, "Cancel", null, "Confirm");
-					if (confirm_var != "Cancel")
+					if (confirm_var == "Confirm")
 					{
 						this.Opacity = 0.1;
 						var resp_code = await APIService.PostBlockUser(friendid, userId);
@@ -283,7 +283,7 @@ namespace FenleRen.Views
 						if (action != "Cancel" && action != null)
 						{
 							var Emailbody = "Hello. Please be advised that I have reported " + LabelFriendName.Text + " for " + action + " when using Galmeto. The reference number for their account is " + friendid + ".";
-							await Browser.OpenAsync("mailto:support@app.example?body=" + Emailbody, BrowserLaunchMode.SystemPreferred);
+							await Browser.OpenAsync("mailto:support@app.example?body=" + Uri.EscapeDataString(Emailbody), BrowserLaunchMode.SystemPreferred);
 						}
 					}
 				}
@@ -403,7 +403,7 @@ namespace FenleRen.Views
 				try
 				{
 					string confirm_var = await DisplayActionSheet("Are you sure you wish to remove " + LabelFriendName.Text + " from your friend list?", "Cancel", null, "Confirm");
-					if (confirm_var != "Cancel")
+					if (confirm_var == "Confirm")
 					{
 						this.Opacity = 0.1;
 						var resp_code = await APIService.PostUpdateRemoveFriend(friendid, userId);
@@ -411,7 +411,7 @@ namespace FenleRen.Views
 						if (resp_code == 1)
 						{
 							App.list_friendsid = App.list_friendsid.Where(val => val != friendid).ToList();
-							App.AllFriends.Remove(App.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
+							App._friendslistviewModel.AllFriends.Remove(App._friendslistviewModel.AllFriends.Where(u => u.Friendid == friendid).FirstOrDefault());
 							App.chatviewModel.AllFriendConvs.Remove(App.chatviewModel.AllFriendConvs.Where(u => u.Friendid == friendid).FirstOrDefault());
 							Preferences.Set("FriendRemoved", resp_code);
 							await DisplayAlert("Success!", LabelFriendName.Text + " removed from friend list.", "Continue");
@@ -436,7 +436,7 @@ namespace FenleRen.Views
 			if (userId != Guid.Empty)
 			{
 				string confirm_var = await DisplayActionSheet("Are you sure you wish to flag " + LabelFriendName.Text + "?", "Cancel", null, "Confirm");
-				if (confirm_var != "Cancel")
+				if (confirm_var == "Confirm")
 				{
 					if (groupid != Guid.Empty)
 					{
@@ -449,7 +449,7 @@ namespace FenleRen.Views
 							if (numberflags + 1 > members_in_group / 2)
 							{
 								string confirm_var2 = await DisplayActionSheet(LabelFriendName.Text + " has been flagged too many times and will be removed from the group", "Cancel", null, "Confirm");
-								if (confirm_var2 == "Cancel")
+								if (confirm_var2 != "Confirm")
 								{
 									return;
 								}
@@ -498,7 +498,7 @@ namespace FenleRen.Views
 								Guid friendgroupid = GroupMembers.Where(u => u.memberId == friendid).FirstOrDefault().memberFriendGroupId;
 								var friendsnames = string.Join(", ", GroupMembers.Where(u => u.memberFriendGroupId == friendgroupid).Select(u => u.memberName).ToList());
 								string confirm_var2 = await DisplayActionSheet(LabelFriendName.Text + " has been flagged too many times and will be removed from the group along with their friends:\n" + friendsnames, "Cancel", null, "Confirm");
-								if (confirm_var2 == "Cancel")
+								if (confirm_var2 != "Confirm")
 								{
 									return;
 								}
@@ -520,6 +520,7 @@ namespace FenleRen.Views
 								}
 								else if (resp == "flagged and deleted")
 								{
+									DeleteMembers.AddRange(GroupMembers.Where(u => u.memberFriendGroupId == GroupMembers.Where(x => x.memberId == friendid).FirstOrDefault().memberFriendGroupId));
 									await DisplayAlert("Success!", "This user was removed from your group", "Continue");
 									await Navigation.PopAsync();
 								}
