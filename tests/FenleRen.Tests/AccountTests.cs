@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using FenleRen.Services;
 using FenleRen.ViewModels;
@@ -317,39 +315,17 @@ namespace FenleRen.Tests
             Assert.True(loop.Run(() => APIService.Login(uniqueId, "pw2")));
         }
 
-        // Azurite, the blob storage of the pictures (AppSettings.StorageUrl, 127.0.0.1:10000), started from stubs/ when it isn't
-        // running; the process started is returned, to be stopped.
-        internal static Process Azurite()
-        {
-            static bool Up() { try { using var c = new TcpClient("127.0.0.1", 10000); return true; } catch (SocketException) { return false; } }
-            if (Up()) return null;
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "FenleRen.sln"))) root = Path.GetDirectoryName(root);
-            var azurite = Process.Start(new ProcessStartInfo(Path.Combine(root, "stubs", "node_modules", ".bin", "azurite-blob"),
-                "--blobHost 127.0.0.1 --location " + Path.Combine(Path.GetTempPath(), "azurite-tests") + " --disableTelemetry") { RedirectStandardOutput = true });
-            for (var i = 0; i < 300 && !Up(); i++) System.Threading.Thread.Sleep(100);
-            return azurite;
-        }
-
         // ProfilePage: a picture replaced by one of another file type (a PNG for a JPEG) is shown once, the new one.
         [Fact]
         public async Task A_profile_picture_replaced_by_another_file_type_shows_once()
         {
-            var azurite = Azurite();
-            try
-            {
-                var id = Guid.NewGuid();
-                await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 1 }), ".jpg", id, string.Empty, "other/pic1");
-                await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 2 }), ".jpg", id, string.Empty, "other/pic2");
-                await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 3 }), ".png", id, string.Empty, "other/pic2");
+            var id = Guid.NewGuid();
+            await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 1 }), ".jpg", id, string.Empty, "other/pic1");
+            await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 2 }), ".jpg", id, string.Empty, "other/pic2");
+            await UserBlobStorageService.UploadUserBlob(new MemoryStream(new byte[] { 3 }), ".png", id, string.Empty, "other/pic2");
 
-                Assert.Equal(new[] { "other/pic1/pic_v1.jpg", "other/pic2/pic_v1.png" },
-                    (await UserBlobStorageService.GetSingleUserBlob(id, "other")).Select(p => p.ImageURL.Replace(AppSettings.StorageUrlUsers + id + "/", "")));
-            }
-            finally
-            {
-                azurite?.Kill(true);
-            }
+            Assert.Equal(new[] { "other/pic1/pic_v1.jpg", "other/pic2/pic_v1.png" },
+                (await UserBlobStorageService.GetSingleUserBlob(id, "other")).Select(p => p.ImageURL.Replace(AppSettings.StorageUrlUsers + id + "/", "")));
         }
 
         [Fact]
