@@ -97,6 +97,12 @@ namespace FenleRen.ViewModels
                     var deleteitem = PastPublicInterests.Where(u => u.Eventid == Guid.Parse(value)).FirstOrDefault();
                     PastPublicInterests.Remove(deleteitem);
                 }
+                else if (PausedPublicInterests.Any(u => u.Eventid == Guid.Parse(value)))
+                {
+                    var deleteitem = PausedPublicInterests.Where(u => u.Eventid == Guid.Parse(value)).FirstOrDefault();
+                    PausedPublicInterests.Remove(deleteitem);
+                    MessagingCenter.Send<string>("true", "ReloadCvPausedPublic");
+                }
                 MessagingCenter.Send<string>("true", "ReloadCvPublic");
                 
             });

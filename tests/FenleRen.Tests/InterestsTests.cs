@@ -138,6 +138,21 @@ namespace FenleRen.Tests
             Assert.Equal(first, interests.PublicInterests.Select(i => i.Eventid));
         }
 
+        // My Interests, paused: an interest deleted on its details page leaves the paused list.
+        [Fact]
+        public void A_paused_interest_deleted_leaves_the_paused_list()
+        {
+            var loop = UiLoop.Install();
+            var ada = loop.Run(() => Login());
+            var ev = loop.Run(() => PublicEvent());
+            loop.Run(async () => Assert.True(await APIService.PauseStartInterestPublic(Guid.Parse(await Interest(ada, ev, 25, 45)))));
+            var interests = new InterestsViewModel();
+            Assert.Single(loop.Run(() => interests.ExecuteLoadPausedPublicInterestsCommand()));
+            loop.Post(() => MessagingCenter.Send(ev.ToString(), "DeletePublicInt"));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Empty(interests.PausedPublicInterests);
+        }
+
         // The interested users page: with six other people interested, scrolling down shows the sixth after the first five.
         [Fact]
         public async Task The_interested_users_page_loads_more_after_the_first_five()
