@@ -236,6 +236,22 @@ namespace FenleRen.Tests
                 Assert.False(page.FindByName<ActivityIndicator>("ActivIndic").IsRunning);
                 Assert.Empty(loop.Errors);
             }
+
+            // A suspended account on the browse page is told so and logged out into the running app, which offers to log in.
+            [Fact]
+            public void A_suspended_account_is_logged_out_into_the_running_app()
+            {
+                var loop = UiLoop.Install();
+                var id = loop.Run(() => SignedIn());
+                lock (fixture.Server.Store.Gate)
+                    fixture.Server.Store.Users[id].ProfileStatus = FenleRen.Server.Store.StatusSuspended;
+                var app = new App();
+                app.SendStart();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Same(app, Application.Current);
+                Assert.False(Preferences.ContainsKey("user_id"));
+                Assert.IsType<Views.PopUpPageLogin>(PopupNavigation.Instance.PopupStack.Last());
+            }
         }
     }
 }

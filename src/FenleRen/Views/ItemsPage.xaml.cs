@@ -49,9 +49,7 @@ namespace FenleRen.Views
                     await DisplayAlert("Oops!", "Your account has been suspended for violating our terms of service", "Go back");
 
                     MessagingCenter.Send<string>("true", "ProfileDeleted");
-                    new App().PostDeleteProfile();
-
-                    App app = new App();
+                    ((App)Application.Current).PostDeleteProfile();
 
                     await Navigation.PushPopupAsync(new PopUpPageLogin());
                 }

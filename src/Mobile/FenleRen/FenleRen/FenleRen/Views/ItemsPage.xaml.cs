@@ -217,9 +217,7 @@ namespace FenleRen.Views
                     await DisplayAlert("Oops!", "Your account has been suspended for violating our terms of service", "Go back");
 
                     MessagingCenter.Send("true", "ProfileDeleted");
-                    var app = new App();
-                    app.PostDeleteProfile();
-                    app = new App();
+                    ((App)Application.Current).PostDeleteProfile();
                     await Navigation.PushPopupAsync(new PopUpPageLogin(), true);
                 }
             }
@@ -461,9 +459,7 @@ namespace FenleRen.Views
                         await DisplayAlert("Oops!", "Your account has been suspended for violating our terms of service", "Go back");
 
                         MessagingCenter.Send("true", "ProfileDeleted");
-                        var app = new App();
-                        app.PostDeleteProfile();
-                        app = new App();
+                        ((App)Application.Current).PostDeleteProfile();
                         await Navigation.PushPopupAsync(new PopUpPageLogin(), true);
                     }
                 }
