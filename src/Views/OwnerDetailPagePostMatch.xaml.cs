@@ -446,15 +446,16 @@ namespace FenleRen.Views
         }
         private async void ChangeDay_clicked(object sender, EventArgs e)
         {
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
             if (doneLoading & EventDay.Date.Date.ToString() != null)
             {
-                if (_ownerdetailvm.day.Contains(" ") & EventDay.Date.Date.ToString().Contains(" "))
+                if (_ownerdetailvm.day.Contains(" ") & EventDay.Date.Date.ToString(culture).Contains(" "))
                 {
-                    if ((EventDay.Date.Date.ToString()).Split(' ')[0] != (_ownerdetailvm.day).Split(' ')[0])
+                    if ((EventDay.Date.Date.ToString(culture)).Split(' ')[0] != (_ownerdetailvm.day).Split(' ')[0])
                     {
                         ActivIndic.IsRunning = true;
-                        string event_Date = EventDay.Date.ToString("MM") + "/" + EventDay.Date.ToString("dd") + "/" + EventDay.Date.ToString("yyyy") + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
-                        string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
+                        string event_Date = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
                         bool success = await APIService.UpdateOwnerDetails(
                             new Guid(Preferences.Get("user_id", string.Empty)),
                             _ownerdetailvm.EventId,
@@ -500,11 +501,11 @@ namespace FenleRen.Views
                 }
                 else
                 {
-                    if (EventDay.Date.Date.ToString() != _ownerdetailvm.day)
+                    if (EventDay.Date.Date.ToString(culture) != _ownerdetailvm.day)
                     {
                         ActivIndic.IsRunning = true;
-                        string time = EventDay.Date.ToString("MM") + "/" + EventDay.Date.ToString("dd") + "/" + EventDay.Date.ToString("yyyy") + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
-                        string event_Date = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
+                        string time = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        string event_Date = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
                         bool success = await APIService.UpdateOwnerDetails(
                 new Guid(Preferences.Get("user_id", string.Empty)),
                 _ownerdetailvm.EventId,

@@ -131,10 +131,84 @@ namespace FenleRen.Tests
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             Assert.Empty(loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents);
             CrossSettings.Current.AddOrUpdateValue("SelectedGender", "[\"Female\"]");
-            create.SendClicked();                                            // no min group size
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+            create.SendClicked();                                            // no min group size, on a phone set to Swedish
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             var created = loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();
-            Assert.Equal(("Board games", 2), (created.private_event_Name, created.private_event_sizemin));
+            Assert.Equal(("Board games", 2, "12:00:00 AM", Day(3)), (created.private_event_Name, created.private_event_sizemin, created.private_event_Time, created.private_event_Day));
+        }
+
+        // A public event created on a phone set to Swedish ("fm"/"em") goes to the backend in the app's own format.
+        [Fact]
+        public void A_public_event_created_in_another_culture_keeps_the_apps_time_format()
+        {
+            var loop = UiLoop.Install();
+            var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var city = "Taylor" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var page = new Views.CreateEvent { EventDateFired = "true", EventTimeFired = "true" };
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            foreach (var (key, value) in new[] { ("EventType", "Music"), ("EventAddress", "1 Main St"), ("EventCity", city), ("EventState", "TX") })
+                CrossSettings.Current.AddOrUpdateValue(key, value);
+            page.FindByName<Label>("EntCitySearch").Text = "1 Main St, " + city + ", TX";
+            page.FindByName<DatePicker>("DatePicker").Date = DateTime.Today.AddDays(2);
+            page.FindByName<TimePicker>("TimePicker").Time = new TimeSpan(20, 30, 0);
+            page.FindByName<Entry>("EventTitle").Text = "Jazz in the square";
+            page.FindByName<Editor>("Description").Text = "Live jazz in the square with a few new people from town, all welcome.";
+            page.FindByName<Entry>("EventPrice").Text = "5";
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+            page.FindByName<Button>("PublicButton").SendClicked();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            var created = Assert.Single(loop.Run(() => APIService.GetAllPublicEvents(hostId, city, "TX", Day(0), Guid.Empty)).selectedevent2);
+            Assert.Equal(("Jazz in the square", "08:30:00 PM"), (created.name, created.time));
+        }
+
+        // The host's event page on a phone set to Swedish (date separator '-', "fm"/"em") or British English (day first):
+        // the time and day go to the backend in the app's own format, the day's change is seen, matching works.
+        [Fact]
+        public void The_hosts_event_page_keeps_the_apps_formats_in_other_cultures()
+        {
+            var loop = UiLoop.Install();
+            var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            var may12 = new DateTime(DateTime.Today.Year + 2, 5, 12);
+            loop.Run(() => HostPrivateEvent(hostId, "Salsa class", (may12 - DateTime.Today).Days));
+            var app = new App();
+            app.SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var owner = new OwnerViewModel();
+            loop.Run(() => owner.ExecuteLoadOwnerEventsCommand());
+            app.Properties["OwnerEventDetail"] = owner.ListOwnerEvents.Single();
+            var page = new Views.OwnerDetailPage();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Private_Event Saved() => loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+                page.FindByName<DatePicker>("EventDay").Date = new DateTime(may12.Year, 12, 5);    // "05/12" there
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Equal("12/05/" + may12.Year + " 07:30:00 PM", Saved().private_event_Day);
+
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+                var time = page.FindByName<TimePicker>("EventTime");
+                time.Focus();
+                time.Time = new TimeSpan(21, 15, 0);
+                time.Unfocus();
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Equal(("09:15:00 PM", "12/05/" + may12.Year + " 09:15:00 PM"), (Saved().private_event_Time, Saved().private_event_Day));
+                page.FindByName<ImageButton>("MatchBtn").SendClicked();             // no one interested yet
+                loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+                Assert.Empty(loop.Errors);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

@@ -18,11 +18,11 @@ namespace FenleRen.Views
         private async void ChangeTime_clicked(object sender, FocusEventArgs e)
         {
             System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
-            if (doneLoading & EventTime.Time.ToString() != null & Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt") != _ownerdetailvm.time)
+            if (doneLoading & EventTime.Time.ToString() != null & Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture) != _ownerdetailvm.time)
             {
                 ActivIndic.IsRunning = true;
-                string event_Date = EventDay.Date.ToString("MM") + "/" + EventDay.Date.ToString("dd") + "/" + EventDay.Date.ToString("yyyy") + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
-                string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
+                string event_Date = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
                 if (await APIService.UpdateOwnerDetails(Guid.Parse(Preferences.Get("user_id", string.Empty)), _ownerdetailvm.EventId, _ownerdetailvm.name, _ownerdetailvm.price, _ownerdetailvm.type, _ownerdetailvm.address, _ownerdetailvm.city, _ownerdetailvm.state, time, event_Date, _ownerdetailvm.picURL, _ownerdetailvm.description))
                 {
                     await DisplayAlert("Success!", "Time updated", "Continue");
@@ -111,9 +111,9 @@ namespace FenleRen.Views
         {
             this.Content.IsEnabled = false;
             Guid userId = Guid.Parse(Preferences.Get("user_id", string.Empty));
-            string ds = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt");
-            this.eventId = _ownerdetailvm.eventId;
             System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
+            string ds = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt", culture);
+            this.eventId = _ownerdetailvm.eventId;
             if (DateTime.ParseExact(_ownerdetailvm.Day, "MM/dd/yyyy hh:mm:ss tt", culture, System.Globalization.DateTimeStyles.None) >=
                   DateTime.ParseExact(ds, "MM/dd/yyyy hh:mm:ss tt", culture, System.Globalization.DateTimeStyles.None))
             {

@@ -80,6 +80,7 @@ namespace FenleRen.Views
         }
         private async void PublicButton_clicked(object sender, EventArgs e)
         {
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
             Content.IsEnabled = false;
 
             try
@@ -133,9 +134,9 @@ namespace FenleRen.Views
                                 string public_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                 string public_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                 string public_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                string public_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt");
-                                string public_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy")
-                                    + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt");
+                                string public_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                                string public_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture)
+                                    + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture);
                                 string public_event_Description = Description.Text;
                                 try
                                 {

@@ -17,11 +17,11 @@ namespace FenleRen.Views
         private async void ChangeTime_clicked(object sender, EventArgs e)
         {
             var enUSCulture = new CultureInfo("en-US");
-            if (doneLoading & EventTime.Time.ToString() != null & Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt") != _ownerdetailvm.time)
+            if (doneLoading & EventTime.Time.ToString() != null & Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", enUSCulture) != _ownerdetailvm.time)
             {
                 ActivIndic.IsRunning = true;
-                string event_Date = EventDay.Date.ToString("MM") + "/" + EventDay.Date.ToString("dd") + "/" + EventDay.Date.ToString("yyyy") + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
-                string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt");
+                string event_Date = EventDay.Date.ToString("MM", enUSCulture) + "/" + EventDay.Date.ToString("dd", enUSCulture) + "/" + EventDay.Date.ToString("yyyy", enUSCulture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", enUSCulture);
+                string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", enUSCulture);
                 //UPDATE API
                 if (await APIService.UpdateOwnerDetails(Guid.Parse(Preferences.Get("user_id", string.Empty)), _ownerdetailvm.EventId, _ownerdetailvm.name, _ownerdetailvm.price, _ownerdetailvm.type, _ownerdetailvm.address, _ownerdetailvm.city, _ownerdetailvm.state, time, event_Date, _ownerdetailvm.picURL, _ownerdetailvm.description))
                 {

@@ -21,6 +21,7 @@ namespace FenleRen.Views
     {
         async void CreatePrivateEvent_clicked(System.Object sender, System.EventArgs e)
         {
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
             Content.IsEnabled = false;
             try { userId = new Guid(Preferences.Get("user_id", String.Empty)); } catch { userId = System.Guid.Empty; }
             if (userId != Guid.Empty)
@@ -102,8 +103,8 @@ namespace FenleRen.Views
                                                     var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                     var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                     var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                    var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                    var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                     var private_event_Description = Description.Text;
                                                     try
                                                     {
@@ -204,8 +205,8 @@ namespace FenleRen.Views
                                                 var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                 var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                 var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                 var private_event_Description = Description.Text;
                                                 try
                                                 {
@@ -355,8 +356,8 @@ namespace FenleRen.Views
                                                     var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                     var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                     var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                    var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                    var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                     var private_event_Description = Description.Text;
 
                                                     try
@@ -488,8 +489,8 @@ namespace FenleRen.Views
                                                 var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                 var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                 var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                 var private_event_Description = Description.Text;
 
                                                 try
