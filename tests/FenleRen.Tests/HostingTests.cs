@@ -68,6 +68,18 @@ namespace FenleRen.Tests
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             var card = hosting.FindByName<ListView>("CollectionOwnerEvents").RealizeItems().Single();
             Assert.Equal(("Chess night", "07:30 PM"), (card.FindByName<Label>("EventLabelName")?.Text, card.FindByName<Label>("EventLabelTime")?.Text));
+            // On a phone set to German (dots in dates) the day filters of the upcoming and past lists find the events.
+            var pastHosting = new Views.OwnerPagePast();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(pastHosting));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            hosting.FindByName<DatePicker>("DatePicker").Date = DateTime.Today.AddDays(5);
+            pastHosting.Descendants().OfType<DatePicker>().Single().Date = DateTime.Today.AddDays(-7);
+            var found = (hosting.FindByName<ListView>("CollectionOwnerEvents").ItemsSource.Cast<object>().Count(), pastHosting.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count());
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            Assert.Equal((1, 1), found);
+            loop.Run(() => Shell.Current.Navigation.PopAsync());
             var page = new Views.OwnerDetailPage();
             loop.Run(() => Shell.Current.Navigation.PushAsync(page));
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));

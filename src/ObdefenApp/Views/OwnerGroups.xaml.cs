@@ -250,7 +250,7 @@ namespace FenleRen.Views
             ButtonClearFilters.IsVisible = true;
             try
             {
-                CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString().Split(' ')[0]
+                CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)
                 );
             }
             catch { CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups; }

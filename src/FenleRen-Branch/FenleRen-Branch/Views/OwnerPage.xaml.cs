@@ -247,7 +247,7 @@ namespace FenleRen.Views
             ButtonClearFilters.IsVisible = true;
             try
             {
-                CollectionOwnerEvents.ItemsSource = _ownervm.OwnerEvents.Where(u => u.private_event_Day == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt").Split(' ')[0]);
+                CollectionOwnerEvents.ItemsSource = _ownervm.OwnerEvents.Where(u => u.private_event_Day == DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0]);
             }
             catch
             {

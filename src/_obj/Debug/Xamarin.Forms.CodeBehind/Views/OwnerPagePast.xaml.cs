@@ -220,7 +220,7 @@ namespace FenleRen.Views {
             this.ButtonClearFilters.IsEnabled = true;
             this.ButtonClearFilters.IsVisible = true;
             try {
-                this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (u.private_event_Day == this.DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt").Split(' ')[0]));
+                this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (u.private_event_Day == this.DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0]));
             }
             catch {
                 this.CollectionOwnerEvents.ItemsSource = this._ownervm.PastOwnerEvents;
