@@ -27,12 +27,15 @@ namespace FenleRen.Views
         private async void ConfirmPic_clicked(object sender, System.EventArgs e)
         {
             ActivIndic.IsRunning = true;
-            string uri = AppSettings.DefaultPrivateEventPicURL;
+            string uri;
             try {
                 var mediaExtension = System.IO.Path.GetExtension(photo.Path);
-                var p = await PrivateBlobStorageService.UploadPrivateBlob(photo.GetStream(), mediaExtension, _ownerdetailvm.EventId, _ownerdetailvm.PicURL);
-                uri = p;
-            } catch { }
+                uri = await PrivateBlobStorageService.UploadPrivateBlob(photo.GetStream(), mediaExtension, _ownerdetailvm.EventId, _ownerdetailvm.PicURL);
+            } catch {
+                await DisplayAlert("Oops!", "Something went wrong!", "Go back");
+                ActivIndic.IsRunning = false;
+                return;
+            }
             if (await APIService.UpdateOwnerDetails(Guid.Parse(Preferences.Get("user_id", string.Empty)), _ownerdetailvm.EventId, _ownerdetailvm.name, _ownerdetailvm.price, _ownerdetailvm.type, _ownerdetailvm.address, _ownerdetailvm.city, _ownerdetailvm.state, _ownerdetailvm.time, _ownerdetailvm.day, uri, _ownerdetailvm.description))
             {
                 await DisplayAlert("Success!", "Picture updated", "Continue");

@@ -18,10 +18,10 @@ namespace FenleRen.Tests
     {
         internal static string Day(int daysFromNow) => DateTime.Today.AddDays(daysFromNow).ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
-        internal static async Task<Guid> HostPrivateEvent(Guid hostId, string name, int daysFromNow, int sizemax = 4)
+        internal static async Task<Guid> HostPrivateEvent(Guid hostId, string name, int daysFromNow, int sizemax = 4, string picURL = null)
         {
             var created = await APIService.CreatePrivateEvent(Guid.NewGuid(), hostId, name, "Games", "1 Main St", "Austin", "TX", "07:30:00 PM",
-                Day(daysFromNow), "An evening of board games with new people.", 10, AppSettings.DefaultPrivateEventPicURL, "Private",
+                Day(daysFromNow), "An evening of board games with new people.", 10, picURL ?? AppSettings.DefaultPrivateEventPicURL, "Private",
                 "[\"Female\",\"Male\"]", sizemax, 2, 60, 18, 1, "", Guid.Empty);
             Assert.NotNull(created);
             return created.id;
@@ -182,15 +182,16 @@ namespace FenleRen.Tests
         }
 
         // The host's event page on a phone set to Swedish (date separator '-', "fm"/"em") or British English (day first):
-        // the time and day go to the backend in the app's own format, the day's change is seen, matching works.
+        // the time and day go to the backend in the app's own format, the day's change is seen, matching works; a
+        // picture that can't be uploaded (the picked file is gone) leaves the event's picture as it was.
         [Fact]
-        public void The_hosts_event_page_keeps_the_apps_formats_in_other_cultures()
+        public void The_hosts_event_page_keeps_the_apps_formats_in_other_cultures_and_a_failed_upload_keeps_the_picture()
         {
             var loop = UiLoop.Install();
             var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
             Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
             var may12 = new DateTime(DateTime.Today.Year + 2, 5, 12);
-            loop.Run(() => HostPrivateEvent(hostId, "Salsa class", (may12 - DateTime.Today).Days));
+            loop.Run(() => HostPrivateEvent(hostId, "Salsa class", (may12 - DateTime.Today).Days, picURL: AppSettings.DefaultPublicEventPicURL));
             var app = new App();
             app.SendStart();
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
@@ -201,6 +202,17 @@ namespace FenleRen.Tests
             loop.Run(() => Shell.Current.Navigation.PushAsync(page));
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             Private_Event Saved() => loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents.Single();
+
+            var photo = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".png");
+            System.IO.File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+            Plugin.Media.CrossMedia.NextPhotoPath = photo;
+            page.FindByName<Button>("btnChangePic").SendClicked();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            System.IO.File.Delete(photo);
+            page.FindByName<Button>("btnConfirmPic").SendClicked();                 // the upload fails
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal(AppSettings.DefaultPublicEventPicURL, Saved().private_event_picURL);
+
             var culture = System.Globalization.CultureInfo.CurrentCulture;
             try
             {
