@@ -201,25 +201,27 @@ namespace FenleRen.Tests
             Assert.Equal(("Wine tasting", "1 Main St", "An evening of board games with new people."),
                 (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
             Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
-            // On a phone set to Swedish the new time goes to the backend in the app's format, and the hosted groups'
-            // day filter finds the group.
+            // On a phone set to Swedish the new time (after midnight) goes to the backend in the app's format; the hosted
+            // groups' day filter finds the group, their afternoon filter doesn't.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+            var time = tab.FindByName<TimePicker>("EventTime");
+            time.Focus();
+            time.Time = new TimeSpan(0, 15, 0);
+            time.Unfocus();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             var groups = new OwnerGroups();
             loop.Run(() => Shell.Current.Navigation.PushAsync(groups));
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
             groups.Descendants().OfType<DatePicker>().Single().Date = DateTime.Today.AddDays(8);
-            var found = groups.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count();
+            var onTheDay = groups.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count();
+            groups.Descendants().OfType<Picker>().Single(p => p.Title == "Time").SelectedItem = "Afternoon";
+            var inTheAfternoon = groups.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count();
             loop.Run(() => Shell.Current.Navigation.PopAsync());
-            var time = tab.FindByName<TimePicker>("EventTime");
-            time.Focus();
-            time.Time = new TimeSpan(21, 15, 0);
-            time.Unfocus();
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             System.Globalization.CultureInfo.CurrentCulture = culture;
-            Assert.Equal(1, found);
+            Assert.Equal((1, 0), (onTheDay, inTheAfternoon));
             var saved = loop.Run(() => APIService.GetAllOwnerEvents(u[0].id, HostingTests.Day(0), Guid.Empty)).ownerevents.Single();
-            Assert.Equal("09:15:00 PM", saved.private_event_Time);
+            Assert.Equal("12:15:00 AM", saved.private_event_Time);
 
             var members = loop.Run(() => new GroupDetailViewModel { GroupId = groupId, EventId = eventId, OwnerId = u[0].id }.LoadPrivateGroupDetails());
             var profile = new ProfilePageUserGroupPrivate(AppSettings.DefaultProfilePicURL, u[2].id, members, groupId, u[0].id);

@@ -35,7 +35,7 @@ namespace FenleRen.Tests
             var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
             Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
             var upcoming = loop.Run(() => HostPrivateEvent(hostId, "Chess night", 5));
-            loop.Run(() => HostPrivateEvent(hostId, "Last week's quiz", -7));
+            var quiz = loop.Run(() => HostPrivateEvent(hostId, "Last week's quiz", -7));
             Assert.True(loop.Run(() => APIService.Login(guestUid, "pw")));
             Assert.True(loop.Run(() => APIService.InterestPrivate2(guestId, upcoming, 0, "", Guid.Empty, "user", Day(0))));
             Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
@@ -79,6 +79,12 @@ namespace FenleRen.Tests
             var found = (hosting.FindByName<ListView>("CollectionOwnerEvents").ItemsSource.Cast<object>().Count(), pastHosting.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count());
             System.Globalization.CultureInfo.CurrentCulture = culture;
             Assert.Equal((1, 1), found);
+            // The past quiz, moved to half past midnight, is not an afternoon event.
+            Assert.True(loop.Run(() => APIService.UpdateOwnerDetails(hostId, quiz, "Last week's quiz", 10, "Games", "1 Main St", "Austin", "TX",
+                "12:30:00 AM", Day(-7), AppSettings.DefaultPrivateEventPicURL, "An evening of board games with new people.")));
+            loop.Run(() => ((OwnerViewModel)pastHosting.BindingContext).ExecuteLoadPastOwnerEventsCommand());
+            pastHosting.Descendants().OfType<Picker>().Single(p => p.Title == "Time").SelectedItem = "Afternoon";
+            Assert.Empty(pastHosting.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>());
             loop.Run(() => Shell.Current.Navigation.PopAsync());
             var page = new Views.OwnerDetailPage();
             loop.Run(() => Shell.Current.Navigation.PushAsync(page));

@@ -181,7 +181,7 @@ namespace FenleRen.Views
                     {
                         CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u =>
 
-                            Int32.Parse(u.Eventtime.Split(':')[0].ToString()) == 12 | Int32.Parse(u.Eventtime.Split(':')[0].ToString()) < 5 & u.Eventtime.Split(' ')[1] == "PM");
+                            (Int32.Parse(u.Eventtime.Split(':')[0].ToString()) == 12 | Int32.Parse(u.Eventtime.Split(':')[0].ToString()) < 5) & u.Eventtime.Split(' ')[1] == "PM");
                     }
                     catch { CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups; }
 

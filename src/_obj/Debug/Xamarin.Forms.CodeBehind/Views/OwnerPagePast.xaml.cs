@@ -162,9 +162,9 @@ namespace FenleRen.Views {
                 else {
                     if ((this.TimePicker.SelectedItem.ToString() == "Afternoon")) {
                         try {
-                            this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (((int.Parse(u.fullTime.Split(':')[0].ToString()) == 12) 
-                                                | ((int.Parse(u.fullTime.Split(':')[0].ToString()) < 5) 
-                                                & (u.fullTime.Split(' ')[1] == "PM"))))));
+                            this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => ((((int.Parse(u.fullTime.Split(':')[0].ToString()) == 12) 
+                                                | (int.Parse(u.fullTime.Split(':')[0].ToString()) < 5)) 
+                                                & (u.fullTime.Split(' ')[1] == "PM")))));
                         }
                         catch {
                             this.CollectionOwnerEvents.ItemsSource = this._ownervm.PastOwnerEvents;
