@@ -100,6 +100,29 @@ namespace FenleRen.Tests
             Assert.Equal(("Go night", 12, "08:00 PM"), (edited.private_event_Name, edited.private_event_startprice, edited.private_event_Time));
         }
 
+        // A host with more than a page of past events comes back to the past list and scrolls on: each event is
+        // listed once.
+        [Fact]
+        public void Past_events_past_the_first_page_are_listed_once_after_coming_back_to_the_list()
+        {
+            var loop = UiLoop.Install();
+            var (hostId, hostUid) = loop.Run(() => AccountTests.RegisterUser("pw"));
+            Assert.True(loop.Run(() => APIService.Login(hostUid, "pw")));
+            foreach (var days in Enumerable.Range(1, 12))
+                loop.Run(() => HostPrivateEvent(hostId, "Quiz " + days, -days));
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var past = new Views.OwnerPagePast();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(past));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            loop.Run(() => Shell.Current.Navigation.PushAsync(new ContentPage()));
+            loop.Run(() => Shell.Current.Navigation.PopAsync());
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            past.Descendants().OfType<ListView>().Single().RealizeItems();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal(Enumerable.Range(1, 12).Select(d => "Quiz " + d), ((OwnerViewModel)past.BindingContext).PastOwnerEvents.Select(e => e.private_event_Name));
+        }
+
         [Fact]
         public void A_private_event_without_min_group_size_is_refused_without_ages_or_gender_answer_and_takes_the_smallest()
         {

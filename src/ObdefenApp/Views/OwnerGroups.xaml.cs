@@ -80,6 +80,14 @@ namespace FenleRen.Views
                 _ownervm.ClearLists();
             });
 
+            CollectionOwnerGroups.ItemAppearing += async (sender, e) =>
+            {
+                
+                if (_ownervm.OwnerGroups.Count == 0) { return; }
+                if (_ownervm.OwnerGroups.Count >= 5 && e.Item as CollectionOwnerGroups == _ownervm.OwnerGroups[(_ownervm.OwnerGroups.Count - 5)])
+                    await _ownervm.ExecuteLoadMoreOwnerGroupsCommand();
+            };
+
         }
 
 
@@ -123,14 +131,6 @@ namespace FenleRen.Views
                     NoGroupFound3.IsEnabled = true;
                 }
             }
-
-            CollectionOwnerGroups.ItemAppearing += async (sender, e) =>
-            {
-                
-                if (_ownervm.OwnerGroups.Count == 0) { return; }
-                if (_ownervm.OwnerGroups.Count >= 5 && e.Item as CollectionOwnerGroups == _ownervm.OwnerGroups[(_ownervm.OwnerGroups.Count - 5)])
-                    await _ownervm.ExecuteLoadMoreOwnerGroupsCommand();
-            };
         }
 
         public async void CreateEvent(object sender, EventArgs eventArgs)

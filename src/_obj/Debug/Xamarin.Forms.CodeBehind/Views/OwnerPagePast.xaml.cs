@@ -84,6 +84,15 @@ namespace FenleRen.Views {
             Xamarin.Forms.MessagingCenter.Subscribe<string>(this, "ProfileDeleted", ((value) => {
                         this._ownervm.ClearLists();
                     }));
+            this.CollectionOwnerEvents.ItemAppearing += async (sender, e) => {
+                if ((this._ownervm.PastOwnerEvents.Count == 0)) {
+                    return;
+                }
+                if (((this._ownervm.PastOwnerEvents.Count >= 5) 
+                            && object.ReferenceEquals((e.Item as FenleRen.Models.CollectionOwnerEvents), this._ownervm.PastOwnerEvents[(this._ownervm.PastOwnerEvents.Count - 5)]))) {
+                    await this._ownervm.ExecuteLoadMorePastOwnerEventsCommand();
+                }
+            };
         }
         
         protected override async void OnAppearing() {
@@ -123,15 +132,6 @@ namespace FenleRen.Views {
                     }
                 }
             }
-            this.CollectionOwnerEvents.ItemAppearing += async (sender, e) => {
-                if ((this._ownervm.PastOwnerEvents.Count == 0)) {
-                    return;
-                }
-                if (((this._ownervm.PastOwnerEvents.Count >= 5) 
-                            && object.ReferenceEquals((e.Item as FenleRen.Models.CollectionOwnerEvents), this._ownervm.PastOwnerEvents[(this._ownervm.PastOwnerEvents.Count - 5)]))) {
-                    await this._ownervm.ExecuteLoadMorePastOwnerEventsCommand();
-                }
-            };
         }
         
         public async void CreateEvent(object sender, System.EventArgs eventArgs) {
