@@ -293,6 +293,7 @@ namespace FenleRen.Views
 
         private void CancelPic_clickedVoid()
         {
+            photo = null;
             EventHeadPic.Source = EventHeadPic.ErrorPlaceholder;
             btnChangePic.IsVisible = true;
             btnChangePic.IsEnabled = true;
