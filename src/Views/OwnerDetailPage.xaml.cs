@@ -447,14 +447,14 @@ namespace FenleRen.Views
                     else if (EventDay.Date.Date.ToString(culture) != _ownerdetailvm.day)
                     {
                         ActivIndic.IsRunning = true;
-                        string time = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
-                        string event_Date = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
-                        if (await APIService.UpdateOwnerDetails(Guid.Parse(Preferences.Get("user_id", string.Empty)), _ownerdetailvm.EventId, _ownerdetailvm.name, _ownerdetailvm.price, _ownerdetailvm.type, _ownerdetailvm.address, _ownerdetailvm.city, _ownerdetailvm.state, event_Date, time, _ownerdetailvm.picURL, _ownerdetailvm.description))
+                        string event_Date = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        if (await APIService.UpdateOwnerDetails(Guid.Parse(Preferences.Get("user_id", string.Empty)), _ownerdetailvm.EventId, _ownerdetailvm.name, _ownerdetailvm.price, _ownerdetailvm.type, _ownerdetailvm.address, _ownerdetailvm.city, _ownerdetailvm.state, time, event_Date, _ownerdetailvm.picURL, _ownerdetailvm.description))
                         {
                             await DisplayAlert("Success!", "Date updated", "Continue");
                             ActivIndic.IsRunning = false;
-                            _ownerdetailvm.day = time;
-                            _ownerdetailvm.time = event_Date;
+                            _ownerdetailvm.day = event_Date;
+                            _ownerdetailvm.time = time;
                             MessagingCenter.Send<Private_Event>(new Private_Event
                             {
                                 id = _ownerdetailvm.eventId,

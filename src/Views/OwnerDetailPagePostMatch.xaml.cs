@@ -504,8 +504,8 @@ namespace FenleRen.Views
                     if (EventDay.Date.Date.ToString(culture) != _ownerdetailvm.day)
                     {
                         ActivIndic.IsRunning = true;
-                        string time = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
-                        string event_Date = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        string event_Date = EventDay.Date.ToString("MM", culture) + "/" + EventDay.Date.ToString("dd", culture) + "/" + EventDay.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
+                        string time = Convert.ToDateTime(EventTime.Time.ToString()).ToString("hh:mm:ss tt", culture);
                         bool success = await APIService.UpdateOwnerDetails(
                 new Guid(Preferences.Get("user_id", string.Empty)),
                 _ownerdetailvm.EventId,
@@ -515,16 +515,16 @@ namespace FenleRen.Views
                 _ownerdetailvm.address,
                 _ownerdetailvm.city,
                 _ownerdetailvm.state,
-                event_Date,
                 time,
+                event_Date,
                 _ownerdetailvm.picURL,
                 _ownerdetailvm.description);
                         if (success)
                         {
                             await DisplayAlert("Success!", "Date updated", "Continue");
                             ActivIndic.IsRunning = false;
-                            _ownerdetailvm.day = time;
-                            _ownerdetailvm.time = event_Date;
+                            _ownerdetailvm.day = event_Date;
+                            _ownerdetailvm.time = time;
                             MessagingCenter.Send<Private_Event>(new Private_Event
                             {
                                 id = _ownerdetailvm.eventId,

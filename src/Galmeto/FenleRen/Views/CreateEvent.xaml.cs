@@ -375,9 +375,9 @@ namespace FenleRen.Views
 
                                                     if (MinAgePicker.Text.Length > 0)
                                                     {
-                                                        private_event_agemax = Int32.Parse(MinAgePicker.Text);
+                                                        private_event_agemin = Int32.Parse(MinAgePicker.Text);
                                                     }
-                                                    if (private_event_agemax < 18)
+                                                    if (private_event_agemin < 18)
                                                     {
                                                         MinAgeWarning.Text = "Guests must be at least 18!";
                                                         try { await Navigation.PopPopupAsync(); } catch { };
@@ -387,9 +387,9 @@ namespace FenleRen.Views
                                                     }
                                                     if (MaxAgePicker.Text.Length > 0)
                                                     {
-                                                        private_event_agemin = Int32.Parse(MaxAgePicker.Text);
+                                                        private_event_agemax = Int32.Parse(MaxAgePicker.Text);
                                                     }
-                                                    if (private_event_agemin < private_event_agemax)
+                                                    if (private_event_agemax < private_event_agemin)
                                                     {
                                                         MaxAgeWarning.Text = "Max age must be larger than Min age!";
                                                         try { await Navigation.PopPopupAsync(); } catch { };
@@ -444,7 +444,7 @@ namespace FenleRen.Views
                                                         PictureURL = AppSettings.DefaultPrivateEventPicURL; //if picture not selected, use default
                                                     }
 
-                                                    if (await APIService.CreatePrivateEvent(NewEventId, ownerid, private_event_Name, private_event_Type, private_event_StreetAddress, private_event_City, private_event_State, private_event_Time, private_event_Date, private_event_Description, private_event_startprice, PictureURL, PublicPrivate, private_event_gender, private_event_sizemax, private_event_sizemin, private_event_agemin, private_event_agemax, private_event_groupallowed, private_event_ownerfriends, OwnerFriendGroupId) is Event)
+                                                    if (await APIService.CreatePrivateEvent(NewEventId, ownerid, private_event_Name, private_event_Type, private_event_StreetAddress, private_event_City, private_event_State, private_event_Time, private_event_Date, private_event_Description, private_event_startprice, PictureURL, PublicPrivate, private_event_gender, private_event_sizemax, private_event_sizemin, private_event_agemax, private_event_agemin, private_event_groupallowed, private_event_ownerfriends, OwnerFriendGroupId) is Event)
                                                     {
                                                         CrossSettings.Current.AddOrUpdateValue("SelectedGender", ""); //delete settings to avoid conflicts
                                                         CrossSettings.Current.AddOrUpdateValue("event_picURL", ""); //--
