@@ -135,7 +135,7 @@ namespace FenleRen.Views
 
                     ownerFriendGroupId = value.OwnerFriendGroupId;
 
-                    if ((1 & (Children.Count < 4 ? 1 : 0)) != 0 && ownerFriendGroupId != Guid.Empty)
+                    if (Children.Count < 4 && ownerFriendGroupId != Guid.Empty)
                     {
                         FriendGroupChatPage chatPage = new FriendGroupChatPage();
                         chatPage.Title = "Friends";
@@ -230,7 +230,7 @@ namespace FenleRen.Views
 
                 //4 tabs means that a friends chat exist so there is no need to add a tab
 
-                if ((1 & (Children.Count < 4 ? 1 : 0)) != 0 && ownerFriendGroupId != Guid.Empty)
+                if (Children.Count < 4 && ownerFriendGroupId != Guid.Empty)
                 {
                     FriendGroupChatPage chatPage = new FriendGroupChatPage();
                     chatPage.Title = "Friends";

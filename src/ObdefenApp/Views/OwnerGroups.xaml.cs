@@ -57,8 +57,6 @@ namespace FenleRen.Views
             {
                 if (value == "True")
                 {
-                    var ChangedEvent = _ownervm.OwnerGroups.Select(u => u.Groupsize).ToList();
-                    String order = String.Join(" , ", ChangedEvent);
                     Console.WriteLine(value);
                     OnAppearing();
                     _ownervm.SelectedOwnerGroup = null;

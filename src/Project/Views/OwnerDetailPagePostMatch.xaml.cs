@@ -421,8 +421,7 @@ namespace FenleRen.Views
                     PhotoSize = PhotoSize.Small
                 };
 
-                var pickedimageresponse = await CrossMedia.Current.PickPhotoAsync(mediaoptions);
-                photo = pickedimageresponse;
+                photo = await CrossMedia.Current.PickPhotoAsync(mediaoptions);
                 if (photo == null)
                 {
                     return;
@@ -467,8 +466,7 @@ namespace FenleRen.Views
                         PhotoSize = PhotoSize.Small
                     };
 
-                    var pickedimageresponse = await CrossMedia.Current.PickPhotoAsync(mediaoptions);
-                    photo = pickedimageresponse;
+                    photo = await CrossMedia.Current.PickPhotoAsync(mediaoptions);
                     if (photo == null)
                     {
                         return;

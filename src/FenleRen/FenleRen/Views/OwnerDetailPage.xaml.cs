@@ -362,8 +362,7 @@ namespace FenleRen.Views
         {
             if (photostatus.ToString() == "Granted")
             {
-                MediaFile pic = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Small });
-                photo = pic;
+                photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Small });
                 if (photo == null)
                 {
                     return;
@@ -401,8 +400,7 @@ namespace FenleRen.Views
                 photostatus = await Permissions.RequestAsync<Permissions.Photos>();
                 if (photostatus.ToString() == "Granted")
                 {
-                    MediaFile pic = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Small });
-                    photo = pic;
+                    photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.Small });
                     if (photo == null)
                     {
                         return;

@@ -4,7 +4,6 @@ namespace FenleRen.Views
     {
         class OwnerEventTemplateLoader
         {
-            internal object[] parentValues;
             internal OwnerPagePast root;
 
             internal object LoadDataTemplate()

@@ -316,7 +316,6 @@ namespace FenleRen.Views
 
             var templateLoader = new OwnerEventTemplateLoader { root = this };
             var eventTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
-            templateLoader.parentValues = new object[] { eventTemplate, CollectionOwnerEvents, pageGrid, this };
             CollectionOwnerEvents.ItemTemplate = eventTemplate;
             pageGrid.Children.Add(CollectionOwnerEvents);
 

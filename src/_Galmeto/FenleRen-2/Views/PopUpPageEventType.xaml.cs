@@ -44,57 +44,57 @@ namespace FenleRen.Views
 			PrivateButton.BackgroundColor = Color.Transparent;
 			
 
-			rbtn1.Content = $"Music";
+			rbtn1.Content = "Music";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Music") { rbtn1.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn1);
 
 			rbtn2.IsVisible = true;
-			rbtn2.Content = $"Comedy";
+			rbtn2.Content = "Comedy";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Comedy") { rbtn2.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn2);
 
 			rbtn3.IsVisible = true;
-			rbtn3.Content = $"Outdoors";
+			rbtn3.Content = "Outdoors";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Outdoors") { rbtn3.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn3);
 
 			rbtn4.IsVisible = true;
-			rbtn4.Content = $"Movies";
+			rbtn4.Content = "Movies";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Movies") { rbtn4.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn4);
 
 			rbtn5.IsVisible = true;
-			rbtn5.Content = $"Arts";
+			rbtn5.Content = "Arts";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Arts") { rbtn5.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn5);
 
 			rbtn6.IsVisible = true;
-			rbtn6.Content = $"Community";
+			rbtn6.Content = "Community";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Community") { rbtn6.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn6);
 
 			rbtn7.IsVisible = true;
-			rbtn7.Content = $"Group classes";
+			rbtn7.Content = "Group classes";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Group classes") { rbtn7.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn7);
 
 			rbtn8.IsVisible = true;
-			rbtn8.Content = $"Sporting events";
+			rbtn8.Content = "Sporting events";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sporting events") { rbtn8.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn8);
 
 			rbtn9.IsVisible = true;
-			rbtn9.Content = $"Book clubs";
+			rbtn9.Content = "Book clubs";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Book clubs") { rbtn9.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn9);
 
 			rbtn10.IsVisible = true;
-			rbtn10.Content = $"Festivals";
+			rbtn10.Content = "Festivals";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Festivals") { rbtn10.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn10);
 
 			rbtn11.IsVisible = true;
-			rbtn11.Content = $"Other";
+			rbtn11.Content = "Other";
 			if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Other") { rbtn11.IsChecked = true; }
 			ListofTypes.Children.Add(rbtn11);
 
@@ -106,57 +106,57 @@ namespace FenleRen.Views
 				PrivateButton.BackgroundColor = Color.Transparent;
 
 				rbtn1.IsVisible = true;
-				rbtn1.Content = $"Music";
+				rbtn1.Content = "Music";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Music") { rbtn1.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn1);
 
 				rbtn2.IsVisible = true;
-				rbtn2.Content = $"Comedy";
+				rbtn2.Content = "Comedy";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Comedy") { rbtn2.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn2);
 
 				rbtn3.IsVisible = true;
-				rbtn3.Content = $"Outdoors";
+				rbtn3.Content = "Outdoors";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Outdoors") { rbtn3.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn3);
 
 				rbtn4.IsVisible = true;
-				rbtn4.Content = $"Movies";
+				rbtn4.Content = "Movies";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Movies") { rbtn4.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn4);
 
 				rbtn5.IsVisible = true;
-				rbtn5.Content = $"Arts";
+				rbtn5.Content = "Arts";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Arts") { rbtn5.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn5);
 
 				rbtn6.IsVisible = true;
-				rbtn6.Content = $"Community";
+				rbtn6.Content = "Community";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Community") { rbtn6.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn6);
 
 				rbtn7.IsVisible = true;
-				rbtn7.Content = $"Group classes";
+				rbtn7.Content = "Group classes";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Group classes") { rbtn7.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn7);
 
 				rbtn8.IsVisible = true;
-				rbtn8.Content = $"Sporting events";
+				rbtn8.Content = "Sporting events";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sporting events") { rbtn8.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn8);
 
 				rbtn9.IsVisible = true;
-				rbtn9.Content = $"Book clubs";
+				rbtn9.Content = "Book clubs";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Book clubs") { rbtn9.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn9);
 
 				rbtn10.IsVisible = true;
-				rbtn10.Content = $"Festivals";
+				rbtn10.Content = "Festivals";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Festivals") { rbtn10.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn10);
 
 				rbtn11.IsVisible = true;
-				rbtn11.Content = $"Other";
+				rbtn11.Content = "Other";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Other") { rbtn11.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn11);
 			}
@@ -168,57 +168,57 @@ namespace FenleRen.Views
 				PublicButton.BackgroundColor = Color.Transparent;
 
 				rbtn1.IsVisible = true;
-				rbtn1.Content = $"Music";
+				rbtn1.Content = "Music";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Music") { rbtn1.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn1);
 
 				rbtn2.IsVisible = true;
-				rbtn2.Content = $"Bars";
+				rbtn2.Content = "Bars";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Bars") { rbtn2.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn2);
 
 				rbtn3.IsVisible = true;
-				rbtn3.Content = $"Clubbing";
+				rbtn3.Content = "Clubbing";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Clubbing") { rbtn3.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn3);
 
 				rbtn4.IsVisible = true;
-				rbtn4.Content = $"Movies";
+				rbtn4.Content = "Movies";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Movies") { rbtn4.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn4);
 
 				rbtn5.IsVisible = true;
-				rbtn5.Content = $"Arts";
+				rbtn5.Content = "Arts";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Arts") { rbtn5.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn5);
 
 				rbtn6.IsVisible = true;
-				rbtn6.Content = $"Outdoors";
+				rbtn6.Content = "Outdoors";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Outdoors") { rbtn6.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn6);
 
 				rbtn7.IsVisible = true;
-				rbtn7.Content = $"Restaurants";
+				rbtn7.Content = "Restaurants";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Restaurants") { rbtn7.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn7);
 
 				rbtn8.IsVisible = true;
-				rbtn8.Content = $"Book Clubs";
+				rbtn8.Content = "Book Clubs";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Book Clubs") { rbtn8.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn8);
 
 				rbtn9.IsVisible = true;
-				rbtn9.Content = $"Sports";
+				rbtn9.Content = "Sports";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Sports") { rbtn9.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn9);
 
 				rbtn10.IsVisible = true;
-				rbtn10.Content = $"Parks";
+				rbtn10.Content = "Parks";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Parks") { rbtn10.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn10);
 
 				rbtn11.IsVisible = true;
-				rbtn11.Content = $"Other";
+				rbtn11.Content = "Other";
 				if (CrossSettings.Current.GetValueOrDefault("EventType", string.Empty) == "Other") { rbtn11.IsChecked = true; }
 				ListofTypes.Children.Add(rbtn11);
 			}
@@ -233,47 +233,47 @@ namespace FenleRen.Views
 			ListofTypes.Children.Clear();
 
 			rbtn1.IsVisible = true;
-			rbtn1.Content = $"Music";
+			rbtn1.Content = "Music";
 			ListofTypes.Children.Add(rbtn1);
 
 			rbtn2.IsVisible = true;
-			rbtn2.Content = $"Comedy";
+			rbtn2.Content = "Comedy";
 			ListofTypes.Children.Add(rbtn2);
 
 			rbtn3.IsVisible = true;
-			rbtn3.Content = $"Outdoors";
+			rbtn3.Content = "Outdoors";
 			ListofTypes.Children.Add(rbtn3);
 
 			rbtn4.IsVisible = true;
-			rbtn4.Content = $"Movies";
+			rbtn4.Content = "Movies";
 			ListofTypes.Children.Add(rbtn4);
 
 			rbtn5.IsVisible = true;
-			rbtn5.Content = $"Arts";
+			rbtn5.Content = "Arts";
 			ListofTypes.Children.Add(rbtn5);
 
 			rbtn6.IsVisible = true;
-			rbtn6.Content = $"Community";
+			rbtn6.Content = "Community";
 			ListofTypes.Children.Add(rbtn6);
 
 			rbtn7.IsVisible = true;
-			rbtn7.Content = $"Group classes";
+			rbtn7.Content = "Group classes";
 			ListofTypes.Children.Add(rbtn7);
 
 			rbtn8.IsVisible = true;
-			rbtn8.Content = $"Sporting events";
+			rbtn8.Content = "Sporting events";
 			ListofTypes.Children.Add(rbtn8);
 
 			rbtn9.IsVisible = true;
-			rbtn9.Content = $"Book clubs";
+			rbtn9.Content = "Book clubs";
 			ListofTypes.Children.Add(rbtn9);
 
 			rbtn10.IsVisible = true;
-			rbtn10.Content = $"Festivals";
+			rbtn10.Content = "Festivals";
 			ListofTypes.Children.Add(rbtn10);
 
 			rbtn11.IsVisible = true;
-			rbtn11.Content = $"Other";
+			rbtn11.Content = "Other";
 			ListofTypes.Children.Add(rbtn11);
 
 			CrossSettings.Current.AddOrUpdateValue("PublicPrivate", "public");
@@ -288,51 +288,51 @@ namespace FenleRen.Views
 			ListofTypes.Children.Clear();
 
 			rbtn1.IsVisible = true;
-			rbtn1.Content = $"Music";
+			rbtn1.Content = "Music";
 			ListofTypes.Children.Add(rbtn1);
 
 			rbtn2.IsVisible = true;
-			rbtn2.Content = $"Bars";
+			rbtn2.Content = "Bars";
 			ListofTypes.Children.Add(rbtn2);
 
 			rbtn3.IsVisible = true;
-			rbtn3.Content = $"Clubbing";
+			rbtn3.Content = "Clubbing";
 			ListofTypes.Children.Add(rbtn3);
 
 			rbtn4.IsVisible = true;
-			rbtn4.Content = $"Movies";
+			rbtn4.Content = "Movies";
 			ListofTypes.Children.Add(rbtn4);
 
 			rbtn5.IsVisible = true;
-			rbtn5.Content = $"Arts";
+			rbtn5.Content = "Arts";
 			ListofTypes.Children.Add(rbtn5);
 
 			rbtn6.IsVisible = true;
-			rbtn6.Content = $"Outdoors";
+			rbtn6.Content = "Outdoors";
 			ListofTypes.Children.Add(rbtn6);
 
 			rbtn7.IsVisible = true;
-			rbtn7.Content = $"Arts";
+			rbtn7.Content = "Arts";
 			ListofTypes.Children.Add(rbtn7);
 
 			rbtn8.IsVisible = true;
-			rbtn8.Content = $"Restaurants";
+			rbtn8.Content = "Restaurants";
 			ListofTypes.Children.Add(rbtn8);
 
 			rbtn9.IsVisible = true;
-			rbtn9.Content = $"Book clubs";
+			rbtn9.Content = "Book clubs";
 			ListofTypes.Children.Add(rbtn9);
 
 			rbtn10.IsVisible = true;
-			rbtn10.Content = $"Sports";
+			rbtn10.Content = "Sports";
 			ListofTypes.Children.Add(rbtn10);
 
 			rbtn11.IsVisible = true;
-			rbtn11.Content = $"Parks";
+			rbtn11.Content = "Parks";
 			ListofTypes.Children.Add(rbtn11);
 
 			rbtn12.IsVisible = true;
-			rbtn12.Content = $"Other";
+			rbtn12.Content = "Other";
 			ListofTypes.Children.Add(rbtn12);
 
 			CrossSettings.Current.AddOrUpdateValue("PublicPrivate", "private");

@@ -18,7 +18,6 @@ namespace FenleRen.Views {
             this.CloseWhenBackgroundIsClicked = false;
             AddressCollection = new ObservableCollection<Models.CityPrediction>();
             CvCity.HeightRequest = 0;
-            CvCity.SelectionChanged += SelectedCity;
         }
 
         private async void OnTextChanged(object sender, TextChangedEventArgs eventArgs)
@@ -45,10 +44,9 @@ namespace FenleRen.Views {
         {
             var CityCollection = (e.CurrentSelection.FirstOrDefault() as Models.CityPrediction)?.CityPred;
             MessagingCenter.Send(new Models.SelectedCity { Myvalue = CityCollection }, "PopUpData");
-            var City = CityCollection;
             try
             {
-                string[] words = City.Split(',');
+                string[] words = CityCollection.Split(',');
                 var listwords = words.Take(words.Length - 3).ToArray();
 
                 //Saving user data to global settings

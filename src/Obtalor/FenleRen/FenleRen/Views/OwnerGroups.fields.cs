@@ -22,7 +22,6 @@ namespace FenleRen.Views
 
         class OwnerGroupTemplate
         {
-            internal object[] parentValues;
             internal OwnerGroups root;
 
             internal object LoadDataTemplate()

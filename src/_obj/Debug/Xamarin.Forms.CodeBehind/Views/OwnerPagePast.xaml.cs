@@ -15,43 +15,30 @@ namespace FenleRen.Views {
         
         public bool nbeventschanged;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ContentPage BrowseOwnerPage;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowCollectionOwner;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowActivityIndic;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowNotFound;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Frame ButtonClearFilters;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessPicker TimePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessDatePicker DatePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessPicker TypePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ActivityIndicator ActivIndic;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Label NoEventFound1;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Label NoEventFound2;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.TapGestureRecognizer LblCreateEvent;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ListView CollectionOwnerEvents;
         
         public OwnerPagePast() {

@@ -73,8 +73,6 @@ namespace FenleRen.Views {
 
             CvInterestedUsers.ItemsSource = guestlist;
 
-            var filterdistinctlist = guestlist.Select(u => u.group_id).ToList().Distinct();
-
             SelectedUser = new List<InterestedPeopleClass>();
             deleteusers = new List<InterestedPeopleClass>();
             deleteusersfriends = new List<InterestedPeopleClass>();
