@@ -201,6 +201,14 @@ namespace FenleRen.Tests
             Assert.Equal(("Wine tasting", "1 Main St", "An evening of board games with new people."),
                 (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
             Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
+            // Preferences: a min age mistyped as "25." and then a max age typed; confirming warns about the age.
+            void Tap(string name) { var frame = tab.FindByName<Frame>(name); ((TapGestureRecognizer)frame.GestureRecognizers[0]).SendTapped(frame); }
+            Tap("btnUpdatePref");
+            tab.FindByName<Entry>("MinAge").SendTyped("25.");
+            tab.FindByName<Entry>("MaxAge").SendTyped("40");
+            Tap("btnConfirmUpdate");
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Guests must be at least 18!", tab.FindByName<Label>("WarningAge").Text);
             // On a phone set to Swedish the new time (after midnight) goes to the backend in the app's format; the hosted
             // groups' day filter finds the group, their afternoon filter doesn't.
             var culture = System.Globalization.CultureInfo.CurrentCulture;

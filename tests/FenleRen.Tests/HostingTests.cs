@@ -242,6 +242,16 @@ namespace FenleRen.Tests
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             Assert.Equal(AppSettings.DefaultPublicEventPicURL, Saved().private_event_picURL);
 
+            // Preferences: a min age mistyped as "25." and then a max age typed; confirming warns about the age.
+            void Tap(string name) { var frame = page.FindByName<Frame>(name); ((TapGestureRecognizer)frame.GestureRecognizers[0]).SendTapped(frame); }
+            Tap("btnUpdatePref");
+            page.FindByName<Entry>("MinAge").SendTyped("25.");
+            page.FindByName<Entry>("MaxAge").SendTyped("40");
+            Tap("btnConfirmUpdate");
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Guests must be at least 18!", page.FindByName<Label>("WarningAge").Text);
+            Assert.Empty(loop.Errors);
+
             var culture = System.Globalization.CultureInfo.CurrentCulture;
             try
             {

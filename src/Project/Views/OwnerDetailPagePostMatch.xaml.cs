@@ -41,7 +41,7 @@ namespace FenleRen.Views
                 //Verifications of the updated values
                 if (MinAge.Text.Length > 0)
                 {
-                    age_min = Int32.Parse(MinAge.Text);
+                    Int32.TryParse(MinAge.Text, out age_min);
                 }
                 if (age_min < 18)
                 {
@@ -52,7 +52,7 @@ namespace FenleRen.Views
 
                 if (MaxAge.Text.Length > 0)
                 {
-                    age_max = Int32.Parse(MaxAge.Text);
+                    Int32.TryParse(MaxAge.Text, out age_max);
                 }
                 if (age_max < 18)
                 {
@@ -69,7 +69,7 @@ namespace FenleRen.Views
                 }
                 if (MinSize.Text.Length > 0)
                 {
-                    group_min = Int32.Parse(MinSize.Text);
+                    Int32.TryParse(MinSize.Text, out group_min);
                 }
                 if(group_min<2)
                 {
@@ -86,7 +86,7 @@ namespace FenleRen.Views
 
                 if (MaxSize.Text.Length > 0)
                 {
-                    group_max = Int32.Parse(MaxSize.Text);
+                    Int32.TryParse(MaxSize.Text, out group_max);
                 }
                 if (group_max < 2)
                 {

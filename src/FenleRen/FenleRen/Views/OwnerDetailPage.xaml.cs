@@ -32,7 +32,7 @@ namespace FenleRen.Views
 
                 if (MinAge.Text.Length > 0)
                 {
-                    age_min = int.Parse(MinAge.Text);
+                    int.TryParse(MinAge.Text, out age_min);
                 }
 
                 if (age_min < 18)
@@ -44,7 +44,7 @@ namespace FenleRen.Views
 
                 if (MaxAge.Text.Length > 0)
                 {
-                    age_max = int.Parse(MaxAge.Text);
+                    int.TryParse(MaxAge.Text, out age_max);
                 }
 
                 if (age_max < 18)
@@ -63,7 +63,7 @@ namespace FenleRen.Views
 
                 if (MinSize.Text.Length > 0)
                 {
-                    group_min = int.Parse(MinSize.Text);
+                    int.TryParse(MinSize.Text, out group_min);
                 }
 
                 if (group_min < 2)
@@ -81,7 +81,7 @@ namespace FenleRen.Views
                 }
                 if (MaxSize.Text.Length > 0)
                 {
-                    group_max = int.Parse(MaxSize.Text);
+                    int.TryParse(MaxSize.Text, out group_max);
                 }
 
                 if (group_max < 2)
