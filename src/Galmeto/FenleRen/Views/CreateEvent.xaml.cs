@@ -192,7 +192,6 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
-                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
@@ -476,7 +475,6 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
-                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
