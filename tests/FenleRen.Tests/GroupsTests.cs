@@ -377,6 +377,35 @@ namespace FenleRen.Tests
             Assert.Equal(("Wine tasting", "1 Main St", "An evening of board games with new people."),
                 (tab.FindByName<Editor>("PrivateEventTitleEditor").Text, tab.FindByName<Label>("EventAddress").Text, tab.FindByName<Editor>("EventDescription").Text));
             Assert.Equal(DateTime.Today.AddDays(8).AddHours(19.5), tab.FindByName<DatePicker>("EventDay").Date + tab.FindByName<TimePicker>("EventTime").Time);
+            // Preferences: a min age mistyped as "25." and then a max age typed; confirming warns about the age.
+            void Tap(string name) { var frame = tab.FindByName<Frame>(name); ((TapGestureRecognizer)frame.GestureRecognizers[0]).SendTapped(frame); }
+            Tap("btnUpdatePref");
+            tab.FindByName<Entry>("MinAge").SendTyped("25.");
+            tab.FindByName<Entry>("MaxAge").SendTyped("40");
+            Tap("btnConfirmUpdate");
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal("Guests must be at least 18!", tab.FindByName<Label>("WarningAge").Text);
+            // On a phone set to Swedish the new time (after midnight) goes to the backend in the app's format; the hosted
+            // groups' day filter finds the group, their afternoon filter doesn't.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+            var time = tab.FindByName<TimePicker>("EventTime");
+            time.Focus();
+            time.Time = new TimeSpan(0, 15, 0);
+            time.Unfocus();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var groups = new OwnerGroups();
+            loop.Run(() => Shell.Current.Navigation.PushAsync(groups));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            groups.Descendants().OfType<DatePicker>().Single().Date = DateTime.Today.AddDays(8);
+            var onTheDay = groups.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count();
+            groups.Descendants().OfType<Picker>().Single(p => p.Title == "Time").SelectedItem = "Afternoon";
+            var inTheAfternoon = groups.Descendants().OfType<ListView>().Single().ItemsSource.Cast<object>().Count();
+            loop.Run(() => Shell.Current.Navigation.PopAsync());
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            Assert.Equal((1, 0), (onTheDay, inTheAfternoon));
+            var saved = loop.Run(() => APIService.GetAllOwnerEvents(u[0].id, HostingTests.Day(0), Guid.Empty)).ownerevents.Single();
+            Assert.Equal("12:15:00 AM", saved.private_event_Time);
 
             // On a phone set to German dates, Match on the Group tab looks for guests (nobody else is interested yet).
             var membersTab = ((TabbedPage)tab.Parent).Children.OfType<PrivateGroupMembersView>().Single();

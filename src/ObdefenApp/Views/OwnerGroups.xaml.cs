@@ -57,8 +57,6 @@ namespace FenleRen.Views
             {
                 if (value == "True")
                 {
-                    var ChangedEvent = _ownervm.OwnerGroups.Select(u => u.Groupsize).ToList();
-                    String order = String.Join(" , ", ChangedEvent);
                     Console.WriteLine(value);
                     OnAppearing();
                     _ownervm.SelectedOwnerGroup = null;
@@ -79,6 +77,14 @@ namespace FenleRen.Views
             {
                 _ownervm.ClearLists();
             });
+
+            CollectionOwnerGroups.ItemAppearing += async (sender, e) =>
+            {
+                
+                if (_ownervm.OwnerGroups.Count == 0) { return; }
+                if (_ownervm.OwnerGroups.Count >= 5 && e.Item as CollectionOwnerGroups == _ownervm.OwnerGroups[(_ownervm.OwnerGroups.Count - 5)])
+                    await _ownervm.ExecuteLoadMoreOwnerGroupsCommand();
+            };
 
         }
 
@@ -123,14 +129,6 @@ namespace FenleRen.Views
                     NoGroupFound3.IsEnabled = true;
                 }
             }
-
-            CollectionOwnerGroups.ItemAppearing += async (sender, e) =>
-            {
-                
-                if (_ownervm.OwnerGroups.Count == 0) { return; }
-                if (_ownervm.OwnerGroups.Count >= 5 && e.Item as CollectionOwnerGroups == _ownervm.OwnerGroups[(_ownervm.OwnerGroups.Count - 5)])
-                    await _ownervm.ExecuteLoadMoreOwnerGroupsCommand();
-            };
         }
 
         public async void CreateEvent(object sender, EventArgs eventArgs)
@@ -181,7 +179,7 @@ namespace FenleRen.Views
                     {
                         CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u =>
 
-                            Int32.Parse(u.Eventtime.Split(':')[0].ToString()) == 12 | Int32.Parse(u.Eventtime.Split(':')[0].ToString()) < 5 & u.Eventtime.Split(' ')[1] == "PM");
+                            (Int32.Parse(u.Eventtime.Split(':')[0].ToString()) == 12 | Int32.Parse(u.Eventtime.Split(':')[0].ToString()) < 5) & u.Eventtime.Split(' ')[1] == "PM");
                     }
                     catch { CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups; }
 
@@ -250,7 +248,7 @@ namespace FenleRen.Views
             ButtonClearFilters.IsVisible = true;
             try
             {
-                CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString().Split(' ')[0]
+                CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups.Where(u => u.Eventday == DatePicker.Date.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture)
                 );
             }
             catch { CollectionOwnerGroups.ItemsSource = _ownervm.OwnerGroups; }

@@ -21,6 +21,7 @@ namespace FenleRen.Views
     {
         async void CreatePrivateEvent_clicked(System.Object sender, System.EventArgs e)
         {
+            System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo("en-US");
             Content.IsEnabled = false;
             try { userId = new Guid(Preferences.Get("user_id", String.Empty)); } catch { userId = System.Guid.Empty; }
             if (userId != Guid.Empty)
@@ -102,8 +103,8 @@ namespace FenleRen.Views
                                                     var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                     var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                     var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                    var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                    var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                     var private_event_Description = Description.Text;
                                                     try
                                                     {
@@ -191,7 +192,6 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
-                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
@@ -204,8 +204,8 @@ namespace FenleRen.Views
                                                 var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                 var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                 var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                 var private_event_Description = Description.Text;
                                                 try
                                                 {
@@ -355,8 +355,8 @@ namespace FenleRen.Views
                                                     var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                     var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                     var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                    var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                    var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                    var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                     var private_event_Description = Description.Text;
 
                                                     try
@@ -374,9 +374,9 @@ namespace FenleRen.Views
 
                                                     if (MinAgePicker.Text.Length > 0)
                                                     {
-                                                        private_event_agemax = Int32.Parse(MinAgePicker.Text);
+                                                        private_event_agemin = Int32.Parse(MinAgePicker.Text);
                                                     }
-                                                    if (private_event_agemax < 18)
+                                                    if (private_event_agemin < 18)
                                                     {
                                                         MinAgeWarning.Text = "Guests must be at least 18!";
                                                         try { await Navigation.PopPopupAsync(); } catch { };
@@ -386,9 +386,9 @@ namespace FenleRen.Views
                                                     }
                                                     if (MaxAgePicker.Text.Length > 0)
                                                     {
-                                                        private_event_agemin = Int32.Parse(MaxAgePicker.Text);
+                                                        private_event_agemax = Int32.Parse(MaxAgePicker.Text);
                                                     }
-                                                    if (private_event_agemin < private_event_agemax)
+                                                    if (private_event_agemax < private_event_agemin)
                                                     {
                                                         MaxAgeWarning.Text = "Max age must be larger than Min age!";
                                                         try { await Navigation.PopPopupAsync(); } catch { };
@@ -443,7 +443,7 @@ namespace FenleRen.Views
                                                         PictureURL = AppSettings.DefaultPrivateEventPicURL; //if picture not selected, use default
                                                     }
 
-                                                    if (await APIService.CreatePrivateEvent(NewEventId, ownerid, private_event_Name, private_event_Type, private_event_StreetAddress, private_event_City, private_event_State, private_event_Time, private_event_Date, private_event_Description, private_event_startprice, PictureURL, PublicPrivate, private_event_gender, private_event_sizemax, private_event_sizemin, private_event_agemin, private_event_agemax, private_event_groupallowed, private_event_ownerfriends, OwnerFriendGroupId) is Event)
+                                                    if (await APIService.CreatePrivateEvent(NewEventId, ownerid, private_event_Name, private_event_Type, private_event_StreetAddress, private_event_City, private_event_State, private_event_Time, private_event_Date, private_event_Description, private_event_startprice, PictureURL, PublicPrivate, private_event_gender, private_event_sizemax, private_event_sizemin, private_event_agemax, private_event_agemin, private_event_groupallowed, private_event_ownerfriends, OwnerFriendGroupId) is Event)
                                                     {
                                                         CrossSettings.Current.AddOrUpdateValue("SelectedGender", ""); //delete settings to avoid conflicts
                                                         CrossSettings.Current.AddOrUpdateValue("event_picURL", ""); //--
@@ -475,7 +475,6 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
-                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
@@ -488,8 +487,8 @@ namespace FenleRen.Views
                                                 var private_event_StreetAddress = CrossSettings.Current.GetValueOrDefault("EventAddress", String.Empty);
                                                 var private_event_City = CrossSettings.Current.GetValueOrDefault("EventCity", String.Empty);
                                                 var private_event_State = CrossSettings.Current.GetValueOrDefault("EventState", String.Empty);
-                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Time
-                                                var private_event_Date = DatePicker.Date.ToString("MM") + "/" + DatePicker.Date.ToString("dd") + "/" + DatePicker.Date.ToString("yyyy") + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt"); //Date
+                                                var private_event_Time = Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Time
+                                                var private_event_Date = DatePicker.Date.ToString("MM", culture) + "/" + DatePicker.Date.ToString("dd", culture) + "/" + DatePicker.Date.ToString("yyyy", culture) + " " + Convert.ToDateTime(TimePicker.Time.ToString()).ToString("hh:mm:ss tt", culture); //Date
                                                 var private_event_Description = Description.Text;
 
                                                 try

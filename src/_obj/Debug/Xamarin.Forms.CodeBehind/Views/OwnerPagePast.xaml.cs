@@ -15,43 +15,30 @@ namespace FenleRen.Views {
         
         public bool nbeventschanged;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ContentPage BrowseOwnerPage;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowCollectionOwner;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowActivityIndic;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.RowDefinition RowNotFound;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Frame ButtonClearFilters;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessPicker TimePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessDatePicker DatePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private FenleRen.Renderers.BorderlessPicker TypePicker;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ActivityIndicator ActivIndic;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Label NoEventFound1;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.Label NoEventFound2;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.TapGestureRecognizer LblCreateEvent;
         
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private Xamarin.Forms.ListView CollectionOwnerEvents;
         
         public OwnerPagePast() {
@@ -84,6 +71,15 @@ namespace FenleRen.Views {
             Xamarin.Forms.MessagingCenter.Subscribe<string>(this, "ProfileDeleted", ((value) => {
                         this._ownervm.ClearLists();
                     }));
+            this.CollectionOwnerEvents.ItemAppearing += async (sender, e) => {
+                if ((this._ownervm.PastOwnerEvents.Count == 0)) {
+                    return;
+                }
+                if (((this._ownervm.PastOwnerEvents.Count >= 5) 
+                            && object.ReferenceEquals((e.Item as FenleRen.Models.CollectionOwnerEvents), this._ownervm.PastOwnerEvents[(this._ownervm.PastOwnerEvents.Count - 5)]))) {
+                    await this._ownervm.ExecuteLoadMorePastOwnerEventsCommand();
+                }
+            };
         }
         
         protected override async void OnAppearing() {
@@ -123,15 +119,6 @@ namespace FenleRen.Views {
                     }
                 }
             }
-            this.CollectionOwnerEvents.ItemAppearing += async (sender, e) => {
-                if ((this._ownervm.PastOwnerEvents.Count == 0)) {
-                    return;
-                }
-                if (((this._ownervm.PastOwnerEvents.Count >= 5) 
-                            && object.ReferenceEquals((e.Item as FenleRen.Models.CollectionOwnerEvents), this._ownervm.PastOwnerEvents[(this._ownervm.PastOwnerEvents.Count - 5)]))) {
-                    await this._ownervm.ExecuteLoadMorePastOwnerEventsCommand();
-                }
-            };
         }
         
         public async void CreateEvent(object sender, System.EventArgs eventArgs) {
@@ -162,9 +149,9 @@ namespace FenleRen.Views {
                 else {
                     if ((this.TimePicker.SelectedItem.ToString() == "Afternoon")) {
                         try {
-                            this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (((int.Parse(u.fullTime.Split(':')[0].ToString()) == 12) 
-                                                | ((int.Parse(u.fullTime.Split(':')[0].ToString()) < 5) 
-                                                & (u.fullTime.Split(' ')[1] == "PM"))))));
+                            this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => ((((int.Parse(u.fullTime.Split(':')[0].ToString()) == 12) 
+                                                | (int.Parse(u.fullTime.Split(':')[0].ToString()) < 5)) 
+                                                & (u.fullTime.Split(' ')[1] == "PM")))));
                         }
                         catch {
                             this.CollectionOwnerEvents.ItemsSource = this._ownervm.PastOwnerEvents;
@@ -220,7 +207,7 @@ namespace FenleRen.Views {
             this.ButtonClearFilters.IsEnabled = true;
             this.ButtonClearFilters.IsVisible = true;
             try {
-                this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (u.private_event_Day == this.DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt").Split(' ')[0]));
+                this.CollectionOwnerEvents.ItemsSource = System.Linq.Enumerable.Where(this._ownervm.PastOwnerEvents, u => (u.private_event_Day == this.DatePicker.Date.Date.ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0]));
             }
             catch {
                 this.CollectionOwnerEvents.ItemsSource = this._ownervm.PastOwnerEvents;
