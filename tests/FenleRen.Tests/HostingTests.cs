@@ -167,16 +167,9 @@ namespace FenleRen.Tests
             page.FindByName<Entry>("MaxAgePicker").Text = "60";
             CrossSettings.Current.AddOrUpdateValue("SelectedGender", "");
             Screen.Answers.Enqueue("Go back");
-            create.SendClicked();                                            // no gender preferences: go back to the form
+            create.SendClicked();                                            // no gender preferences: go back
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
-            Assert.Same(page, Screen.TopPage());
-            page.FindByName<Picker>("MinSizePicker").SelectedIndex = 0;
-            Screen.Answers.Enqueue("No, Go back");
-            create.SendClicked();                                            // the same with a min group size
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            Assert.Same(page, Screen.TopPage());
-            page.FindByName<Picker>("MinSizePicker").SelectedIndex = -1;
             Assert.Empty(loop.Run(() => APIService.GetAllOwnerEvents(hostId, Day(0), Guid.Empty)).ownerevents);
             CrossSettings.Current.AddOrUpdateValue("SelectedGender", "[\"Female\"]");
             var culture = System.Globalization.CultureInfo.CurrentCulture;

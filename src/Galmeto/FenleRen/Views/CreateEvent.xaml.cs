@@ -192,6 +192,7 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
+                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
@@ -475,6 +476,7 @@ namespace FenleRen.Views
                                                     Content.IsEnabled = true;
                                                     {
                                                         try { await Navigation.PopPopupAsync(); } catch { };
+                                                        await Navigation.PopAsync();
                                                     }
                                                 }
                                             }
