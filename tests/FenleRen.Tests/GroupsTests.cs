@@ -411,7 +411,7 @@ namespace FenleRen.Tests
             var membersTab = ((TabbedPage)tab.Parent).Children.OfType<PrivateGroupMembersView>().Single();
             ((TabbedPage)tab.Parent).CurrentPage = membersTab;
             loop.RunUntilIdle(TimeSpan.FromSeconds(5));
-            var (culture, screen) = (CultureInfo.CurrentCulture, Screen.Out);
+            var screen = Screen.Out;
             var shown = new System.IO.StringWriter();
             (CultureInfo.CurrentCulture, Screen.Out) = (new CultureInfo("de-DE"), shown);
             try
