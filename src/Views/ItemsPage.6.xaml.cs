@@ -538,13 +538,7 @@ namespace FenleRen.Views
             var publicEventTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             publicEventTap.SetBinding(TapGestureRecognizer.CommandProperty, "PublicEventTapped");
             collectionPublicEvents.GestureRecognizers.Add(publicEventTap);
-            var publicEventsTemplate = new DataTemplate();
-            ((IDataTemplate)publicEventsTemplate).LoadTemplate = new PublicEventsTemplate
-            {
-                parentValues = new object[] { publicEventsTemplate, collectionPublicEvents, grid, this },
-                root = this
-            }.LoadDataTemplate;
-            collectionPublicEvents.ItemTemplate = publicEventsTemplate;
+            collectionPublicEvents.ItemTemplate = new DataTemplate(new PublicEventsTemplate { root = this }.LoadDataTemplate);
             grid.Children.Add(collectionPublicEvents);
 
             var collectionPrivateEvents = new ListView
@@ -563,13 +557,7 @@ namespace FenleRen.Views
             var privateEventTap = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
             privateEventTap.SetBinding(TapGestureRecognizer.CommandProperty, "PrivateEventTapped");
             collectionPrivateEvents.GestureRecognizers.Add(privateEventTap);
-            var privateEventsTemplate = new DataTemplate();
-            ((IDataTemplate)privateEventsTemplate).LoadTemplate = new PrivateEventsTemplate
-            {
-                parentValues = new object[] { privateEventsTemplate, collectionPrivateEvents, grid, this },
-                root = this
-            }.LoadDataTemplate;
-            collectionPrivateEvents.ItemTemplate = privateEventsTemplate;
+            collectionPrivateEvents.ItemTemplate = new DataTemplate(new PrivateEventsTemplate { root = this }.LoadDataTemplate);
             grid.Children.Add(collectionPrivateEvents);
 
             var nameScope = NameScope.GetNameScope(this) ?? new NameScope();

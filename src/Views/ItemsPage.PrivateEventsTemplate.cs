@@ -8,7 +8,6 @@ namespace FenleRen.Views
     {
         class PrivateEventsTemplate
         {
-            internal object[] parentValues;
             internal ItemsPage root;
 
             internal object LoadDataTemplate()

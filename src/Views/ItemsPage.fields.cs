@@ -28,7 +28,6 @@ namespace FenleRen.Views
 
         class PublicEventsTemplate
         {
-            internal object[] parentValues;
             internal ItemsPage root;
 
             internal object LoadDataTemplate()
