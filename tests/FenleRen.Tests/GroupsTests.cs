@@ -214,6 +214,21 @@ namespace FenleRen.Tests
             Assert.Equal(1, pages);
         }
 
+        // The app started, the group's member list open, and the profile of the member tapped in it.
+        static ProfilePageUserGroup OpenMemberProfile(UiLoop loop, Guid groupId, Guid eventId, int days, Guid memberId, out PublicGroupMembersView page)
+        {
+            new App().SendStart();
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(days) };
+            var shown = page;
+            loop.Run(() => Shell.Current.Navigation.PushAsync(shown));
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var list = page.FindByName<CollectionView>("CvMembers");
+            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == memberId);
+            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            return Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
+        }
+
         // A member removes another from the member list, through their profile (the second flag removes them); the list and
         // the group's size follow; Keep Matching reads the day; and the member can then leave the group.
         [Fact]
@@ -228,15 +243,8 @@ namespace FenleRen.Tests
             Assert.True(loop.Run(() => APIService.Login(u[2].uid, "pw")));
             Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[2].id, groupId, u[1].id)));
             Assert.True(loop.Run(() => APIService.Login(u[0].uid, "pw")));
-            new App().SendStart();
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(5) };
-            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = OpenMemberProfile(loop, groupId, eventId, 5, u[1].id, out var page);
             var list = page.FindByName<CollectionView>("CvMembers");
-            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[1].id);
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
             var groupSize = 0;   // what the groups list is told
             MessagingCenter.Subscribe<Models.Public_Group>(this, "EditGroupMembers", g => groupSize = g.group_size);
             Screen.Answers.Enqueue("Confirm");
@@ -283,15 +291,8 @@ namespace FenleRen.Tests
             loop.Run(() => UserBlobStorageService.UploadUserBlob(new System.IO.MemoryStream(new byte[] { 1 }), ".png", u[3].id, null, "profilepic"));   // a profile opens with its picture
             Assert.Equal("flagged but not deleted", loop.Run(() => APIService.FlagPublicGroupMember(u[0].id, groupId, u[2].id)));
             Assert.True(loop.Run(() => APIService.Login(u[1].uid, "pw")));
-            new App().SendStart();
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var page = new PublicGroupMembersView { GroupId = groupId, EventId = eventId, GroupSize = 4, GroupStatus = "Incomplete", EventDay = HostingTests.Day(6) };
-            loop.Run(() => Shell.Current.Navigation.PushAsync(page));
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
+            var profile = OpenMemberProfile(loop, groupId, eventId, 6, u[3].id, out var page);
             var list = page.FindByName<CollectionView>("CvMembers");
-            list.SelectedItem = list.Items.Cast<Models.PublicGroupMembers>().Single(m => m.memberId == u[3].id);
-            loop.RunUntilIdle(TimeSpan.FromSeconds(10));
-            var profile = Assert.IsType<ProfilePageUserGroup>(Screen.TopPage());
             Screen.Answers.Enqueue("Confirm");
             loop.Post(() => profile.FlagUser_Clicked(profile, EventArgs.Empty));
             loop.RunUntilIdle(TimeSpan.FromSeconds(10));
